@@ -1,0 +1,13 @@
+using System;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+
+namespace BeldaRo.Abstractions
+{
+    public interface IAppTrackingTransparencyPermission
+    {
+        Task<PermissionStatus> CheckStatusAsync();
+
+        void RequestAsync(Action<PermissionStatus> completion);
+    }
+}

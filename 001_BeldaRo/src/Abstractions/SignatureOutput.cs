@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace BeldaRo.Abstractions
+{
+    public class SignatureOutput
+    {
+        [JsonProperty("signature")]
+        public string Signature { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+using Acr.UserDialogs;
+using BeldaRo.Backup;
+using BeldaRo.Extensions;
+using BeldaRo.Localization;
+using BeldaRo.Models;
+using BeldaRo.Services;
+using BeldaRo.Services.API;
+using BeldaRo.Services.Interfaces;
+using BeldaRo.Services.OldServices.Api;
+using BeldaRo.ViewModels;
+using BeldaRo.Views;
+using Microsoft.AppCenter.Analytics;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using BeldaRo.Enums;
+using BeldaRo.Constants;
+
+
+namespace BeldaRo
+{
+    public partial class AppShell : Shell
+    {
+    }
+}

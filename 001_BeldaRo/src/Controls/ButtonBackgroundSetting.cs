@@ -1,0 +1,12 @@
+namespace BeldaRo.Controls
+{
+    /// <summary>
+    /// Background styles for themed buttons.
+    /// </summary>
+    public enum ButtonBackgroundSetting
+    {
+        Green,
+        White,
+        Alert,
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace BeldaRo.Controls
+{
+    /// <summary>
+    /// Adds nothing to Shell; the constructor sets no state.
+    /// </summary>
+    public class TabBarShellRenderer : Shell
+    {
+        public TabBarShellRenderer()
+        {
+        }
+    }
+}

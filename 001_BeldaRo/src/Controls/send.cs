@@ -1,0 +1,9 @@
+namespace BeldaRo.Controls
+{
+    public class send
+    {
+        public send()
+        {
+        }
+    }
+}

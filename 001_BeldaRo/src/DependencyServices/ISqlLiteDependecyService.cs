@@ -1,0 +1,12 @@
+using System;
+
+namespace BeldaRo.DependencyServices
+{
+    /// <summary>
+    /// Each platform supplies its own SQLite file path.
+    /// </summary>
+    public interface ISqlLiteDependecyService
+    {
+        String GetDatabasePath();
+    }
+}

@@ -1,0 +1,14 @@
+namespace BeldaRo.Enums
+{
+    /// <summary>
+    /// Default leaves the text case unchanged.
+    /// </summary>
+    public enum LetterCase
+    {
+        Default,
+
+        Lower,
+
+        Upper,
+    }
+}

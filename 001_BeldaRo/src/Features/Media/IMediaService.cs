@@ -1,0 +1,11 @@
+namespace BeldaRo.Features.Media
+{
+    public interface IMediaService
+    {
+        /// <summary>
+        /// How long cached images stay, in minutes.
+        /// </summary>
+        int ImageCacheDurationInMinutes { get; set; }
+
+    }
+}

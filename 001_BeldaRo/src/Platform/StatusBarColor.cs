@@ -1,0 +1,8 @@
+namespace BeldaRo.Platform
+{
+    public enum StatusBarColor
+    {
+        Black,
+        White
+    }
+}

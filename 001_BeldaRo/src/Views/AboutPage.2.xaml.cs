@@ -1,0 +1,21 @@
+using BeldaRo.ViewModels;
+using Refit;
+using System.Security.Cryptography.X509Certificates;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BeldaRo.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AboutPage : ContentPage
+    {
+        public static string TAG = "HomePage";
+        public AboutPage()
+        {
+            // Builds the XAML tree and its AboutViewModel binding context; named elements are null
+            // before this.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using BeldaRo.ViewModels;
+using Microsoft.AppCenter.Crashes;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BeldaRo.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class GPSPage : ContentPage
+    {
+        public static string TAG = "GPSPage";
+        
+    }
+}

@@ -1,0 +1,11 @@
+using BeldaRo.Views.Interface;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BeldaRo.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PickupLocationPage : ContentPage, IBackPage
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using BeldaRo.Managers;
+using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BeldaRo.Views.PopUps
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class HelpPopUp : Popup
+    {
+        /// <summary>
+        /// Public mutable static field, so any code can reassign this identifier at runtime.
+        /// </summary>
+        public static string TAG = "HelpPopUp";
+        public HelpPopUp()
+        {
+            // Must run first; it builds the XAML-declared content of the popup.
+            InitializeComponent();
+        }
+    }
+}

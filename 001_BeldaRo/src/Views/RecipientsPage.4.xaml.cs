@@ -1,0 +1,14 @@
+using BeldaRo.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using BeldaRo.Views.Interface;
+using Xamarin.CommunityToolkit.UI.Views;
+
+namespace BeldaRo.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class RecipientsPage : ContentPage, IBackPage
+    {
+    }
+}
