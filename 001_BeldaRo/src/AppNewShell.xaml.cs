@@ -1,13 +1,9 @@
 using System;
 using System.Linq;
-using BeldaRo.BackupUtils;
 using BeldaRo.Biometrics;
 using BeldaRo.Localization;
-using BeldaRo.Migration.ServicesNuget;
 using BeldaRo.Models;
-using BeldaRo.Repositories.Storage;
 using BeldaRo.Services;
-using BeldaRo.Tools;
 using BeldaRo.Utils;
 using BeldaRo.ViewModels;
 using BeldaRo.Views;

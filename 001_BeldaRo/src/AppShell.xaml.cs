@@ -1,12 +1,8 @@
 using Acr.UserDialogs;
-using BeldaRo.Backup;
 using BeldaRo.Extensions;
 using BeldaRo.Localization;
 using BeldaRo.Models;
 using BeldaRo.Services;
-using BeldaRo.Services.API;
-using BeldaRo.Services.Interfaces;
-using BeldaRo.Services.OldServices.Api;
 using BeldaRo.ViewModels;
 using BeldaRo.Views;
 using Microsoft.AppCenter.Analytics;

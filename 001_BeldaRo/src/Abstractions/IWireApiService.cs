@@ -16,7 +16,6 @@ using BeldaRo.Data.Wire.WireOutput;
 using BeldaRo.Data.Wire.WireValidateInput;
 using BeldaRo.Data.Wire.WireValidateOutput;
 using BeldaRo.Models;
-using BeldaRo.Services.Responses;
 using Refit;
 using System;
 using System.Threading;

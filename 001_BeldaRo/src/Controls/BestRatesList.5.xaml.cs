@@ -7,7 +7,6 @@ using Xamarin.CommunityToolkit.Effects;
 
 namespace BeldaRo.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BestRatesList : CollectionView
     {
         #region Properties

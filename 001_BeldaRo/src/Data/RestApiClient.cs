@@ -1,11 +1,6 @@
 using BeldaRo.Abstractions;
 using BeldaRo.Data.Media;
-using BeldaRo.Data.Payers.Base;
-using BeldaRo.Data.Payment.Post;
-using BeldaRo.Data.PricingPayout;
-using BeldaRo.Data.Recipients.Base;
 using BeldaRo.Data.Senders;
-using BeldaRo.Data.Users.Base;
 using Refit;
 
 namespace BeldaRo.Data

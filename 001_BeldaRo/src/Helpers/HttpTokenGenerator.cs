@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
 

@@ -5,7 +5,7 @@ using Xamarin.Forms;
 using BeldaRo.Data;
 using Rg.Plugins.Popup.Services;
 using BeldaRo.Views.PopUps;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using Microsoft.AppCenter.Crashes;
 using Refit;
 

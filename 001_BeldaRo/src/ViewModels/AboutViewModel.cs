@@ -26,7 +26,6 @@ using Refit;
 using Xamarin.Forms;
 using Xamarin.CommunityToolkit.UI.Views;
 using static BeldaRo.Data.RestApiClient;
-using BeldaRo.ViewModels.Base;
 namespace BeldaRo.ViewModels
 {
     public class AboutViewModel : BaseViewModel

@@ -1,7 +1,7 @@
 using System;
 using Acr.UserDialogs;
 using BeldaRo.Data.Pricing.FeeRatesOutput;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.SQLite;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;

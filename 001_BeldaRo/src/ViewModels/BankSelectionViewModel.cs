@@ -3,7 +3,6 @@ using BeldaRo.Data;
 using BeldaRo.Data.Payer.GetBanksOutput;
 using BeldaRo.Data.SQLite;
 using BeldaRo.Localization;
-using BeldaRo.Models.Payer;
 using BeldaRo.Views;
 using BeldaRo.Views.PopUps;
 using Microsoft.AppCenter.Crashes;

@@ -6,7 +6,7 @@ using Acr.UserDialogs;
 using BeldaRo.Data;
 using BeldaRo.Data.ConfigurationStatesOutput;
 using BeldaRo.Data.Payment;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.Senders.PaymentOption;
 using BeldaRo.Data.SQLite;
 using BeldaRo.Data.Wire.PaymentMethodInput;

@@ -4,7 +4,7 @@ using System.Linq;
 using Acr.UserDialogs;
 using BeldaRo.Data.ConfigurationStatesOutput;
 using BeldaRo.Data;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.SQLite;
 using BeldaRo.Localization;
 using BeldaRo.Models;

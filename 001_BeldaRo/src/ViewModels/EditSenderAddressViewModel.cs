@@ -4,7 +4,7 @@ using Acr.UserDialogs;
 using Branch;
 using BeldaRo.Data.Configuration;
 using BeldaRo.Data.ConfigurationStatesOutput;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.Senders.ProfileOutput;
 using BeldaRo.Data.Senders.SaveProfileInput;
 using BeldaRo.Data.Senders.SaveProfileOutput;

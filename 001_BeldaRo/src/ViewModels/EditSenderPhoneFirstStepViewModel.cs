@@ -9,7 +9,7 @@ using XF.Material.Forms.UI.Dialogs;
 using Xamarin.Essentials;
 using BeldaRo.Data;
 using BeldaRo.Data.SQLite;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.Senders.SaveProfileInput;
 using BeldaRo.Data.User.InitRegistrationInput;
 using BeldaRo.Data.User.ResendVerifyCodeInput;

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using BeldaRo.Data.Receivers.SaveReceiverOutput;
 using BeldaRo.Data.SQLite;
 using BeldaRo.Extensions;
 using BeldaRo.Helpers;

@@ -1,5 +1,3 @@
-using BeldaRo.Data.FundingList;
-using BeldaRo.Data.PaymentMethods;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using BeldaRo.Utils;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Acr.UserDialogs;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.Senders.PaymentOption;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;

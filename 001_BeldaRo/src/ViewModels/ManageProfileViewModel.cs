@@ -1,6 +1,6 @@
 using Acr.UserDialogs;
 using BeldaRo.Data;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.Senders.ProfileOutput;
 using BeldaRo.Data.SQLite;
 using BeldaRo.Data.User.AllowNotificationInput;

@@ -13,8 +13,7 @@ namespace BeldaRo.ViewModels
 
     using BeldaRo.Data.User.CompleteResetPasswordInput;
     using BeldaRo.Data.User.CompleteResetPasswordOutput;
-    using BeldaRo.Data.User.ResetPasswordOutput;
-    using BeldaRo.Data.RestApiClient;
+    using static BeldaRo.Data.RestApiClient;
     using BeldaRo.Platform;
     using BeldaRo.Localization;
     using BeldaRo.Views;

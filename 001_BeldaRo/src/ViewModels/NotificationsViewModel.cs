@@ -12,7 +12,7 @@ using Xamarin.Forms;
 
 using global::Xamarin.CommunityToolkit.Extensions;
 using BeldaRo.Views.PopUps;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using Microsoft.AppCenter.Crashes;
 using Plugin.InputKit;
 

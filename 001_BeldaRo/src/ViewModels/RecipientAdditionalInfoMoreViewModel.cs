@@ -2,7 +2,7 @@ using Acr.UserDialogs;
 using BeldaRo.Data.Recipients.RecipientIdTypeNumberInput;
 using BeldaRo.Data.Recipients.RecipientsDetails;
 using BeldaRo.Data.Recipients.ValidateAdditionalRecipientInfoOutput;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.SQLite;
 using BeldaRo.Helpers.SQLite;
 using BeldaRo.Localization;

@@ -2,7 +2,7 @@ using Acr.UserDialogs;
 using Branch.Enum;
 using BeldaRo.Data.Configuration;
 using BeldaRo.Data.ConfigurationStatesOutput;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.Recipients;
 using BeldaRo.Data.Recipients.RecipientsDetails;
 using BeldaRo.Data.Recipients.RecipientUpdateInput;

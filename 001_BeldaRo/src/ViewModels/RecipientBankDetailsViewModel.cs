@@ -11,7 +11,7 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using BeldaRo.Helpers.SQLite;
 using Refit;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using Newtonsoft.Json;
 using BeldaRo.Data.Wire.RecipientBankAccountPatchInput;
 using BeldaRo.Utils;

@@ -1,7 +1,7 @@
 using Acr.UserDialogs;
 using BeldaRo.Data.Recipients.RecipientsDetails;
 using BeldaRo.Data.Recipients.SavedBankAccountsOutput;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -20,14 +20,7 @@ using BeldaRo.Utils;
 using BeldaRo.Data;
 using Microsoft.AppCenter.Analytics;
 using BeldaRo.Models;
-using BeldaRo.Data.User.UpdateStatusPlaidVerificationIdInput;
-using BeldaRo.Data.User.GetStatesTransferInput;
-using BeldaRo.Data.User.UserProfileOutput;
-using BeldaRo.Data.GeoLocation.CustomerIPAddressOutput;
-using BeldaRo.Data.User.CreateSessionInput;
-using BeldaRo.Data.System.KeyValueOutput;
 using BeldaRo.Localization;
-using BeldaRo.Views.Buttons;
 using Plugin.DeviceInfo;
 using BeldaRo.Views.PopUps;
 

@@ -3,12 +3,11 @@ using BeldaRo.Data;
 using BeldaRo.Data.Recipients.SavedBankAccountsOutput;
 using BeldaRo.Data.Recipients.RecipientsDetails;
 using BeldaRo.Data.Recipients.RecipientsOutput;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.User.RecipientsDetailOutput;
 using BeldaRo.Localization;
 using BeldaRo.Utils;
 using BeldaRo.Views;
-using BeldaRo.Views.Buttons;
 using BeldaRo.Views.PopUps;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -25,7 +24,6 @@ using Xamarin.Essentials;
 using BeldaRo.Data.Wire.RecipientBankAccountPatchInput;
 using BeldaRo.Data.SQLite;
 using BeldaRo.Helpers.SQLite;
-using BeldaRo.Data.GlobalValuesSelection;
 
 namespace BeldaRo.ViewModels
 {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Acr.UserDialogs;
 using BeldaRo.Data;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.User.ResendVerifyCodeOutput;
 using BeldaRo.Data.User.StartResetPasswordInput;
 using BeldaRo.Data.User.StartResetPasswordOutput;

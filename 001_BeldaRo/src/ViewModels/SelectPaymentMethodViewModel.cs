@@ -1,27 +1,13 @@
 using Acr.UserDialogs;
 using BeldaRo.Data;
-using BeldaRo.Data.RestApiClient;
-using BeldaRo.Data.Senders.CreatePreparations;
-using BeldaRo.Data.Senders.DetailedPreparation;
-using BeldaRo.Data.Senders.DetailedPreparation.UpdateExchangeRate;
-using BeldaRo.Data.Senders.DetailedPreparation.UpdateExchangeRate.Models.Request;
-using BeldaRo.Data.Senders.NewCustomers;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.Senders.NewPaymentMethodsOutput;
 using BeldaRo.Data.Senders.PaymentOption;
-using BeldaRo.Data.Senders.SendersModels;
-using BeldaRo.Data.Senders.SendersModelsInput.NewCustomer;
-using BeldaRo.Data.Senders.SendersModelsInput.NewPaymentMethodsInput;
-using BeldaRo.Data.Senders.UpdateCustomer;
 using BeldaRo.Data.SQLite;
-using BeldaRo.Data.Static;
 using BeldaRo.Data.Wire.PaymentMethodInput;
 using BeldaRo.Helpers;
 using BeldaRo.Localization;
 using BeldaRo.Models;
-using BeldaRo.Logic.SendMoneyUseCases;
-using BeldaRo.Models.Services;
-using BeldaRo.Models.StaticData;
-using BeldaRo.ViewModels.Base;
 using BeldaRo.Views;
 using BeldaRo.Views.PopUps;
 using Microsoft.AppCenter.Analytics;
@@ -36,7 +22,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using XF.Material.Forms.UI.Dialogs;
 using Xamarin.Forms.Shapes;
-using BeldaRo.Data.Senders.DetailedPreparation.ExchangeRates;
 using Newtonsoft.Json.Linq;
 
 namespace BeldaRo.ViewModels

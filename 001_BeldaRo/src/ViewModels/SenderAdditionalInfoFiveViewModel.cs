@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xamarin.Forms;
-using BeldaRo.Data.Senders.SenderCountries;
 using Newtonsoft.Json;
 using System.ComponentModel;
-using BeldaRo.Exceptions;
 using Acr.UserDialogs;
 using BeldaRo.Localization;
 using Plugin.Media.Abstractions;
@@ -15,13 +13,11 @@ using Refit;
 using BeldaRo.Data;
 using FFImageLoading;
 using Plugin.Fingerprint;
-using BeldaRo.Data.Wire.WireValidate;
 using BeldaRo.Utils;
 using System.Collections.ObjectModel;
 using Microsoft.AppCenter.Crashes;
 using BeldaRo.Data.Senders;
 using BeldaRo.Views;
-using BeldaRo.Data.Senders.SenderIdenTypes;
 using Xamarin.CommunityToolkit.Extensions;
 
 namespace BeldaRo.ViewModels

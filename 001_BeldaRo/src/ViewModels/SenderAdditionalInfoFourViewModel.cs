@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Acr.UserDialogs;
 using BeldaRo.Data;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.Senders;
 using BeldaRo.Data.Wire.WireInput;
 using BeldaRo.Localization;

@@ -13,7 +13,6 @@ using BeldaRo.DependencyServices;
 using BeldaRo.Helpers;
 using BeldaRo.Localization;
 using BeldaRo.Utils;
-using BeldaRo.Validators;
 using BeldaRo.ViewModels.CustomUserDialogs;
 using BeldaRo.Views;
 using BeldaRo.Views.PopUps;

@@ -6,7 +6,7 @@ using Acr.UserDialogs;
 using BeldaRo.Data;
 using BeldaRo.Data.Senders;
 using BeldaRo.Data.Wire.WireInput;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Views;
 using BeldaRo.Views.PopUps;
 using Microsoft.AppCenter.Crashes;

@@ -5,7 +5,7 @@ using System.Linq;
 using Acr.UserDialogs;
 using BeldaRo.Data;
 using BeldaRo.Data.Wire.WireInput;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Views;
 using BeldaRo.Views.PopUps;
 using Microsoft.AppCenter.Crashes;
@@ -17,7 +17,6 @@ using System.Runtime.CompilerServices;
 using BeldaRo.Data.Wire;
 using Xamarin.CommunityToolkit.UI.Views;
 using BeldaRo.Data.Senders;
-using BeldaRo.Models.AppShell;
 
 namespace BeldaRo.ViewModels
 {

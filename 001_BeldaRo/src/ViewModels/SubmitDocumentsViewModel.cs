@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using BeldaRo.Data.Configuration.CountriesOutput;
 using BeldaRo.Data.ConfigurationStatesOutput;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.Senders;
 using BeldaRo.Data.Senders.AdditionalInfoInput;
 using BeldaRo.Data.Senders.AdditionalInfoOutput;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Acr.UserDialogs;
 using BeldaRo.Data;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.Senders.ProfileOutput;
 using BeldaRo.Data.User.LoginInput;
 using BeldaRo.Data.User.LoginOutput;

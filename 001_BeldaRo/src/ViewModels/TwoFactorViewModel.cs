@@ -1,7 +1,7 @@
 using System;
 using Acr.UserDialogs;
 using BeldaRo.Biometrics;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.User.VerifyCodeInput;
 using Plugin.DeviceInfo;
 using Refit;

@@ -6,13 +6,11 @@ using CreditCardValidator;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BeldaRo.Constants;
-using Model;
 using BeldaRo.Useful;
 using BeldaRo.Views.Interface;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BankAccountMethodPage : ContentPage, IBackPage
     {
         public BankAccountMethodPage()

@@ -9,7 +9,6 @@ using BeldaRo.Views.Interface;
 
 namespace BeldaRo.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BankSelectionPage : ContentPage, IBackPage
 	{
         public BankSelectionPage ()

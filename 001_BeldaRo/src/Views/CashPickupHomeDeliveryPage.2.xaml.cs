@@ -11,7 +11,6 @@ using Xamarin.CommunityToolkit.Effects;
 
 namespace BeldaRo.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CashPickupHomeDeliveryPage : ContentPage, Views.Interface.IBackPage
 	{
 		/// <summary>

@@ -2,11 +2,8 @@ using BeldaRo.Controls;
 using BeldaRo.CustomForms;
 using BeldaRo.Data.Payer.PayerOutput;
 using BeldaRo.Extensions;
-using BeldaRo.Models.InformationAccount;
 using BeldaRo.Services;
-using BeldaRo.Themes;
 using BeldaRo.Utils;
-using BeldaRo.Views.Example;
 using BeldaRo.Views.Interface;
 using Plugin.Multilingual;
 using Xamarin.Forms;
@@ -14,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CashPickupHomeDeliveryPage : ContentPage, IBackPage
 	{
         public static string TAG = "CashPickupHomeDeliveryPage";

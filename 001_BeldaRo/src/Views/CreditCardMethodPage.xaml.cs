@@ -17,7 +17,7 @@ using Application = Xamarin.Forms.Application;
 using Device = Xamarin.Forms.Device;
 using CheckBox = Plugin.InputKit.Shared.Controls.CheckBox;
 using System.Net.Http;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using Xamarin.Forms.Xaml;
 using BeldaRo.Data.Senders.ProfileOutput;
 using BeldaRo.Data.SQLite;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Acr.UserDialogs;
 using BeldaRo.Data;
 using BeldaRo.Data.ConfigurationStatesOutput;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Data.Senders.ProfileOutput;
 using BeldaRo.Data.SQLite;
 using BeldaRo.Localization;

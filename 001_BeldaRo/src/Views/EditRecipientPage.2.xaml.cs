@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditRecipientPage : ContentPage, Interface.IBackPage
     {
         private void InitializeComponent()

@@ -1,7 +1,6 @@
 using CreditCardValidator;
 using BeldaRo.Controls;
 using BeldaRo.CustomForms;
-using BeldaRo.Resources.localization;
 using BeldaRo.Utils;
 using BeldaRo.ViewModels;
 using BeldaRo.Views.Interface;
@@ -12,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditRecipientPhoneAddressPage : ContentPage, IBackPage
     {
         /// <summary>

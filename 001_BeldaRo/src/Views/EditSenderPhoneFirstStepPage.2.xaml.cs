@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EditSenderPhoneFirstStepPage : ContentPage, IBackPage
     {
         /// <summary>

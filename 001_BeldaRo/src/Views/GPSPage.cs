@@ -12,7 +12,6 @@ using Microsoft.AppCenter.Analytics;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GPSPage : ContentPage
     {
         public GPSPage()

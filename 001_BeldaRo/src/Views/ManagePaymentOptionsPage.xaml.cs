@@ -1,4 +1,3 @@
-using BeldaRo.Configurations;
 using BeldaRo.Controls;
 using BeldaRo.CustomForms;
 using BeldaRo.ViewModels;

@@ -3,7 +3,6 @@ using BeldaRo.Models;
 using BeldaRo.Services;
 using BeldaRo.ViewModels;
 using BeldaRo.Views.Interface;
-using MultilingualResources = BeldaRo.Resources.MultilingualResources;
 using BeldaRo.Enums;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -11,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ManageProfilePage : ContentPage, IBackPage
     {
         /// <summary>

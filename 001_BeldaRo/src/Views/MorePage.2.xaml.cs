@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using BeldaRo.Controls;
 using BeldaRo.CustomForms;
-using BeldaRo.CustomNavigation;
 using BeldaRo.Helpers;
 using BeldaRo.ViewModels;
 using Xamanimation;
@@ -11,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MorePage : ContentPage
     {
 

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewPasswordPage : Xamarin.Forms.ContentPage, IBackPage
     {
         /// <summary>

@@ -1,5 +1,4 @@
 using BeldaRo.Helpers;
-using BeldaRo.Interfaces;
 using BeldaRo.Services;
 using BeldaRo.ViewModels;
 using BeldaRo.Views.Interface;
@@ -10,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PickupLocationPage : ContentPage, IBackPage
     {
     }

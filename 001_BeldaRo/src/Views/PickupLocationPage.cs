@@ -1,6 +1,5 @@
 using BeldaRo.Controls;
 using BeldaRo.Extensions;
-using BeldaRo.Resources.i18n;
 using BeldaRo.Services;
 using BeldaRo.ViewModels;
 using BeldaRo.Views.Interface;
@@ -9,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PickupLocationPage : ContentPage, IBackPage
     {
         public static string TAG = "PickupLocationPage";

@@ -1,14 +1,10 @@
 using Acr.UserDialogs;
 using BeldaRo.Controls;
 using BeldaRo.Data.Payer.PayerOutput;
-using BeldaRo.Data.SessionPersistence;
-using BeldaRo.Events;
 using BeldaRo.Localization;
 using BeldaRo.Models;
-using BeldaRo.Resources;
 using BeldaRo.ViewModels;
 using BeldaRo.Views.Interface;
-using BeldaRo.Views.Mobile;
 using Microsoft.AppCenter.Analytics;
 using System;
 using System.Collections.Generic;

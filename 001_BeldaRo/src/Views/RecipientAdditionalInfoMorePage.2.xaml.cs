@@ -14,7 +14,6 @@ using BeldaRo.ViewModels;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RecipientAdditionalInfoMorePage : ContentPage, Interface.IBackPage
     {
         private RecipientAdditionalInfoMorePage RecipientsContent;

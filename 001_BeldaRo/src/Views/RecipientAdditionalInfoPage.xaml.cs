@@ -7,7 +7,6 @@ using BeldaRo.Data.Recipients.ValidateAdditionalRecipientInfoOutput;
 using BeldaRo.Controls;
 using BeldaRo.Utils;
 using BeldaRo.Data.Recipients.RecipientUpdateInput;
-using BeldaRo.Infrastructure;
 using Plugin.InputKit.Shared.Controls;
 using BeldaRo.Data.ConfigurationStatesOutput;
 using BeldaRo.Data.Configuration;

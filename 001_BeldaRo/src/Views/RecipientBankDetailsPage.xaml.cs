@@ -1,8 +1,5 @@
 using BeldaRo.Constants;
-using BeldaRo.CustomComponents.Load;
 using BeldaRo.Helpers;
-using BeldaRo.Model;
-using BeldaRo.Model.ResponseOperations;
 using BeldaRo.ViewModels;
 using Microsoft.AppCenter.Crashes;
 using System;
@@ -12,7 +9,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
-using static BeldaRo.Constants.ApiConstants;
 using static Xamarin.Forms.Device;
 
 

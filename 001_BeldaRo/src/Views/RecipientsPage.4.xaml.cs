@@ -7,7 +7,6 @@ using Xamarin.CommunityToolkit.UI.Views;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RecipientsPage : ContentPage, IBackPage
     {
     }

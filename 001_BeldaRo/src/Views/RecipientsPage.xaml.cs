@@ -1,6 +1,5 @@
 using BeldaRo.Controls;
 using BeldaRo.Localization;
-using BeldaRo.Tools;
 using BeldaRo.Views.Interface;
 using Microsoft.AppCenter.Crashes;
 using System;

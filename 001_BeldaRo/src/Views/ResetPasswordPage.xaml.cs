@@ -5,8 +5,6 @@ using Xamarin.Forms.Xaml;
 
 using BeldaRo.CustomForms;
 using BeldaRo.Extensions;
-using BeldaRo.Managers;
-using BeldaRo.Messages;
 using BeldaRo.Services;
 using BeldaRo.ViewModels;
 

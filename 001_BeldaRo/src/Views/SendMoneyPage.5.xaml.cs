@@ -1,9 +1,7 @@
-using BeldaRo.ApiServices;
 using BeldaRo.CustomForms;
 using BeldaRo.Data.Configuration.CountriesOutput;
 using BeldaRo.Helpers;
 using BeldaRo.Models;
-using BeldaRo.Resources;
 using BeldaRo.ViewModels;
 using Plugin.Fingerprint.Abstractions;
 using Xamarin.Forms;

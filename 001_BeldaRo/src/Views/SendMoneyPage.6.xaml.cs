@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SendMoneyPage : ContentPage, IBackPage
     {
 		public SendMoneyPage ()

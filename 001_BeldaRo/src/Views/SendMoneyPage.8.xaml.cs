@@ -4,7 +4,6 @@ using BeldaRo.ViewModels;
 using BeldaRo.Data.Configuration.CountriesOutput;
 using BeldaRo.Views.Interface;
 using BeldaRo.Services;
-using BeldaRo.Views.Modal;
 using Xamarin.Essentials;
 using BeldaRo.Resx;
 using BeldaRo.Extensions;

@@ -4,7 +4,6 @@ using BeldaRo.CustomForms;
 using BeldaRo.Data;
 using BeldaRo.Data.Configuration.CountriesOutput;
 using BeldaRo.Data.Pricing;
-using BeldaRo.Data.Registry;
 using BeldaRo.Helpers;
 using BeldaRo.Localization;
 using BeldaRo.ViewModels;

@@ -4,7 +4,6 @@ using Microsoft.AppCenter.Crashes;
 using BeldaRo.CustomForms;
 using BeldaRo.Extensions;
 using BeldaRo.Localization;
-using BeldaRo.Resources.Cultures;
 using BeldaRo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;
-using BeldaRo.Core.Base.NavigationService;
 using BeldaRo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

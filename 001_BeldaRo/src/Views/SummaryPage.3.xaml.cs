@@ -1,10 +1,6 @@
 using System;
 using BeldaRo.Controls;
 using BeldaRo.Models;
-using BeldaRo.Plugin.Clarity;
-using BeldaRo.Resources.Attributes;
-using BeldaRo.Shared.Settings;
-using BeldaRo.UtilView;
 using BeldaRo.ViewModels;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;

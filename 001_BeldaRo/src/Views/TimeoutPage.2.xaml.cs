@@ -1,13 +1,7 @@
 using BeldaRo.Controls;
 using BeldaRo.CustomForms;
 using BeldaRo.Extensions;
-using BeldaRo.HttpClients;
-using BeldaRo.HttpProxies.AuthenticationProxy.Services;
-using BeldaRo.Infrastructure;
-using BeldaRo.Managers;
 using BeldaRo.Resx;
-using BeldaRo.ViewModels.Abstraction;
-using BeldaRo.Views.Abstraction;
 using BeldaRo.Views.Interface;
 using Plugin.InputKit.Shared.Controls;
 using Refit;

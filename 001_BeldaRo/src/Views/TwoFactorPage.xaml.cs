@@ -4,14 +4,11 @@ using Acr.UserDialogs;
 using BeldaRo.Controls;
 using BeldaRo.Enums;
 using BeldaRo.Extensions;
-using BeldaRo.Services.Interfaces;
-using BeldaRo.Services.OldServices;
 using BeldaRo.ViewModels;
 using Microsoft.AppCenter.Analytics;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using Point = BeldaRo.Models.Point;
 
 namespace BeldaRo.Views
 {

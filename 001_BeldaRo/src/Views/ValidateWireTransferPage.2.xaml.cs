@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ValidateWireTransferPage : ContentPage
     {
         public ValidateWireTransferPage()

@@ -7,7 +7,7 @@ using Xamarin.Forms.Xaml;
 using BeldaRo.Data;
 using BeldaRo.Localization;
 using BeldaRo.Services;
-using BeldaRo.Data.RestApiClient;
+using static BeldaRo.Data.RestApiClient;
 using BeldaRo.Abstractions;
 using BeldaRo.Utils;
 

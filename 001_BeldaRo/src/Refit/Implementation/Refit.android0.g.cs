@@ -102,7 +102,7 @@ namespace Refit.Implementation {
     [DebuggerNonUserCode]
     [global::BeldaRoRefitInternalGenerated.Preserve]
     [Obfuscation(Exclude=true)]
-    static class Generated {
+    static class GeneratedBeldaRo {
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         [ExcludeFromCodeCoverage]

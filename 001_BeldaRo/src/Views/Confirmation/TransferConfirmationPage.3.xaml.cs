@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views.Confirmation
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransferConfirmationPage : ContentPage
     {
         public TransferConfirmationPage()

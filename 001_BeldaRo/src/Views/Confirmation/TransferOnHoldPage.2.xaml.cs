@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views.Confirmation
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TransferOnHoldPage : ContentPage
     {
         public TransferOnHoldPage()

@@ -3,7 +3,6 @@ using BeldaRo.Localization;
 using BeldaRo.Platform;
 using BeldaRo.ViewModels;
 using BeldaRo.ViewModels.Confirmation;
-using BeldaRo.ViewModels.OnBoarding;
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;

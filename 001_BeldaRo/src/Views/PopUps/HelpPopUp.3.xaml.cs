@@ -1,11 +1,9 @@
-using BeldaRo.Managers;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views.PopUps
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HelpPopUp : Popup
     {
         /// <summary>

@@ -1,5 +1,4 @@
 using BeldaRo.CustomForms;
-using BeldaRo.Utilities;
 using Rg.Plugins.Popup.Services;
 using BeldaRo.ViewModels;
 using Xamarin.CommunityToolkit.UI.Views;
