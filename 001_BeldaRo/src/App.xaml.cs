@@ -65,6 +65,7 @@ namespace BeldaRo
         public App()
         {
             InitializeComponent();
+            RestApiClient.Create(Environment.GetEnvironmentVariable("BELDARO_API_URL") ?? Constants.IM_ServicesApiBaseUrl);
             try
             {
                 // USE TLS 1.2

@@ -10,7 +10,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BeldaRo.Enums;
-using BeldaRo.Constants;
+using static BeldaRo.Constants;
 
 
 namespace BeldaRo

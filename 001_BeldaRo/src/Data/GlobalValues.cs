@@ -14,6 +14,11 @@ namespace BeldaRo.Data
     /// </summary>
     public class GlobalValues
     {
+        /// <summary>
+        /// Subscription key sent by the reset password screen; never reassigned.
+        /// </summary>
+        public static string ApiKey = Constants.IM_ApiSubcriptionKey;
+
         public static bool IsNotNewAccount;
         public static bool IsNewAccount;
         public static bool IsBtnPhone;

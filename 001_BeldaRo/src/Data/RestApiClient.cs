@@ -1,7 +1,13 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using BeldaRo.Abstractions;
 using BeldaRo.Data.Media;
 using BeldaRo.Data.Senders;
 using Refit;
+using Xamarin.Forms;
 
 namespace BeldaRo.Data
 {
@@ -38,5 +44,43 @@ namespace BeldaRo.Data
 		public static IUserApiService UserApiService { get; set; }
 
 		public static IWireApiService WireApiService { get; set; }
+
+		/// <summary>
+		/// Creates every client on one HttpClient with the given base address.
+		/// </summary>
+		public static void Create(string baseUrl)
+		{
+			var client = new HttpClient(new UnauthorizedHandler { InnerHandler = new HttpClientHandler() }) { BaseAddress = new Uri(baseUrl) };
+			var settings = new RefitSettings(new NewtonsoftJsonContentSerializer());
+			NotificationApiService = RestService.For<INotificationsApiService>(client, settings);
+			ConfigurationApiService = RestService.For<IConfigurationApiService>(client, settings);
+			MediaApiService = RestService.For<IMediaApiService>(client, settings);
+			PayersApiService = RestService.For<IPayersApiService>(client, settings);
+			PaymentsApiService = RestService.For<IPaymentsApiService>(client, settings);
+			PricingApiServiceTest = PricingApiService = RestService.For<IPricingApiService>(client, settings);
+			RecipientsApiService = RestService.For<IRecipientsApiService>(client, settings);
+			SendersApiService = RestService.For<ISendersApiService>(client, settings);
+			UserApiServiceTest = UserApiService = RestService.For<IUserApiService>(client, settings);
+			WireApiService = RestService.For<IWireApiService>(client, settings);
+		}
+
+		/// <summary>
+		/// On a 401 or 403 answer, sends the shell to sign-in and fails the call with the message
+		/// the catch blocks look for.
+		/// </summary>
+		private class UnauthorizedHandler : DelegatingHandler
+		{
+			protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+			{
+				var response = await base.SendAsync(request, cancellationToken);
+				if (response.StatusCode == HttpStatusCode.Unauthorized || response.StatusCode == HttpStatusCode.Forbidden)
+				{
+					MessagingCenter.Send<string>("Redirect", "RedirectUnAuthorized");
+					throw new HttpRequestException("403 - Unauthorized");
+				}
+
+				return response;
+			}
+		}
 	}
 }

@@ -10,6 +10,8 @@ namespace BeldaRo.Helpers
 {
     public static class GooglePlacesHelper
     {
+        private static readonly string Host = Environment.GetEnvironmentVariable("BELDARO_PLACES_URL") ?? "https://maps.googleapis.com";
+
         /// <summary>
         /// Gets the places.
         /// </summary>
@@ -20,7 +22,7 @@ namespace BeldaRo.Helpers
             // instead of null.
             GooglePlacesOutput googlePlacesOutput = new GooglePlacesOutput();
 
-            var client = new RestClient(string.Format("https://maps.googleapis.com/maps/api/place/autocomplete/json?key={0}&input={1}&inputtype=textquery", "YOUR_GOOGLE_API_KEY", address));
+            var client = new RestClient(string.Format(Host + "/maps/api/place/autocomplete/json?key={0}&input={1}&inputtype=textquery", "YOUR_GOOGLE_API_KEY", address));
 
             var request = new RestRequest(Method.GET);
 
@@ -44,7 +46,7 @@ namespace BeldaRo.Helpers
 
             try
             {
-                var client = new RestClient(string.Format("https://maps.googleapis.com/maps/api/place/details/json?place_id={0}&key={1}", placeId, "YOUR_GOOGLE_API_KEY"));
+                var client = new RestClient(string.Format(Host + "/maps/api/place/details/json?place_id={0}&key={1}", placeId, "YOUR_GOOGLE_API_KEY"));
 
                 var request = new RestRequest(Method.GET);
 

@@ -11,7 +11,7 @@ namespace BeldaRo.Utils
         /// Empty or null input comes back unchanged, and on any error the original text is
         /// returned.
         /// </summary>
-        public static string WhitoutAccents(string textToNormalize)
+        public static string WhitoutAccents(this string textToNormalize)
         {
             try
             {

@@ -26,13 +26,13 @@ namespace BeldaRo.ViewModels
         private string searchText;
         private bool fromValidateInfo = false;
         private TransactionFlow sqlData = new TransactionFlow();
-        private ObservableCollection<GetBanksOutput.Record> banksList = new ObservableCollection<GetBanksOutput.Record>();
+        private ObservableCollection<Record> banksList = new ObservableCollection<Record>();
         /// <summary>
         /// Unfiltered copy of the loaded banks; every search filters from this list, so it must be
         /// set whenever BanksList is reloaded.
         /// </summary>
-        private ObservableCollection<GetBanksOutput.Record> banksListTmp = new ObservableCollection<GetBanksOutput.Record>();
-        private GetBanksOutput.Record selectedBank;
+        private ObservableCollection<Record> banksListTmp = new ObservableCollection<Record>();
+        private Record selectedBank;
         public Command CloseCommand { get; set; }
         public Command HelpCommand { get; set; }
         public Command BackCommand { get; set; }
@@ -57,7 +57,7 @@ namespace BeldaRo.ViewModels
                   
                     // Case-insensitive match on the bank name. A record with a null BankName would
                     // throw here, and the result replaces BanksList with a new collection.
-                    BanksList = new ObservableCollection<GetBanksOutput.Record>(BanksListTmp.Where(w => w.BankName.ToUpper().Contains(value.ToUpper())));
+                    BanksList = new ObservableCollection<Record>(BanksListTmp.Where(w => w.BankName.ToUpper().Contains(value.ToUpper())));
                 }
                 else
                 {
@@ -65,7 +65,7 @@ namespace BeldaRo.ViewModels
                     // before that the current list is left as it is.
                     if (BanksListTmp != null && BanksListTmp.Count > 0)                     
                     {
-                        BanksList = new ObservableCollection<GetBanksOutput.Record>(BanksListTmp);
+                        BanksList = new ObservableCollection<Record>(BanksListTmp);
                     }
                     
                 }
@@ -88,7 +88,7 @@ namespace BeldaRo.ViewModels
                 SetProperty(ref sqlData, value);
             }
         }
-        public ObservableCollection<GetBanksOutput.Record> BanksList
+        public ObservableCollection<Record> BanksList
         {
             get => banksList;
             set
@@ -96,7 +96,7 @@ namespace BeldaRo.ViewModels
                 SetProperty(ref banksList, value);
             }
         }
-        public ObservableCollection<GetBanksOutput.Record> BanksListTmp
+        public ObservableCollection<Record> BanksListTmp
         {
             get => banksListTmp;
             set
@@ -104,7 +104,7 @@ namespace BeldaRo.ViewModels
                 SetProperty(ref banksListTmp, value);
             }
         }
-        public GetBanksOutput.Record SelectedBank
+        public Record SelectedBank
         {
             get => selectedBank;
             set
@@ -171,7 +171,7 @@ namespace BeldaRo.ViewModels
                 // An empty or missing result leaves the previous lists in place.
                 if (request.Records?.Count>0)
                 {
-                    var records = new ObservableCollection<GetBanksOutput.Record>();
+                    var records = new ObservableCollection<Record>();
                     foreach (var item in request.Records)
                     {
                         if (item != null)
@@ -184,12 +184,12 @@ namespace BeldaRo.ViewModels
                             records.Add(item);
                         }
                     }
-                    BanksList = new ObservableCollection<GetBanksOutput.Record>(records);
+                    BanksList = new ObservableCollection<Record>(records);
 
 
                     // The two lists are separate collections over the same records, so filtering
                     // BanksList never removes items from the search source.
-                    BanksListTmp = new ObservableCollection<GetBanksOutput.Record>(records);
+                    BanksListTmp = new ObservableCollection<Record>(records);
 
                 }
             }
@@ -207,7 +207,7 @@ namespace BeldaRo.ViewModels
         }
         public void OnDisappearing()
         { }
-        public async void OpenBankDetails(GetBanksOutput.Record selectedBank)
+        public async void OpenBankDetails(Record selectedBank)
         {
 
             // While editing from the summary, a change of branch marks the transfer for

@@ -29,6 +29,7 @@ using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using static BeldaRo.Data.RestApiClient;
+using CountryLanguage = BeldaRo.Enums.LanguagesEnum;
 
 namespace BeldaRo.ViewModels
 {

@@ -12,6 +12,7 @@ using Microsoft.AppCenter.Crashes;
 using BeldaRo.Helpers.SQLite;
 using Refit;
 using static BeldaRo.Data.RestApiClient;
+using Language = BeldaRo.Enums.LanguagesEnum;
 using Newtonsoft.Json;
 using BeldaRo.Data.Wire.RecipientBankAccountPatchInput;
 using BeldaRo.Utils;

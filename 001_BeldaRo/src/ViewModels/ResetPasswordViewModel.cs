@@ -7,6 +7,7 @@ using BeldaRo.Data.User.ResendVerifyCodeOutput;
 using BeldaRo.Data.User.StartResetPasswordInput;
 using BeldaRo.Data.User.StartResetPasswordOutput;
 using BeldaRo.Data.User.ValidateResetPasswordInput;
+using BeldaRo.Data.User.ValidateResetPasswordOutput;
 using BeldaRo.Localization;
 using BeldaRo.Utils;
 using BeldaRo.Views;
@@ -196,7 +197,7 @@ namespace BeldaRo.ViewModels
                     Email = Preferences.Get("tempEmail", "default@mail.com"),
                     DeviceId = CrossDeviceInfo.Current.Id,
                     DeliveryMethod = "EMAIL"
-                }, GlobalValues.ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? (int)GlobalValues.Idioma.English : (int)GlobalValues.Idioma.Spanish);
+                }, GlobalValues.ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 
                 // The transaction id ties the code check and any resend to this reset. It is only
                 // replaced when the server answers.
@@ -213,7 +214,7 @@ namespace BeldaRo.ViewModels
                     {
                         try
                         {
-                            var response = await SendersApiService.GetProfile(ApiKey, BearerToken, CrossDeviceInfo.Current.Id, (int)GlobalValues.Idioma.English);
+                            var response = await SendersApiService.GetProfile(ApiKey, BearerToken, CrossDeviceInfo.Current.Id, (int)Enums.LanguagesEnum.English);
                             if (response != null)
                             {
                                 ShowSmsButton = !string.IsNullOrEmpty(response.Phone);
@@ -273,7 +274,7 @@ namespace BeldaRo.ViewModels
                             TransactionId = Preferences.Get("tempTransactionId", ""),
                             DeviceId = CrossDeviceInfo.Current.Id,
                             VerificationCode = long.Parse(Code)
-                        }, GlobalValues.ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? (int)GlobalValues.Idioma.English : (int)GlobalValues.Idioma.Spanish);
+                        }, GlobalValues.ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                         if (validateResetPswResponse != null)
                         {
                             // The server returns a new transaction id, and the new-password step
@@ -341,7 +342,7 @@ namespace BeldaRo.ViewModels
                         DeviceId = CrossDeviceInfo.Current.Id
                     };
 
-                    ResendVerifyCodeOutput resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new { resend.TransactionId, resend.DeliveryMethod, resend.DeviceId }, GlobalValues.ApiKey, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)GlobalValues.Idioma.English : (int)GlobalValues.Idioma.Spanish);
+                    ResendVerifyCodeOutput resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new { resend.TransactionId, resend.DeliveryMethod, resend.DeviceId }, GlobalValues.ApiKey, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     
                     // Each resend issues a new transaction id. The next code check must use it,
                     // because the old one would not match the new code.
@@ -397,7 +398,7 @@ namespace BeldaRo.ViewModels
                         DeviceId = CrossDeviceInfo.Current.Id
                     };
                     var requestBody = JsonConvert.SerializeObject(new { resend.TransactionId, resend.DeliveryMethod, resend.DeviceId });
-                    ResendVerifyCodeOutput resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new { resend.TransactionId, resend.DeliveryMethod, resend.DeviceId }, GlobalValues.ApiKey, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)GlobalValues.Idioma.English : (int)GlobalValues.Idioma.Spanish);
+                    ResendVerifyCodeOutput resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new { resend.TransactionId, resend.DeliveryMethod, resend.DeviceId }, GlobalValues.ApiKey, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                     if (resendVerifyCodeOutput != null)
                     {

@@ -5,7 +5,7 @@ using Plugin.Multilingual;
 using CreditCardValidator;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BeldaRo.Constants;
+using static BeldaRo.Constants;
 using BeldaRo.Useful;
 using BeldaRo.Views.Interface;
 

@@ -13,6 +13,13 @@ namespace BeldaRo.Views
 {
 	public partial class CashPickupHomeDeliveryPage : ContentPage, Views.Interface.IBackPage
 	{
+		private CashPickupHomeDeliveryPage CashPickupContent;
+		private HeaderNavigationSignInUpPage header;
+		private Label cityentrytitle, ErrorLabel, ErrorLabel2, payertitle;
+		private CustomEntry cityEntry;
+		private Image IconError, IconClear;
+		private NavigationButton SkipButton;
+
 		/// <summary>
 		/// Builds the page in code; converters and styles go into Resources first. Rows 2 and 3 of
 		/// the content grid are shared by the cities, payers and error views, each shown by its own
@@ -139,10 +146,7 @@ namespace BeldaRo.Views
 			citiesScroll.SetBinding(VisualElement.IsVisibleProperty, new Binding("HaveResults", BindingMode.TwoWay));
 			var citiesLayout = new StackLayout { Margin = new Thickness(20, 0) };
 			citiesLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Cities", BindingMode.TwoWay));
-			var cityTemplateLoader = new CityTemplateLoader { root = this };
-			var cityTemplate = new DataTemplate(cityTemplateLoader.LoadDataTemplate);
-			cityTemplateLoader.parentValues = new object[] { cityTemplate, citiesLayout, citiesScroll, contentGrid, mainGrid, this };
-			BindableLayout.SetItemTemplate(citiesLayout, cityTemplate);
+			BindableLayout.SetItemTemplate(citiesLayout, CityItemTemplate);
 			citiesScroll.Content = citiesLayout;
 			contentGrid.Children.Add(citiesScroll);
 
@@ -210,10 +214,7 @@ namespace BeldaRo.Views
 				Padding = new Thickness(20, 0)
 			};
 			payersItems.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Payers", BindingMode.TwoWay));
-			var payerTemplateLoader = new PayerTemplateLoader { root = this };
-			var payerTemplate = new DataTemplate(payerTemplateLoader.LoadDataTemplate);
-			payerTemplateLoader.parentValues = new object[] { payerTemplate, payersItems, payersScroll, payersLayout, contentGrid, mainGrid, this };
-			BindableLayout.SetItemTemplate(payersItems, payerTemplate);
+			BindableLayout.SetItemTemplate(payersItems, new DataTemplate(LoadDataTemplate));
 			payersScroll.Content = payersItems;
 			payersLayout.Children.Add(payersScroll);
 			contentGrid.Children.Add(payersLayout);

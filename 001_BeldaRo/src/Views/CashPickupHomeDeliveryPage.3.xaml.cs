@@ -13,8 +13,6 @@ namespace BeldaRo.Views
 {
     public partial class CashPickupHomeDeliveryPage : ContentPage, IBackPage
 	{
-        public static string TAG = "CashPickupHomeDeliveryPage";
-
         /// <summary>
         /// An expression-bodied property, so every read builds a new DataTemplate; each row gets
         /// its own gesture, grid and separator.

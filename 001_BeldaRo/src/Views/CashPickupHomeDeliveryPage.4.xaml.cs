@@ -162,17 +162,5 @@ namespace BeldaRo.Views
             root.Children.Add(card);
             return root;
         }
-
-        /// <summary>
-        /// Looks in the page's own resources first and falls back to the application resources. The
-        /// fallback uses the indexer, so a key missing from both throws KeyNotFoundException
-        /// instead of returning null.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
     }
 }

@@ -135,7 +135,7 @@ public partial class CreditCardMethodPage : ContentPage, IBackPage
     {
         // SelectedItem is null with no selection, and the cast gives null for any other type, so
         // the null-conditional Name makes the check fail instead of throwing.
-        var stateSelected = StatePicker.SelectedItem as ConfigurationStatesOutput.StatesOutput;
+        var stateSelected = StatePicker.SelectedItem as Data.ConfigurationStatesOutput.StatesOutput;
         NextBtn.IsEnabled =
         (
             !string.IsNullOrWhiteSpace(cardnumber.Text) &&

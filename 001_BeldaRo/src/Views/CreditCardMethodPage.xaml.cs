@@ -6,6 +6,7 @@ using Microsoft.AppCenter.Crashes;
 using Plugin.InputKit.Shared.Controls;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using CreditCardValidator;
 using BeldaRo.Data;
@@ -436,7 +437,7 @@ namespace BeldaRo.Views
 
                         if (vm.States != null)
                         {
-                            var CurrentStates = new List<ConfigurationStatesOutput.StatesOutput>(vm.States);
+                            var CurrentStates = new List<Data.ConfigurationStatesOutput.StatesOutput>(vm.States);
                             // The state is matched by full name against the profile; no match
                             // leaves the previous selection unchanged.
                             int index = CurrentStates.FindIndex(x => x.Name == profile.State);

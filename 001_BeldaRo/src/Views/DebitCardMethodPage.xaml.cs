@@ -12,6 +12,7 @@ using BeldaRo.ViewModels;
 using Microsoft.AppCenter.Crashes;
 using Plugin.DeviceInfo;
 using Plugin.InputKit.Shared.Controls;
+using CheckBox = Plugin.InputKit.Shared.Controls.CheckBox;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using CreditCardValidator;

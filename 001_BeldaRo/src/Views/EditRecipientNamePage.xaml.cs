@@ -7,6 +7,8 @@ using BeldaRo.Localization;
 using BeldaRo.ViewModels;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using FFImageLoading.Forms;
 using BeldaRo.Views.Interface;

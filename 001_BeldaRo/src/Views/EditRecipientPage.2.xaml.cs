@@ -10,6 +10,13 @@ namespace BeldaRo.Views
 {
     public partial class EditRecipientPage : ContentPage, Interface.IBackPage
     {
+        private EditRecipientPage DetailRecipientContent;
+        private HeaderNavigationSignInUpPage Header;
+        private Label L1, L2, L3, L4, L5, ErrorLabel;
+        private CustomEntry nicknameEntry;
+        private Image IconError;
+        private NavigationButton NextBtn;
+
         private void InitializeComponent()
         {
             DetailRecipientContent = this;

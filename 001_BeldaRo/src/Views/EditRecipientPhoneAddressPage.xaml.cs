@@ -77,19 +77,19 @@ namespace BeldaRo.Views
 
                 // The header copies the page's safe-area setting before line 84 turns it off.
                 // Swapping the two would always give the header false.
-                this.Header.UseSafeArea = UsingSafeArea(On<iOS>());
+                this.Header.UseSafeArea = On<iOS>().UsingSafeArea();
 
                 // The bottom padding is set only once and only on iOS, because the zero check
                 // skips it on later appearances.
                 if (this.Padding.Bottom == 0.0 && Device.RuntimePlatform == Device.iOS)
                 {
-                    this.Padding = new Thickness(0.0, 0.0, 0.0, (double)(UsingSafeArea(On<iOS>()) ? AppShell.PaddingBottomFooter : 0));
+                    this.Padding = new Thickness(0.0, 0.0, 0.0, (double)(On<iOS>().UsingSafeArea() ? AppShell.PaddingBottomFooter : 0));
                 }
    
 
                 // Turning off the page's own safe area leaves the insets to the header and to the
                 // bottom padding set above.
-                SetUseSafeArea(On<iOS>(), false);
+                On<iOS>().SetUseSafeArea(false);
 
                 ((EditRecipientPhoneAddressViewModel)BindingContext).LoadReceiverDetails(recipient);
 

@@ -14,6 +14,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using Application = Xamarin.Forms.Application;
 
 namespace BeldaRo.Views
 {
@@ -36,6 +37,7 @@ namespace BeldaRo.Views
         {
             _currentSender = currentSender;
             InitializeComponent();
+            BindableLayout.SetItemTemplate(AddressList, CreateAddressSuggestionTemplate());
             ((EditSenderAddressViewModel)BindingContext).FromMore = FromMore;
             ((EditSenderAddressViewModel)BindingContext).Navigation = Navigation;
             // The back arrow is shown from settings and a close icon in the send-money flow.

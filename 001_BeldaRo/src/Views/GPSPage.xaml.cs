@@ -12,6 +12,12 @@ namespace BeldaRo.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GPSPage : ContentPage
     {
+        private Xamarin.Forms.PancakeView.GradientStop backgroundGradientColor1, backgroundGradientColor2;
+        private HeaderNavigationPage Header;
+        private Label L0, L1, L2, L3, SkipLabel;
+        private Span S1, S2, S3;
+        private NavigationButton ContinuarBtn;
+
         /// <summary>
         /// Builds the page in code. The skip label shows only while IsGpsEnabled is false, through
         /// the negating converter. Header and gradient background share row 0; the scroll view

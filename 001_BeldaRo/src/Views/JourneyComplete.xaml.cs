@@ -2,6 +2,7 @@ using BeldaRo.ViewModels;
 using Plugin.Media;
 using Xamarin.CommunityToolkit.Markup;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using BeldaRo.Controls;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.CommunityToolkit.Converters;

@@ -4,6 +4,7 @@ using BeldaRo.Enums;
 using BeldaRo.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using OnBoardingInformation = BeldaRo.Models.OnboardingCarouselItem;
 
 namespace BeldaRo.Views
 {

@@ -1,4 +1,4 @@
-using BeldaRo.Constants;
+using static BeldaRo.Constants;
 using BeldaRo.Extensions;
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-using BeldaRo.Constants;
+using static BeldaRo.Constants;
 using BeldaRo.Helpers;
 using BeldaRo.ViewModels;
 using Microsoft.AppCenter.Crashes;

@@ -13,11 +13,6 @@ namespace BeldaRo.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SendMoneyPage : ContentPage, Interface.IBackPage
     {
-        public SendMoneyPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateStyleOptionTemplate()
         {
             // The factory runs once per item, so every tile gets its own radio, gesture and name

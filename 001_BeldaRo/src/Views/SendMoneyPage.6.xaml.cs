@@ -7,11 +7,6 @@ namespace BeldaRo.Views
 {
 	public partial class SendMoneyPage : ContentPage, IBackPage
     {
-		public SendMoneyPage ()
-		{
-			InitializeComponent ();
-		}
-
 		/// <summary>
 		/// Builds one payment-option row: icon, name and fee in a single 35-unit row. The factory
 		/// runs once per item, so every row gets its own views and bindings.

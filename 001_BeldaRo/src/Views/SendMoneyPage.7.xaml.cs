@@ -15,7 +15,7 @@ namespace BeldaRo.Views
         /// Builds the template for one payment-method row; the factory runs once per row, so each
         /// row gets its own controls and bindings resolved against that row's binding context.
         /// </summary>
-        private DataTemplate CreatePaymentMethodTemplate()
+        private DataTemplate CreateNotAvailablePaymentMethodTemplate()
         {
             return new DataTemplate(() =>
             {

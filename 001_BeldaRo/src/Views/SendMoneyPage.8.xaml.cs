@@ -5,20 +5,13 @@ using BeldaRo.Data.Configuration.CountriesOutput;
 using BeldaRo.Views.Interface;
 using BeldaRo.Services;
 using Xamarin.Essentials;
-using BeldaRo.Resx;
 using BeldaRo.Extensions;
 
 namespace BeldaRo.Views
 {
-    [QueryProperty(nameof(CountryTo), nameof(CountryTo))]
     public partial class SendMoneyPage : ContentPage, IBackPage
     {
-        public SendMoneyPage()
-        {
-            InitializeComponent();
-        }
-
-        private DataTemplate CreateCountryItemTemplate()
+        private DataTemplate CreatePopularCountryItemTemplate()
         {
             // The factory runs once per rendered cell, so each row gets its own recognizer, image
             // and label; shared instances would end up attached to a single row.

@@ -42,6 +42,7 @@ namespace BeldaRo.Views
                 Analytics.TrackEvent($"{TAG}-Constructor");
 
                 InitializeComponent();
+                SetItemTemplates();
 
                 _switchNitendo.Toggled += _switchNitendo_Toggled;
                 _switchNitendo.SwitchPanUpdate += (object sender, Global.InputForms.SwitchPanUpdatedEventArgs e) =>
@@ -68,6 +69,7 @@ namespace BeldaRo.Views
                 Analytics.TrackEvent($"{TAG}-Constructor");
 
                 InitializeComponent();
+                SetItemTemplates();
 
                 _switchNitendo.Toggled += _switchNitendo_Toggled;
                 _switchNitendo.SwitchPanUpdate += (object sender, Global.InputForms.SwitchPanUpdatedEventArgs e) =>
@@ -99,6 +101,19 @@ namespace BeldaRo.Views
         /// The parameter receives the ChangeLanguage payload but isn't read. All texts are reloaded
         /// from AppResources for the current culture.
         /// </summary>
+        /// <summary>
+        /// Gives the page's lists their item templates, which the template pieces build in code.
+        /// </summary>
+        private void SetItemTemplates()
+        {
+            Resources["ThemeRadioTemplate"] = CreateOptionCardTemplate();
+            BindableLayout.SetItemTemplate(StyleOptionsList, CreateStyleOptionTemplate());
+            BindableLayout.SetItemTemplate(PaymentOptionsList, CreatePaymentMethodTemplate());
+            BindableLayout.SetItemTemplate(PaymentOptionsNotAvailablesList, CreateNotAvailablePaymentMethodTemplate());
+            BindableLayout.SetItemTemplate(PopularCountriesList, CreatePopularCountryItemTemplate());
+            BindableLayout.SetItemTemplate(CountriesList, CreateCountryItemTemplate());
+        }
+
         private void UpdateControls(string s = null)
         {
             HeaderNav.Title = AppResources.Transfer_SendMoneyStepTitle;

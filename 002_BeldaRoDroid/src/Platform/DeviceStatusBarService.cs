@@ -12,13 +12,13 @@ namespace BeldaRo.Droid.Platform
 		{
 			var window = Xamarin.Essentials.Platform.CurrentActivity.Window;
 			var decorView = Xamarin.Essentials.Platform.CurrentActivity.Window.DecorView;
-			if (targetStatusBarColor == BeldaRo.Platform.StatusBarColor.Light)
+			if (targetStatusBarColor == BeldaRo.Platform.StatusBarColor.Black)
 			{
 				// Dark status bar icons for a light background. Content lays out under the status
 				// bar.
 				decorView.SystemUiVisibility = (StatusBarVisibility)(SystemUiFlags.LightStatusBar | SystemUiFlags.LayoutFullscreen);
 			}
-			else if (targetStatusBarColor == BeldaRo.Platform.StatusBarColor.Dark)
+			else if (targetStatusBarColor == BeldaRo.Platform.StatusBarColor.White)
 			{
 				decorView.SystemUiVisibility = (StatusBarVisibility)(SystemUiFlags.LayoutFullscreen | SystemUiFlags.LayoutStable);
 				// Translucent status must be off or the transparent colour below is not shown.

@@ -46,7 +46,7 @@ namespace BeldaRo.Droid.Renderers
 		{
 			base.OnElementPropertyChanged(sender, e);
 
-			if (e.PropertyName == DatePicker.DateProperty.PropertyName || e.PropertyName == DatePicker.FormatProperty.PropertyName)
+			if (e.PropertyName == Xamarin.Forms.DatePicker.DateProperty.PropertyName || e.PropertyName == Xamarin.Forms.DatePicker.FormatProperty.PropertyName)
 				SetDate(Element.Date);
 			// Opens only when IsOpen becomes true. The dismiss and cancel handlers reset it to
 			// false, so the next true raises a change again.

@@ -59,6 +59,11 @@ namespace BeldaRo.ViewModels.Confirmation
         private string receiptOutput;
         public string ReceiptOutput { get => receiptOutput; set => SetProperty(ref receiptOutput, value); }
 
+        /// <summary>
+        /// The receipt the page's receipt tap opens; the same text ViewReceiptCommand fetched.
+        /// </summary>
+        public string Receipt => ReceiptOutput;
+
         public TransferConfirmationViewModel()
         {
             HelpCommand = new Command(() => HelpCommandExecute());

@@ -4,12 +4,20 @@ using BeldaRo.Extensions;
 using BeldaRo.ViewModels.Confirmation;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PancakeView;
 
 namespace BeldaRo.Views.Confirmation
 {
     public partial class TransferConfirmationPage : ContentPage
     {
+        private Xamarin.Forms.PancakeView.GradientStop backgroundGradientColor1, backgroundGradientColor2;
+        private PancakeView gradient;
+        private HeaderNavigationSignInUpPage header;
+        private Label L1, L2, L3;
+        private Button ViewReceipsstBtn, ViewReceiptBtn, ViewRecseiptBtn;
+        private Grid WrappBtns;
+
         /// <summary>
         /// Builds the page in code; the gradient is added first and spans both rows, so it draws
         /// behind the header and content.

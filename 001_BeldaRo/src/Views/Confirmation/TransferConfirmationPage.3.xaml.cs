@@ -16,10 +16,10 @@ namespace BeldaRo.Views.Confirmation
 
         private async void ViewReceipt_Tapped(System.Object sender, Xamarin.CommunityToolkit.UI.Views.TappedEventArgs e)
         {
-            // Assumes BindingContext is a TransferConfirmationPageViewModel; any other type makes
+            // Assumes BindingContext is a TransferConfirmationViewModel; any other type makes
             // this cast throw. SystemPreferred uses the in-app system browser when the platform
             // offers one.
-            await Browser.OpenAsync(((TransferConfirmationPageViewModel)BindingContext).Receipt, BrowserLaunchMode.SystemPreferred);
+            await Browser.OpenAsync(((TransferConfirmationViewModel)BindingContext).Receipt, BrowserLaunchMode.SystemPreferred);
         }
     }
 }

@@ -1,0 +1,12 @@
+// Stand-in for the missing picker drawn without its underline.
+using Xamarin.Forms;
+
+namespace BeldaRo.Controls
+{
+    /// <summary>
+    /// Picker without a border; the platform side removes the line.
+    /// </summary>
+    public class CustomBorderlessPicker : Picker
+    {
+    }
+}

@@ -1,0 +1,46 @@
+// Stand-in for the missing web view whose page can call back into the app (chat and receipt popups).
+using System;
+using Xamarin.Forms;
+
+namespace BeldaRo.CustomForms
+{
+    /// <summary>
+    /// WebView showing a local page (Uri) or given HTML; the page's invokeCSharpAction(data)
+    /// reaches the action registered here.
+    /// </summary>
+    public class CustomWebView : WebView
+    {
+        Action<string> action;
+
+        public static readonly BindableProperty UriProperty =
+            BindableProperty.Create(nameof(Uri), typeof(string), typeof(CustomWebView), null);
+
+        public static readonly BindableProperty ForReceiptProperty =
+            BindableProperty.Create(nameof(ForReceipt), typeof(bool), typeof(CustomWebView), false);
+
+        public string Uri
+        {
+            get { return (string)GetValue(UriProperty); }
+            set { SetValue(UriProperty, value); }
+        }
+
+        public bool ForReceipt
+        {
+            get { return (bool)GetValue(ForReceiptProperty); }
+            set { SetValue(ForReceiptProperty, value); }
+        }
+
+        public void RegisterAction(Action<string> callback)
+        {
+            action = callback;
+        }
+
+        /// <summary>
+        /// Called with the data the page passes to invokeCSharpAction.
+        /// </summary>
+        public void InvokeAction(string data)
+        {
+            action?.Invoke(data);
+        }
+    }
+}

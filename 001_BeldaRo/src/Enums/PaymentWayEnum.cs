@@ -1,0 +1,11 @@
+// Stand-in for the missing transfer-type enum; in the root namespace, which its caller sees.
+namespace BeldaRo
+{
+    /// <summary>
+    /// Values match TranTypeId: 1 is cash pickup or home delivery.
+    /// </summary>
+    public enum PaymentWayEnum
+    {
+        CashPickup = 1,
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the missing settings type of BestRatesList.Config.
+namespace BeldaRo.Models
+{
+    /// <summary>
+    /// Settings of the best-rates list; no setting is read yet.
+    /// </summary>
+    public class BestRateConfig
+    {
+    }
+}

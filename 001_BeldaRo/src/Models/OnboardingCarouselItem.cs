@@ -1,0 +1,23 @@
+// Stand-in for the missing onboarding slide model (also named OnBoardingInformation by OnBoardingPage.2).
+using BeldaRo.Enums;
+
+namespace BeldaRo.Models
+{
+    /// <summary>
+    /// One onboarding slide; ButtonType says which bottom buttons it shows.
+    /// </summary>
+    public class OnboardingCarouselItem
+    {
+        public OnboardingCarouselItem(string title, string details, string image)
+        {
+            Title = title;
+            Details = details;
+            ImageSource = image;
+        }
+
+        public string Title { get; set; }
+        public string Details { get; set; }
+        public string ImageSource { get; set; }
+        public ButtonType ButtonType { get; set; }
+    }
+}

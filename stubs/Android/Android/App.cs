@@ -1,0 +1,118 @@
+// Stand-in for Mono.Android's Android.App: the activity, the application context and the date dialog.
+using System;
+using Android.Content;
+using Android.OS;
+using Android.Views;
+
+namespace Android.App
+{
+	/// <summary>
+	/// Marks an activity; the host starts the one with MainLauncher set.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ActivityAttribute : Attribute
+	{
+		public bool MainLauncher { get; set; }
+	}
+
+	public class Activity : Context
+	{
+		public Window Window { get; } = new Window();
+
+		protected virtual void OnCreate(Bundle savedInstanceState)
+		{
+		}
+
+		protected virtual void OnStart()
+		{
+		}
+
+		public virtual void OnWindowFocusChanged(bool hasFocus)
+		{
+		}
+
+		/// <summary>
+		/// The hardware back key.
+		/// </summary>
+		public virtual void OnBackPressed()
+		{
+			Console.WriteLine("[activity] finished");
+		}
+
+		internal void PerformCreate(Bundle bundle)
+		{
+			OnCreate(bundle);
+		}
+
+		internal void PerformStart()
+		{
+			OnStart();
+		}
+	}
+
+	/// <summary>
+	/// What the system uses to drive an activity through its life cycle.
+	/// </summary>
+	public class Instrumentation
+	{
+		public void CallActivityOnCreate(Activity activity, Bundle icicle)
+		{
+			activity.PerformCreate(icicle);
+		}
+
+		public void CallActivityOnStart(Activity activity)
+		{
+			activity.PerformStart();
+		}
+	}
+
+	public class Application : Context
+	{
+		/// <summary>
+		/// The application context.
+		/// </summary>
+		public static Context Context { get; } = new Application();
+	}
+
+	/// <summary>
+	/// Never shown: there is no real screen.
+	/// </summary>
+	public class DatePickerDialog : IDisposable
+	{
+		public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int monthOfYear, int dayOfMonth)
+		{
+			DatePicker = new Android.Widget.DatePicker { DateTime = new DateTime(year, monthOfYear + 1, dayOfMonth) };
+		}
+
+		public event EventHandler DismissEvent;
+
+		public event EventHandler CancelEvent;
+
+		public Android.Widget.DatePicker DatePicker { get; }
+
+		public void SetButton(string text, EventHandler<DialogClickEventArgs> handler)
+		{
+		}
+
+		public void SetButton2(string text, EventHandler<DialogClickEventArgs> handler)
+		{
+		}
+
+		public void Show()
+		{
+		}
+
+		public void Hide()
+		{
+		}
+
+		public void Dispose()
+		{
+		}
+
+		public class DateSetEventArgs : EventArgs
+		{
+			public DateTime Date { get; set; }
+		}
+	}
+}

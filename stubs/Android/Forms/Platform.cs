@@ -1,0 +1,229 @@
+// Stand-in for Xamarin.Forms.Platform.Android's Platform: the modal stack, Appearing/Disappearing and the alerts, with nothing drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.OS;
+using Xamarin.Forms.Internals;
+
+namespace Xamarin.Forms.Platform.Android
+{
+	public class Platform : INavigation
+	{
+		readonly List<Page> _modalStack = new List<Page>();
+		readonly List<object> _dialogs = new List<object>();
+		List<Page> _visible = new List<Page>();
+
+		internal Platform(Application application)
+		{
+			Application = application;
+			application.NavigationProxy.Inner = this;
+			MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => _dialogs.Add(args));
+			MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => _dialogs.Add(args));
+			MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => _dialogs.Add(args));
+			Looper.MainLooper.AfterWork = UpdateVisiblePages;
+			Looper.MainLooper.WaitsForUser = () => _dialogs.Count > 0;
+		}
+
+		public static Platform Current { get; internal set; }
+
+		public Application Application { get; }
+
+		/// <summary>
+		/// Alerts, action sheets and prompts (Xamarin.Forms.Internals' AlertArguments,
+		/// ActionSheetArguments, PromptArguments) waiting for an answer; the last is on top.
+		/// </summary>
+		public IReadOnlyList<object> Dialogs => _dialogs;
+
+		/// <summary>
+		/// The shown pages, outermost first: the top modal page (else MainPage) and the pages it
+		/// presents (a NavigationPage's, a TabbedPage's, a FlyoutPage's or a Shell's current page).
+		/// </summary>
+		public IReadOnlyList<Page> VisiblePages
+		{
+			get
+			{
+				var pages = new List<Page>();
+				var page = _modalStack.LastOrDefault() ?? Application.MainPage;
+				while (page != null)
+				{
+					pages.Add(page);
+					switch (page)
+					{
+						case Shell shell:
+							var content = shell.CurrentItem?.CurrentItem?.CurrentItem as IShellContentController;
+							content?.GetOrCreateContent();
+							page = shell.CurrentPage;
+							break;
+						case NavigationPage navigationPage:
+							page = navigationPage.CurrentPage;
+							break;
+						case FlyoutPage flyoutPage:
+							page = flyoutPage.IsPresented ? flyoutPage.Flyout : flyoutPage.Detail;
+							break;
+						case IPageContainer<Page> container:
+							page = container.CurrentPage;
+							break;
+						default:
+							page = null;
+							break;
+					}
+				}
+				return pages;
+			}
+		}
+
+		/// <summary>
+		/// Takes the answered dialog off the screen.
+		/// </summary>
+		public void RemoveDialog(object dialog)
+		{
+			_dialogs.Remove(dialog);
+		}
+
+		/// <summary>
+		/// The hardware back key: closes the top dialog, else lets the top modal page or the main
+		/// page handle it (a modal page that doesn't is popped). False when nothing handled it.
+		/// </summary>
+		public bool SendBackButtonPressed()
+		{
+			var dialog = _dialogs.LastOrDefault();
+			if (dialog != null)
+			{
+				_dialogs.Remove(dialog);
+				(dialog as AlertArguments)?.SetResult(false);
+				(dialog as ActionSheetArguments)?.SetResult(((ActionSheetArguments)dialog).Cancel);
+				(dialog as PromptArguments)?.SetResult(null);
+				return true;
+			}
+			var modal = _modalStack.LastOrDefault();
+			if (modal != null)
+			{
+				if (!modal.SendBackButtonPressed())
+				{
+					PopModalAsync();
+				}
+				return true;
+			}
+			return Application.MainPage?.SendBackButtonPressed() == true;
+		}
+
+		internal void Detach()
+		{
+			MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+			MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
+			MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
+		}
+
+		/// <summary>
+		/// Sends Disappearing to the pages no longer shown and Appearing to the newly shown ones. A
+		/// Shell does this itself for its own pages.
+		/// </summary>
+		void UpdateVisiblePages()
+		{
+			for (var i = 0; i < 10; i++)
+			{
+				var visible = VisiblePages;
+				foreach (var page in visible)
+				{
+					page.IsPlatformEnabled = true;
+				}
+				var now = Application.MainPage is Shell shell ? new[] { shell }.Concat(_modalStack.Count > 0 ? visible : new Page[0]).ToList() : visible.ToList();
+				if (now.SequenceEqual(_visible))
+				{
+					return;
+				}
+				var before = _visible;
+				_visible = now;
+				foreach (var page in Enumerable.Reverse(before).Where(p => !now.Contains(p)))
+				{
+					page.SendDisappearing();
+				}
+				foreach (var page in now.Where(p => !before.Contains(p)))
+				{
+					page.SendAppearing();
+				}
+			}
+		}
+
+		#region INavigation
+
+		public IReadOnlyList<Page> ModalStack => _modalStack;
+
+		public IReadOnlyList<Page> NavigationStack => new List<Page>();
+
+		public Task PushModalAsync(Page page)
+		{
+			return PushModalAsync(page, true);
+		}
+
+		public Task PushModalAsync(Page page, bool animated)
+		{
+			if (page.Parent == null)
+			{
+				page.Parent = Application;
+			}
+			page.NavigationProxy.Inner = this;
+			_modalStack.Add(page);
+			return Task.CompletedTask;
+		}
+
+		public Task<Page> PopModalAsync()
+		{
+			return PopModalAsync(true);
+		}
+
+		public Task<Page> PopModalAsync(bool animated)
+		{
+			var page = _modalStack.Last();
+			_modalStack.Remove(page);
+			if (page.Parent == Application)
+			{
+				page.Parent = null;
+			}
+			return Task.FromResult(page);
+		}
+
+		public void InsertPageBefore(Page page, Page before)
+		{
+			throw new InvalidOperationException("InsertPageBefore is not supported globally on Android, please use a NavigationPage.");
+		}
+
+		public Task<Page> PopAsync()
+		{
+			return PopAsync(true);
+		}
+
+		public Task<Page> PopAsync(bool animated)
+		{
+			throw new InvalidOperationException("PopAsync is not supported globally on Android, please use a NavigationPage.");
+		}
+
+		public Task PopToRootAsync()
+		{
+			return PopToRootAsync(true);
+		}
+
+		public Task PopToRootAsync(bool animated)
+		{
+			throw new InvalidOperationException("PopToRootAsync is not supported globally on Android, please use a NavigationPage.");
+		}
+
+		public Task PushAsync(Page root)
+		{
+			return PushAsync(root, true);
+		}
+
+		public Task PushAsync(Page root, bool animated)
+		{
+			throw new InvalidOperationException("PushAsync is not supported globally on Android, please use a NavigationPage.");
+		}
+
+		public void RemovePage(Page page)
+		{
+			throw new InvalidOperationException("RemovePage is not supported globally on Android, please use a NavigationPage.");
+		}
+
+		#endregion
+	}
+}

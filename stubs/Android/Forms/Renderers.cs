@@ -1,0 +1,79 @@
+// Stand-in for Xamarin.Forms.Platform.Android's renderer types: registered by ExportRenderer, never created (nothing is drawn).
+using System;
+using System.ComponentModel;
+using Android.Content;
+using Google.Android.Material.BottomNavigation;
+
+namespace Xamarin.Forms.Platform.Android
+{
+	public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
+	{
+		public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+		{
+			OldElement = oldElement;
+			NewElement = newElement;
+		}
+
+		public TElement OldElement { get; }
+
+		public TElement NewElement { get; }
+	}
+
+	public class ViewRenderer<TView, TNativeView> : global::Android.Views.View where TView : View where TNativeView : global::Android.Views.View
+	{
+		public ViewRenderer(Context context) : base(context)
+		{
+		}
+
+		public TView Element { get; private set; }
+
+		public TNativeView Control { get; private set; }
+
+		protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e)
+		{
+			Element = e.NewElement;
+		}
+
+		protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+		}
+
+		protected void SetNativeControl(TNativeView control)
+		{
+			Control = control;
+		}
+	}
+
+	public interface IShellBottomNavViewAppearanceTracker : IDisposable
+	{
+		void SetAppearance(BottomNavigationView bottomView, IShellAppearanceElement appearance);
+
+		void ResetAppearance(BottomNavigationView bottomView);
+	}
+
+	public class ShellRenderer
+	{
+		public ShellRenderer(Context context)
+		{
+		}
+
+		protected virtual IShellBottomNavViewAppearanceTracker CreateBottomNavViewAppearanceTracker(ShellItem shellItem)
+		{
+			return null;
+		}
+	}
+}
+
+namespace Xamarin.Forms
+{
+	/// <summary>
+	/// Registers a renderer for an element type (Forms.Init collects these).
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+	public sealed class ExportRendererAttribute : HandlerAttribute
+	{
+		public ExportRendererAttribute(Type handler, Type target) : base(handler, target)
+		{
+		}
+	}
+}
