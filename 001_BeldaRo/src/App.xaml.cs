@@ -34,6 +34,7 @@ namespace BeldaRo
         public static bool UpdateServiceCalled = false;
         public static CultureInfo CurrentLanguage;
         public static Action OnWindowFocusChangedAction;
+        public static string LOCAL_GUID = Constants.IM_ApiSubcriptionKey;
 
         private static SQLiteDataBase<TransactionFlow> transactionFlowDatabase;
         /// <summary>

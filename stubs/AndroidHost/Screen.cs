@@ -47,6 +47,10 @@ namespace AndroidHost
 		/// </summary>
 		public static Screen Launch(Type activityType)
 		{
+			// Android gives an app its data folder as its personal folder; here that folder is
+			// empty, so relative paths such as the database's land in the current directory.
+			System.IO.Directory.CreateDirectory(Xamarin.Essentials.FileSystem.AppDataDirectory);
+			Environment.CurrentDirectory = Xamarin.Essentials.FileSystem.AppDataDirectory;
 			var looper = Looper.PrepareMainLooper();
 			var activity = (Activity)Activator.CreateInstance(activityType);
 			var screen = new Screen(looper, activity);

@@ -53,6 +53,11 @@ namespace Xamarin.Essentials
             KeyValueFile.Write(FileName, key, value.ToString(CultureInfo.InvariantCulture));
         }
 
+        public static void Set(string key, long value)
+        {
+            KeyValueFile.Write(FileName, key, value.ToString(CultureInfo.InvariantCulture));
+        }
+
         public static void Set(string key, DateTime value)
         {
             KeyValueFile.Write(FileName, key, value.ToBinary().ToString(CultureInfo.InvariantCulture));

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using BeldaRo.Models;
+using BeldaRo.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -12,6 +15,35 @@ namespace BeldaRo.Controls
         {
             // Must run first so markup-defined properties exist before use.
             InitializeComponent();
-        }        
+        }
+
+        /// <summary>
+        /// Command given to every rate row that has none of its own.
+        /// </summary>
+        public Command<BestRateViewModel> ItemSelectedCommand
+        {
+            get { return (Command<BestRateViewModel>)GetValue(ItemClickedCommandProperty); }
+            set { SetValue(ItemClickedCommandProperty, value); }
+        }
+
+        public IEnumerable<BestRateViewModel> ItemSelectedCommandParameter
+        {
+            get { return (IEnumerable<BestRateViewModel>)GetValue(ItemClickedCommandParameterProperty); }
+            set { SetValue(ItemClickedCommandParameterProperty, value); }
+        }
+
+        public BestRateConfig Config
+        {
+            get { return (BestRateConfig)GetValue(ConfigProperty); }
+            set { SetValue(ConfigProperty, value); }
+        }
+
+        /// <summary>
+        /// A new configuration redraws the rows.
+        /// </summary>
+        private static void OnConfigPropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            ResetItemsSource(bindable, oldValue, newValue);
+        }
     }
 }

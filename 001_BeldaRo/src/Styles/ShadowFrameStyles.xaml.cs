@@ -7,7 +7,6 @@ namespace BeldaRo.Styles
     /// <summary>
     /// ShadowFrameStyles.
     /// </summary>
-    [XamlFilePath("Styles/ShadowFrameStyles.xaml")]
     public partial class ShadowFrameStyles : ResourceDictionary
     {
         /// <summary>

@@ -486,14 +486,13 @@ namespace BeldaRo.ViewModels
                             SqlData.PreparationId.ToString(),
                             SqlData.DestCountryAbbr.Trim(),
                             SqlData.DestCity,
-                            pageIndex: 1,
-                            deliveryMethod: SqlData.DeliveryType,
-                            singleSideAmount: SqlData.OriAmount,
-                            singleSideCurrAbbr: SqlData.OriCurrency,
-                            dualSideAmount: SqlData.DestAmount,
-                            dualSideCurrAbbr: SqlData.DestCurrency,
-                            stateName: SqlData.DestState,
-                            defaultLanguage: Preferences.Get("Language", "en-MX") == "en-US" ? (int)CountryLanguage.English : (int)CountryLanguage.Spanish);
+                            DeliveryType: SqlData.DeliveryType,
+                            OriAmount: SqlData.OriAmount,
+                            OriCurrency: SqlData.OriCurrency,
+                            DestAmount: SqlData.DestAmount,
+                            DestCurrency: SqlData.DestCurrency,
+                            DestState: SqlData.DestState,
+                            languageid: Preferences.Get("Language", "en-MX") == "en-US" ? (int)CountryLanguage.English : (int)CountryLanguage.Spanish);
                         if (output != null)
                         {
                             if (output.Count > 0)
@@ -705,7 +704,7 @@ namespace BeldaRo.ViewModels
                                     Level != null && Level > 0 ? "ToOrigin" : "..",
                                     validateAdditionalRecipientInfoOutput,
                                     FromValidateInfo,
-                                    validateNextField: false,
+                                    Shortcut: false,
                                     Level);
                                 }
                                 catch (Exception ex)
@@ -776,7 +775,7 @@ namespace BeldaRo.ViewModels
                                         Level != null && Level > 0 ? "ToOrigin" : "..",
                                         validateAdditionalRecipientInfoOutput,
                                         FromValidateInfo,
-                                        validateNextField: false,
+                                        Shortcut: false,
                                         Level);
                                     }
                                     else

@@ -19,6 +19,7 @@ namespace BeldaRo.ViewModels
     using BeldaRo.Views;
     using BeldaRo.Views.PopUps;
     using BeldaRo.Data;
+    using BeldaRo.Extensions;
 
     using Plugin.Fingerprint;
     using Plugin.Fingerprint.Abstractions;
@@ -101,6 +102,36 @@ namespace BeldaRo.ViewModels
             set => SetProperty(ref fromMore, value);
         }
 
+        /// <summary>
+        /// True once ValidatePasswordEntry has run.
+        /// </summary>
+        public bool PasswordReturn { get; private set; }
+
+        /// <summary>
+        /// True once ValidateConfirmPasswordEntry has run.
+        /// </summary>
+        public bool ConfirmPasswordReturn { get; private set; }
+
+        /// <summary>
+        /// Checks the new password against AppShell.RegExForPassword; returns true when it fails.
+        /// </summary>
+        public bool ValidatePasswordEntry()
+        {
+            PasswordHasError = string.IsNullOrWhiteSpace(PasswordEntry) || !PasswordEntry.Trim().IsValid(AppShell.RegExForPassword);
+            PasswordReturn = true;
+            return PasswordHasError;
+        }
+
+        /// <summary>
+        /// Checks that the repeated password equals the new one; returns true when it does not.
+        /// </summary>
+        public bool ValidateConfirmPasswordEntry()
+        {
+            PasswordconfirmHasError = string.IsNullOrWhiteSpace(PasswordConfirmEntry) || PasswordConfirmEntry != PasswordEntry;
+            ConfirmPasswordReturn = true;
+            return PasswordconfirmHasError;
+        }
+
         public NewPasswordViewModel()
         {
             Analytics.TrackEvent(TAG + "-Constructor");
@@ -154,6 +185,8 @@ namespace BeldaRo.ViewModels
                     return;
                 }
 
+                ValidatePasswordEntry();
+                ValidateConfirmPasswordEntry();
                 if (!PasswordHasError && !PasswordconfirmHasError)
                 {
                     try

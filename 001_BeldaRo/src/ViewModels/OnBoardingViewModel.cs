@@ -107,7 +107,7 @@ namespace BeldaRo.ViewModels
 
                     new OnboardingCarouselItem(AppResources.Onboarding_StepTwoTitle, AppResources.Onboarding_StepTwoDetails, "img_slide_2.png"),
 
-                    new OnboardingCarouselItem(AppResources.Onboarding_StepThreeTitle, AppResources.Onboarding_StepThreeDetails, "img_slide_3.png")
+                    new OnboardingCarouselItem(AppResources.Onboarding_StepThreeTitle, AppResources.Onboarding_StepThreeDetails, "img_slide_3.png") { ButtonType = Enums.ButtonType.Close }
                 };
 
             }

@@ -31,6 +31,8 @@ namespace BeldaRo.ViewModels
     /// </summary>
     public class RecipientBankDetailsViewModel : BaseViewModel
     {
+        private const string ApiKey = "YOUR_API_KEY";
+
         #region properties
 
         public Command HelpCommand { get; set; }

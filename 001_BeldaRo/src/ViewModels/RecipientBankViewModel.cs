@@ -167,7 +167,7 @@ namespace BeldaRo.ViewModels
                                 output.AccountId = SelectedBank.AccountId;
                                 // A positive Level returns with "ToOrigin"; a null or zero Level
                                 // pops one page with "..".
-                                BeneficiaryValidators.FlowBeneficiaryAdditionalInfo(SqlData, Navigation, Level != null && Level > 0 ? "ToOrigin" : "..", output, FromValidateInfo: FromValidateInfo, popPage: false, Level: Level);
+                                BeneficiaryValidators.FlowBeneficiaryAdditionalInfo(SqlData, Navigation, Level != null && Level > 0 ? "ToOrigin" : "..", output, FromValidateInfo: FromValidateInfo, Shortcut: false, Level: Level);
                                 // On success the method returns here, so the error report and
                                 // dialog below run only when a precondition failed.
                                 return;

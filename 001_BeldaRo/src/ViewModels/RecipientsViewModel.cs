@@ -211,11 +211,11 @@ namespace BeldaRo.ViewModels
                                         // DeliveryType throws and is caught.
                                         if (SqlData.DeliveryType.ToUpper().Equals("W"))
                                         {
-                                            await Navigation.PushAsync(new CashPickupHomeDeliveryPage(isForHome: true, fromValidateInfo: false, popPage: false));
+                                            await Navigation.PushAsync(new CashPickupHomeDeliveryPage(isCashPickup: false, fromValidateInfo: false, shortcut: false));
                                         }
                                         else
                                         {
-                                            await Navigation.PushAsync(new CashPickupHomeDeliveryPage(isForHome: false, fromValidateInfo: false, popPage: false));
+                                            await Navigation.PushAsync(new CashPickupHomeDeliveryPage(isCashPickup: true, fromValidateInfo: false, shortcut: false));
                                         }
                                         break;
                                     case 3://bank

@@ -11,11 +11,5 @@ namespace BeldaRo.Views
     public partial class AboutPage : ContentPage
     {
         public static string TAG = "HomePage";
-        public AboutPage()
-        {
-            // Builds the XAML tree and its AboutViewModel binding context; named elements are null
-            // before this.
-            InitializeComponent();
-        }
     }
 }

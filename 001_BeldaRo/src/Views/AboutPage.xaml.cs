@@ -9,6 +9,9 @@ using Xamanimation;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using ScrollView = Xamarin.Forms.ScrollView;
 
 namespace BeldaRo.Views
 {

@@ -31,9 +31,9 @@ namespace BeldaRo.Views
         /// </summary>
         void UpdateControls(object s = null)
         {
-            Header.Title = Localization.ManageProfile_PaymentOptionsTitle;
-            L1.Text = Localization.ManageProfile_PaymentOptions_With_Data;
-            L2.Text = Localization.ManageProfile_PaymentOptions_Without_Data;
+            Header.Title = BeldaRo.Localization.AppResources.ManageProfile_PaymentOptionsTitle;
+            L1.Text = BeldaRo.Localization.AppResources.ManageProfile_PaymentOptions_With_Data;
+            L2.Text = BeldaRo.Localization.AppResources.ManageProfile_PaymentOptions_Without_Data;
             (BindingContext as ManagePaymentOptionsViewModel)?.GetPaymentsMethods();
         }
         #endregion

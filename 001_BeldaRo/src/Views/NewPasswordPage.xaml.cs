@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BeldaRo.ViewModels;
@@ -29,6 +30,18 @@ namespace BeldaRo.Views
         private InputKitCheckBox C1;
         private NavigationButton SkipButton;
         private NavigationButton NextBtn;
+
+        private NewPasswordViewModel ViewModel => (NewPasswordViewModel)BindingContext;
+
+        /// <summary>
+        /// FromMore tells the view model where to go once the password is changed.
+        /// </summary>
+        public NewPasswordPage(bool fromMore = false)
+        {
+            InitializeComponent();
+            ViewModel.FromMore = fromMore;
+            ViewModel.Navigation = Navigation;
+        }
 
         async Task GoToErrorPage()
         {
@@ -144,6 +157,35 @@ namespace BeldaRo.Views
                     ErrorLabel2.IsVisible = false;
                 }
             }
+        }
+
+        /// <summary>
+        /// One box shows or masks both password fields.
+        /// </summary>
+        private void CheckBox_CheckChanged(object sender, EventArgs e)
+        {
+            var checkboxView = sender as InputKitCheckBox;
+            checkboxView.BoxBackgroundColor = checkboxView.IsChecked ? (Color)Application.Current.Resources["Apple"] : Color.Transparent;
+            checkboxView.BorderColor = checkboxView.IsChecked ? (Color)Application.Current.Resources["Apple"] : (Color)Application.Current.Resources["SecondaryColor"];
+            passwordEntry.IsPassword = !checkboxView.IsChecked;
+            confirmPasswordEntry.IsPassword = !checkboxView.IsChecked;
+        }
+
+        /// <summary>
+        /// Both flags are false, so back goes through executeGoBack and the view model's
+        /// BackCommand.
+        /// </summary>
+        public Dictionary<string, bool> isDefaultGoBack()
+        {
+            return new Dictionary<string, bool>()
+            {
+                { "defaultGoBack", false }, { "exceptionGoBack", false }
+            };
+        }
+
+        public void executeGoBack()
+        {
+            ViewModel.BackCommand.Execute(null);
         }
 
         /// <summary>

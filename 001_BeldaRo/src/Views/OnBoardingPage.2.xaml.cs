@@ -4,13 +4,20 @@ using BeldaRo.Enums;
 using BeldaRo.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using OnBoardingInformation = BeldaRo.Models.OnboardingCarouselItem;
 
 namespace BeldaRo.Views
 {
     public partial class OnBoardingPage : ContentPage
     {
-        public OnBoardingPage() : this(-1) { }
+        private Image Highlight;
+        private Image helpIcon;
+        private Label HelpLabel;
+        private Label LanguageToChangeLabel;
+        private Label LanguageGreenLabel;
+        private CarouselView carrusel;
+        private IndicatorView indicatorView;
+        private NavigationButton SkipButton;
+        private NavigationButton NextCloseBtn;
 
         public OnBoardingPage(int position)
         {
@@ -245,11 +252,7 @@ namespace BeldaRo.Views
             carrusel.SetBinding(ItemsView.ItemsSourceProperty, new Binding("CarouselItems", BindingMode.TwoWay));
             carrusel.Loop = false;
             carrusel.VerticalScrollBarVisibility = ScrollBarVisibility.Never;
-            var templateLoader = new CarouselItemTemplateLoader();
-            var carouselTemplate = new DataTemplate(templateLoader.LoadDataTemplate);
-            templateLoader.parentValues = new object[] { carouselTemplate, carrusel, rootGrid, this };
-            templateLoader.root = this;
-            carrusel.ItemTemplate = carouselTemplate;
+            carrusel.ItemTemplate = CreateSlideTemplate();
             rootGrid.Children.Add(carrusel);
 
             var bottomStack = new StackLayout { Spacing = 22d };
@@ -274,8 +277,8 @@ namespace BeldaRo.Views
             Grid.SetColumn(SkipButton, 0);
             SkipButton.SetValue(NavigationButton.BackgroundSettingProperty, ButtonBackgroundSetting.White);
             AutomationProperties.SetIsInAccessibleTree(SkipButton, true);
-            SkipButton.SetBinding(AutomationProperties.NameProperty, "Onboarding_SkipButton");
-            SkipButton.SetBinding(AutomationProperties.HelpTextProperty, "Onboarding_SkipButton");
+            AutomationProperties.SetName(SkipButton, Translate("Onboarding_SkipButton"));
+            AutomationProperties.SetHelpText(SkipButton, Translate("Onboarding_SkipButton"));
             SkipButton.SetBinding(NavigationButton.CommandProperty, "SkipCommand");
             SkipButton.Text = (string)((IMarkupExtension)new TranslateExtension { LetterCase = LetterCase.Upper, Text = "Onboarding_SkipButton" }).ProvideValue(null);
             buttonsGrid.Children.Add(SkipButton);
@@ -293,41 +296,6 @@ namespace BeldaRo.Views
             rootGrid.Children.Add(bottomStack);
 
             Content = rootGrid;
-        }
-
-        private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
-        {
-            try
-            {
-                // Toggles between the first two slides: position 0 goes to 1, and any other
-                // position goes to 0. The indicator is set to the same value.
-                carrusel.Position = indicatorView.Position = carrusel.Position == 0 ? 1 : 0;
-            }
-            catch (Exception)
-            {
-            }
-        }
-
-        private void CarouselView_CurrentItemChanged(object sender, CurrentItemChangedEventArgs e)
-        {
-            var item = e.CurrentItem as OnBoardingInformation;
-            // Each slide's ButtonType decides which bottom buttons show. Close keeps only the
-            // next/close button, and None keeps only skip.
-            switch (item.ButtonType)
-            {
-                case ButtonType.Skip:
-                    NextCloseBtn.IsVisible = true;
-                    SkipButton.IsVisible = true;
-                    break;
-                case ButtonType.Close:
-                    NextCloseBtn.IsVisible = true;
-                    SkipButton.IsVisible = false;
-                    break;
-                case ButtonType.None:
-                    NextCloseBtn.IsVisible = false;
-                    SkipButton.IsVisible = true;
-                    break;
-            }
         }
     }
 }

@@ -13,23 +13,11 @@ namespace BeldaRo.Views
     {
         public static string TAG = nameof(OnBoardingPage);
 
-        /// <summary>
-        /// Marks the first run as done before navigating, so the tour is not shown again even if
-        /// the push never completes. This does the same as SkipButton_Clicked.
-        /// </summary>
-        private async void NextBtn_Clicked(object sender, EventArgs e)
-        {
-            SettingsService.Instance.MarkFirstTimeDone();
-            // Waits 300 ms before pushing the next page.
-            await Task.Delay(300);
-            await Navigation.PushAsync(new LanguageSelectorPage(true));
-                }
-
         private void ChangeLanguageButton_Clicked(object sender, EventArgs e)
         {
         
             int currentPosition = carrusel.Position;
-            ((Button)sender).FadeToAsync(0, 0);
+            ((Button)sender).FadeTo(0, 0);
 
                 // Advances one slide and wraps back to the first after the last one. For example,
                 // with 3 slides a tap at position 2 returns to 0. The indicator position is set by
@@ -47,13 +35,6 @@ namespace BeldaRo.Views
 
 
         }
-
-        private async void SkipButton_Clicked(object sender, EventArgs e)
-        {
-            SettingsService.Instance.MarkFirstTimeDone();
-            await Task.Delay(300);
-            await Navigation.PushAsync(new LanguageSelectorPage(true));
-                }
 
         /// <summary>
         /// Builds the view for one slide. Each item must expose ImageSource, Title and Details

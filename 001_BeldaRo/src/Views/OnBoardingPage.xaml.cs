@@ -1,6 +1,7 @@
 using Microsoft.AppCenter.Analytics;
 using System;
 using System.Globalization;
+using BeldaRo.Enums;
 using BeldaRo.Localization;
 using BeldaRo.Models;
 using BeldaRo.Platform;
@@ -177,6 +178,24 @@ namespace BeldaRo.Views
                     ((OnBoardingViewModel)BindingContext).IsLastStep = false;
                     ((OnBoardingViewModel)BindingContext).TxtNextCloseBtn = AppResources.Transfer_NextButton.ToUpper();
                 }
+            }
+
+            // Each slide's ButtonType decides which bottom buttons show. Close keeps only the
+            // next/close button, and None keeps only skip.
+            switch (current?.ButtonType)
+            {
+                case ButtonType.Skip:
+                    NextCloseBtn.IsVisible = true;
+                    SkipButton.IsVisible = true;
+                    break;
+                case ButtonType.Close:
+                    NextCloseBtn.IsVisible = true;
+                    SkipButton.IsVisible = false;
+                    break;
+                case ButtonType.None:
+                    NextCloseBtn.IsVisible = false;
+                    SkipButton.IsVisible = true;
+                    break;
             }
         }
     }

@@ -29,19 +29,6 @@ namespace BeldaRo.Views
         private NavigationButton SkipButton;
         private NavigationButton NextBtn;
 
-        public RecipientAdditionalInfoMorePage()
-        {
-            InitializeComponent();
-
-            // This replaces the view model set inside InitializeComponent; bindings created there
-            // re-resolve against the new one, so the order must stay.
-            var dependency = TelbedorService.GetDependency<RecipientAdditionalInfoMoreDependency>();
-
-            var viewModel = new RecipientAdditionalInfoMoreViewModel(dependency);
-
-            BindingContext = viewModel;
-        }
-
         private void InitializeComponent()
         {
             RecipientsContent = this;
@@ -340,28 +327,6 @@ namespace BeldaRo.Views
             await animation.SlideShow(item, Enums.SlideShowDirection.RIGHT);
             // The grid is hidden only after the slide finishes, so the animation stays visible.
             item.IsVisible = false;
-        }
-
-        async void TapGestureRecognizer_Tapped(System.Object sender, System.EventArgs e)
-        {
-            // The same view model instance is shared, so a type chosen on the list page shows up
-            // in this page's picker.
-            AdditionalInfoMoreTypePage addition = new AdditionalInfoMoreTypePage((RecipientAdditionalInfoMoreViewModel)BindingContext);
-            await Navigation.PushAsync(addition);
-        }
-
-        /// <summary>
-        /// Null or empty text sets InfoErrorZip to true; any typed character clears it.
-        /// </summary>
-        private void ZipEntry_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            ((RecipientAdditionalInfoMoreViewModel)BindingContext).InfoErrorZip =
-                String.IsNullOrEmpty(this.ZipEntry.Text);
-        }
-
-        public void GoBackPage()
-        {
-            ((RecipientAdditionalInfoMoreViewModel)BindingContext).GoBackPageCommand.Execute(null);
         }
     }
 }

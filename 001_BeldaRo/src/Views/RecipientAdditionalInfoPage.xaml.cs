@@ -14,6 +14,10 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using BeldaRo.Views.Interface;
 using BeldaRo.Localization;
 using Microsoft.AppCenter.Crashes;
+using BeldaRo.Enums;
+using Application = Xamarin.Forms.Application;
+using CheckBox = Plugin.InputKit.Shared.Controls.CheckBox;
+using Picker = Xamarin.Forms.Picker;
 
 namespace BeldaRo.Views
 {

@@ -11,10 +11,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using Picker = Xamarin.Forms.Picker;
 
 namespace BeldaRo.Views
 {
-    [XamlFilePath("Views/AdditionalInfoSender/SenderAdditionalInfoFourPage.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SenderAdditionalInfoFourPage : ContentPage, IBackPage
     {

@@ -395,7 +395,7 @@ namespace BeldaRo.Views
             if (picker != null && picker.SelectedItem != null && picker.SelectedIndex > -1)
             {
 
-                ((SenderAdditionalInfoOneViewModel)BindingContext).SelectedState = picker.SelectedItem as ConfigurationStatesOutput.StatesOutput;
+                ((SenderAdditionalInfoOneViewModel)BindingContext).SelectedState = picker.SelectedItem as Data.ConfigurationStatesOutput.StatesOutput;
 
             }
         }

@@ -7,6 +7,7 @@ using BeldaRo.Localization;
 using BeldaRo.ViewModels;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Picker = Xamarin.Forms.Picker;
 
 namespace BeldaRo.Views
 {

@@ -6,6 +6,7 @@ using BeldaRo.ViewModels;
 using Microsoft.AppCenter.Analytics;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
 using Xamarin.Forms.Xaml;
 using Acr.UserDialogs;
 using Rg.Plugins.Popup.Extensions;

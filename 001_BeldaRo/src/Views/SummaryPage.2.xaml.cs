@@ -10,6 +10,9 @@ namespace BeldaRo.Views
 {
     public partial class SummaryPage : ContentPage
     {
+        bool withoutScroll, scrollIsResize, resizeapply;
+        double scrollAreaTmp;
+
         private void ScrollView_Scrolled(object sender, ScrolledEventArgs e)
         {
             var scrollView = sender as ScrollView;

@@ -15,8 +15,33 @@ using Refit;
 
 namespace BeldaRo.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SummaryPage : ContentPage
     {
+        /// <summary>
+        /// The view model comes from the XAML; the page hands it its Navigation.
+        /// </summary>
+        public SummaryPage()
+        {
+            InitializeComponent();
+            ((SummaryViewModel)BindingContext).Navigation = Navigation;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            MessagingCenter.Subscribe<string>("FromAllPages", "ChangeLanguage", UpdateControls);
+            UpdateControls();
+            ((SummaryViewModel)BindingContext).OnAppearing();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<string>("FromAllPages", "ChangeLanguage");
+            ((SummaryViewModel)BindingContext).OnDisappearing();
+        }
+
         /// <summary>
         /// Fills every label from AppResources and sets its accessibility Name and HelpText to the
         /// same string, so screen readers read the visible text. Running it again after the culture

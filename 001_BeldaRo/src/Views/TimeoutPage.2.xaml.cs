@@ -18,12 +18,5 @@ namespace BeldaRo.Views
         /// changes its value.
         /// </summary>
         public static string TAG = nameof(TimeoutPage);
-
-        public TimeoutPage()
-        {
-            // Must run first: it builds the XAML tree and assigns the named fields, which are null
-            // until it returns.
-            InitializeComponent();
-        }
     }
 }

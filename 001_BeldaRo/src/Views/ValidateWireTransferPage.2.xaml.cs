@@ -11,10 +11,11 @@ namespace BeldaRo.Views
 {
     public partial class ValidateWireTransferPage : ContentPage
     {
-        public ValidateWireTransferPage()
-        {
-            InitializeComponent();
-        }
+        Grid GrdPpal, WrappBtns, WrappBtns2;
+        HeaderNavigationOnHoldPage header;
+        Label LV0, LV1, LE0, LE1;
+        NavigationButton BtnModify, BtnTryAgain;
+        Button BtnCancel, BtnCallus;
 
         /// <summary>
         /// Builds the whole page in code. The two sections share the body, and IsErrorPage decides

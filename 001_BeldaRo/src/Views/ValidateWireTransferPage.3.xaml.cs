@@ -4,7 +4,7 @@ using Microsoft.AppCenter.Crashes;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 namespace BeldaRo.Views
 {
@@ -19,13 +19,7 @@ namespace BeldaRo.Views
         {
             try
             {
-                // Subscribes again on every appearance with no matching unsubscribe shown, so each
-                // showing can add another handler.
-                MessagingCenter.Subscribe<string>("FromAllPages", "ChangeLanguage", (s) =>
-                {
-                    UpdateControls(null);
-                });
-
+                // ChangeLanguage is subscribed in the Appearing handler of the main part.
                 if (BindingContext is ValidateWireTransferViewModel model)
                 {
                     UpdateControls(null);

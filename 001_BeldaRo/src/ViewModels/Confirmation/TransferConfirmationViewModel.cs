@@ -215,7 +215,7 @@ namespace BeldaRo.ViewModels.Confirmation
                 // Asks only for transfers from today (local date, "yyyy-MM-dd") onward. A transfer
                 // whose PIN is not in that list opens no details page and shows no message.
                 var result = await RestApiClient.SendersApiService.GetTransfers(
-                    SendTokenApps, Preferences.Get("BearerToken", ""), size: null, fromDate: DateTime.Now.ToString("yyyy-MM-dd"), toDate: null, page: null, recordStatus: null, orderBy: "WireDateTime", Language: Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    SendTokenApps, Preferences.Get("BearerToken", ""), PageSize: null, From: DateTime.Now.ToString("yyyy-MM-dd"), To: null, PageIndex: null, OrderBy: "WireDateTime", languageid: Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
 
                 var listado = new ObservableCollection<TransferViewModel>();
 

@@ -114,7 +114,7 @@ namespace BeldaRo.ViewModels.Confirmation
                 // Unlike the confirmation screen, this asks for page 100000 and tracks only the
                 // error. It shows no alert on failure and handles no ApiException on its own.
                 var result = await RestApiClient.SendersApiService.GetTransfers(
-                    SendTokenApps, Preferences.Get("BearerToken", ""), size: null, fromDate: DateTime.Now.ToString("yyyy-MM-dd"), toDate: null, page: 100000, recordStatus: null, orderBy: "WireDateTime", Language: Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    SendTokenApps, Preferences.Get("BearerToken", ""), PageSize: null, From: DateTime.Now.ToString("yyyy-MM-dd"), To: null, PageIndex: 100000, OrderBy: "WireDateTime", languageid: Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
 
                 var listado = new ObservableCollection<TransferViewModel>();
 

@@ -7,8 +7,10 @@ using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 namespace BeldaRo.Views.Confirmation
 {

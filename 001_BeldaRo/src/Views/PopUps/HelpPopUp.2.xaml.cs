@@ -8,8 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaRo.Views.PopUps
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-
     /// <summary>
     /// Create a Help Popup for custom service.
     /// </summary>
@@ -32,87 +30,6 @@ namespace BeldaRo.Views.PopUps
         private Label CALLUS_Label;
         private CustomFrame EmailFrame;
         private Label EMAILUS_Label;
-
-        public HelpPopUp()
-        {
-            InitializeComponent();
-        }
-
-        /// <summary>
-        /// Open Email.
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private async void EmailTapped(object sender, System.EventArgs e)
-        {
-            // The popup is dismissed before the mail app is launched.
-            CloseScreen();
-            // The mail URI is the mailto prefix followed by the support address. The Uri
-            // constructor throws if the joined string is malformed.
-            string lm = String.Concat(AppUtilities.WebMailTo, General.TelbedorEmail);
-
-            // TryOpenAsync returns false rather than throwing when no app can handle the URI, so
-            // nothing is shown if no mail app exists.
-            await Launcher.TryOpenAsync(new Uri(lm));
-        }
-
-        /// <summary>
-        /// Open chat help.
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private async void ChatTapped(object sender, System.EventArgs e)
-        {
-            // Dismisses the popup before handing over to the chat.
-            CloseScreen();
-            await General.UseChat(false);
-        }
-
-        /// <summary>
-        /// Open call customer service
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private async void CallTapped(object sender, EventArgs e)
-        {
-            await SetCustomerService();
-        }
-
-        /// <summary>
-        /// Close popup.
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
-        {
-            await CloseScreen();
-        }
-
-        /// <summary>
-        /// Close popup
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private async void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)
-        {
-            // Steps run in a fixed order: the closed event is sent first, then the popup closes,
-            // and only then is the rating prompt raised.
-            await SendAppDashboardClosedEvent();
-            await CloseScreen();
-            Rate();
-        }
-
-        /// <summary>
-        /// Open FAQ help.
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        private async void FAQTapped(object sender, EventArgs e)
-        {
-            // Dismisses the popup before handing over to the FAQ.
-            CloseScreen();
-            await General.UseFAQ(false);
-        }
 
         /// <summary>
         /// Build the popup layout.
@@ -138,7 +55,7 @@ namespace BeldaRo.Views.PopUps
             localResources.Add("LaguageGreenLabel", languageGreenLabel);
 
             IsLightDismissEnabled = false;
-            SetValue(VisualElement.BackgroundProperty, new SolidColorBrush(Color.Red));
+            SetValue(VisualElement.BackgroundProperty, new SolidColorBrush(Color.White));
             Resources.Add("NextGradientButton", nextGradientButton);
             Resources.Add(localResources);
 
