@@ -1,4 +1,3 @@
-// Stand-in for the missing slide animation of the recipient details page.
 using System.Threading.Tasks;
 using BeldaRo.Animations.Interface;
 using BeldaRo.Enums;

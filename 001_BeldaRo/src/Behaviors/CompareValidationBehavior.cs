@@ -1,4 +1,3 @@
-// Stand-in for the missing behavior that checks a confirmation entry against another entry.
 using Xamarin.Forms;
 
 namespace BeldaRo.Behaviors

@@ -1,4 +1,3 @@
-// Stand-in for the missing required-field behavior of the profile entries.
 using BeldaRo.Localization;
 using Xamarin.Forms;
 

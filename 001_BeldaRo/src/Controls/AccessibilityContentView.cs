@@ -1,4 +1,3 @@
-// Stand-in for the missing content view that groups the header for screen readers.
 using Xamarin.Forms;
 
 namespace BeldaRo.Controls

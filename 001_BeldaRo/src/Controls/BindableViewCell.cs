@@ -1,4 +1,3 @@
-// Stand-in for the missing view cell of the best-rates list.
 using Xamarin.Forms;
 
 namespace BeldaRo.Controls

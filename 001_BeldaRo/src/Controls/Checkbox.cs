@@ -1,4 +1,3 @@
-// Stand-in for the missing titled check box of InputControl.
 using Xamarin.Forms;
 
 namespace BeldaRo.Controls

@@ -1,4 +1,3 @@
-// Stand-in for the missing wrapper that shows an error icon beside its content.
 using Xamarin.Forms;
 
 namespace BeldaRo.Controls

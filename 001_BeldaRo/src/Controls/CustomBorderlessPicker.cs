@@ -1,4 +1,3 @@
-// Stand-in for the missing picker drawn without its underline.
 using Xamarin.Forms;
 
 namespace BeldaRo.Controls

@@ -1,4 +1,3 @@
-// Stand-in for the missing scan-with-camera button of the bank account page.
 using Xamarin.Forms;
 
 namespace BeldaRo.Controls

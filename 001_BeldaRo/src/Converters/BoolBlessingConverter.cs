@@ -1,4 +1,3 @@
-// Stand-in for the missing "BoolBlessingConverter": gives a view its padding only while a flag is on.
 using System;
 using System.Globalization;
 using System.Linq;

@@ -1,4 +1,3 @@
-// Stand-in for the missing converter that turns a bool into its opposite.
 using System;
 using System.Globalization;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-// Stand-in for the missing converter that dims a control whose flag is off.
 using System;
 using System.Globalization;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-// Stand-in for the missing converters that tell whether a list has items (to show or hide its view).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

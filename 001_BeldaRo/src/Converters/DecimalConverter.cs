@@ -1,4 +1,3 @@
-// Stand-in for the missing converter between a numeric amount and the text of an entry.
 using System;
 using System.Globalization;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-// Stand-in for the missing "LanguageConv" converter: shows an error key in the current language.
 using System;
 using System.Globalization;
 using BeldaRo.Localization;

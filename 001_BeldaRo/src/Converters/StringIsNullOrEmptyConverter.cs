@@ -1,4 +1,3 @@
-// Stand-in for the missing converter that tells whether a text is blank.
 using System;
 using System.Globalization;
 using Xamarin.Forms;

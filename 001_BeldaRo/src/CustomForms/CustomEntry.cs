@@ -1,4 +1,3 @@
-// Stand-in for the missing bordered entry of the forms (border, corners, label, icon and error state).
 using Xamarin.Forms;
 
 namespace BeldaRo.CustomForms

@@ -1,4 +1,3 @@
-// Stand-in for the missing frame with a border thickness and shadow colour.
 using Xamarin.Forms;
 
 namespace BeldaRo.CustomForms

@@ -1,4 +1,3 @@
-// Stand-in for the missing web view whose page can call back into the app (chat and receipt popups).
 using System;
 using Xamarin.Forms;
 

@@ -1,4 +1,3 @@
-// Stand-in for the missing onboarding button-set enum.
 namespace BeldaRo.Enums
 {
     /// <summary>

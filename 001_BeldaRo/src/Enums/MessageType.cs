@@ -1,4 +1,3 @@
-// Stand-in for the missing MessagingCenter message-name enum; in the root namespace, which its caller sees.
 namespace BeldaRo
 {
     /// <summary>

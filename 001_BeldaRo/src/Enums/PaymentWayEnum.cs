@@ -1,4 +1,3 @@
-// Stand-in for the missing transfer-type enum; in the root namespace, which its caller sees.
 namespace BeldaRo
 {
     /// <summary>

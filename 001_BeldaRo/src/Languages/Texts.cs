@@ -1,4 +1,3 @@
-// Stand-in for the missing fallback texts of the bank account page ({x:Static lang:Texts.X}).
 namespace BeldaRo.Languages
 {
     /// <summary>

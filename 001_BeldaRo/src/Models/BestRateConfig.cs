@@ -1,4 +1,3 @@
-// Stand-in for the missing settings type of BestRatesList.Config.
 namespace BeldaRo.Models
 {
     /// <summary>

@@ -1,4 +1,3 @@
-// Stand-in for the missing push installation model returned by IDeviceInstallationService.
 using System.Collections.Generic;
 
 namespace BeldaRo.Models

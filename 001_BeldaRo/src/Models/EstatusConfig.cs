@@ -1,4 +1,3 @@
-// Stand-in for the missing transfer-status style table (icon, colour and rules per web-agent status).
 using System.Collections.Generic;
 
 namespace BeldaRo.Models

@@ -1,4 +1,3 @@
-// Stand-in for the missing item model of the template's data store.
 namespace BeldaRo.Models
 {
     public class Item

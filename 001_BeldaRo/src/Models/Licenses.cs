@@ -1,4 +1,3 @@
-// Stand-in for the missing acknowledgements list entry.
 namespace BeldaRo.Models
 {
     /// <summary>

@@ -1,4 +1,3 @@
-// Stand-in for the missing onboarding slide model (also named OnBoardingInformation by OnBoardingPage.2).
 using BeldaRo.Enums;
 
 namespace BeldaRo.Models

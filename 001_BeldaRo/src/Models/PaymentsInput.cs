@@ -1,4 +1,3 @@
-// Stand-in for the missing card-processor request models (payment and reversal bodies).
 using System.Collections.Generic;
 
 namespace BeldaRo.Models

@@ -1,4 +1,3 @@
-// Stand-in for the missing payment-method save request (body of Senders.SavePaymentMethod).
 namespace BeldaRo.Models
 {
     /// <summary>

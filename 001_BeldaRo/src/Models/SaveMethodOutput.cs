@@ -1,4 +1,3 @@
-// Stand-in for the missing payment-method save response (result of Senders.SavePaymentMethod).
 namespace BeldaRo.Models
 {
     public class SaveMethodOutput

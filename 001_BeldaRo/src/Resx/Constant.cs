@@ -1,4 +1,3 @@
-// Stand-in for the missing first texts of the session-timeout page (its code sets the localized ones).
 namespace BeldaRo.Resx
 {
     public static class Constant

@@ -1,4 +1,3 @@
-// Stand-in for the missing card-processor client: card authorization with token creation, and its reversal.
 using System;
 using System.Net.Http;
 using System.Text;

@@ -1,4 +1,3 @@
-// Stand-in for the missing Branch event-tracking wrapper; each event is one console line, as the analytics stand-in does.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-// Stand-in for the missing resource holder that BaseViewModel keeps for the current culture.
 using System;
 using System.Globalization;
 using System.Resources;

@@ -1,4 +1,3 @@
-// Stand-in for the missing in-memory item store of the app template (registered in App()).
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

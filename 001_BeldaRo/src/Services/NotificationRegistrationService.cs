@@ -1,4 +1,3 @@
-// Stand-in for the missing push registration service: registers the device's push token with the notifications API.
 using System;
 using System.Threading.Tasks;
 using BeldaRo.Abstractions;

@@ -1,4 +1,3 @@
-// Stand-in for the missing service locator of the push-notification services.
 using System;
 using System.Collections.Generic;
 using BeldaRo.Abstractions;

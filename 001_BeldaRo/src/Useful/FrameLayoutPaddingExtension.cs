@@ -1,4 +1,3 @@
-// Stand-in for the missing markup extension that gives a layout its padding.
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

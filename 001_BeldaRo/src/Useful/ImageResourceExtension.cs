@@ -1,4 +1,3 @@
-// Stand-in for the missing markup extension that names an image of the app.
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

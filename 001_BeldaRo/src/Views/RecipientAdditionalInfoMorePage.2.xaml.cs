@@ -8,7 +8,6 @@ using BeldaRo.Controls;
 using BeldaRo.Converters;
 using BeldaRo.CustomForms;
 using BeldaRo.Extensions;
-using BeldaRo.ServiceDependencies;
 using BeldaRo.Services;
 using BeldaRo.ViewModels;
 

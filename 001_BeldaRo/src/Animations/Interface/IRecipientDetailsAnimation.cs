@@ -1,4 +1,3 @@
-// Stand-in for the missing slide animation contract of the recipient details page.
 using System.Threading.Tasks;
 using BeldaRo.Enums;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-// Stand-in for the missing Google Places response models (autocomplete and place details JSON).
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
