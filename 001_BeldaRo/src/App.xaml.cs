@@ -24,6 +24,7 @@ using Sharpnado.Shades;
 using XF.Material.Forms.Resources;
 using XF.Material.Forms;
 using BeldaRo.Localization;
+using BeldaRo.DeepLinking;
 
 namespace BeldaRo
 {
@@ -114,6 +115,12 @@ namespace BeldaRo
             MessagingCenter.Subscribe<string>("TrackPermissionsRequest", "TrackPermissionsRequest", (s) =>
             {
                 TrackPermissionsRequest(s);
+            });
+
+            // A language switch sends the new culture; the translated texts read it from here.
+            MessagingCenter.Subscribe<object, CultureChangedMessage>(this, string.Empty, (sender, message) =>
+            {
+                CrossMultilingual.Current.CurrentCultureInfo = message.NewCultureInfo;
             });
 
             // With "es-MX" as the default, lang is empty only when an empty string was stored, so
@@ -260,9 +267,18 @@ namespace BeldaRo
             }
         }
         #region Branch
-        public void InitSessionComplete(Dictionary<string, object> data) { }
+        /// <summary>
+        /// Branch hands over the link that opened the app (if any) when its session starts.
+        /// </summary>
+        public void InitSessionComplete(Dictionary<string, object> data)
+        {
+            new DeepLinkingHandler(MainPage.Navigation).OnAppLinkRequestAsync(data);
+        }
 
-        public void SessionRequestError(BranchError error) { }
+        public void SessionRequestError(BranchError error)
+        {
+            new DeepLinkingHandler(MainPage.Navigation).OnAppLinkRequestError(error.ErrorMessage, error.ErrorCode);
+        }
 
         #endregion Branch
 

@@ -26,7 +26,12 @@ namespace BeldaRo.Droid
 			DependencyService.Register<ISqlLiteDependecyService, SqlLiteDependecyServiceAndroid>();
 			DependencyService.Register<BeldaRo.Platform.IDeviceStatusBarService, Platform.DeviceStatusBarService>();
 			DependencyService.Register<BeldaRo.Abstractions.IKeyboardService, KeyboardService>();
-			LoadApplication(new App());
+			DependencyService.Register<BeldaRo.Abstractions.IDeviceInstallationService, DeviceInstallationService>();
+			DependencyService.Register<BeldaRo.Biometrics.IBiometricAuthenticateService, BiometricAuthenticateService>();
+			DependencyService.Register<BeldaRo.Biometrics.IBiometricPieAuthenticate, BiometricPieAuthenticate>();
+			var app = new App();
+			LoadApplication(app);
+			BranchXamarinSDK.BranchAndroid.Init(this, Constants.BranchIo_Key, app);
 		}
 
 		public override void OnWindowFocusChanged(bool hasFocus)

@@ -47,10 +47,10 @@ namespace AndroidHost
 		/// </summary>
 		public static Screen Launch(Type activityType)
 		{
-			// Android gives an app its data folder as its personal folder; here that folder is
-			// empty, so relative paths such as the database's land in the current directory.
+			// Android gives an app its data folder as its personal folder; on Linux that folder is
+			// the XDG documents folder (empty when missing), so it is set to the data folder.
 			System.IO.Directory.CreateDirectory(Xamarin.Essentials.FileSystem.AppDataDirectory);
-			Environment.CurrentDirectory = Xamarin.Essentials.FileSystem.AppDataDirectory;
+			Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", System.IO.Path.GetFullPath(Xamarin.Essentials.FileSystem.AppDataDirectory));
 			var looper = Looper.PrepareMainLooper();
 			var activity = (Activity)Activator.CreateInstance(activityType);
 			var screen = new Screen(looper, activity);
@@ -106,7 +106,9 @@ namespace AndroidHost
 		{
 			NoDialog();
 			var line = Find(target);
-			var action = line.Tap ?? TapAction(line.Element);
+			// A list item takes the tap of the view under the finger: its text's nearest tappable view.
+			var action = line.Tap ?? TapAction(line.Element)
+				?? Lines(true).Where(l => l.List != null && l.List == line.List && l.Label == line.Label && l.Element != line.Element).Select(l => TapAction(l.Element)).FirstOrDefault(a => a != null);
 			if (action == null)
 			{
 				throw new InvalidOperationException("\"" + target + "\" can't be tapped");
@@ -128,6 +130,9 @@ namespace AndroidHost
 			var element = Find(name).Element;
 			Run(() =>
 			{
+				// A finger on the field focuses it; the keyboard's Done clears the focus.
+				((IVisualElementController)element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+				Android.Views.InputMethods.InputMethodManager.SetSoftKeyboard(Activity.Window.DecorView, true);
 				switch (element)
 				{
 					case Entry entry:
@@ -145,6 +150,8 @@ namespace AndroidHost
 					default:
 						throw new InvalidOperationException("\"" + name + "\" takes no text");
 				}
+				((IVisualElementController)element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+				Android.Views.InputMethods.InputMethodManager.SetSoftKeyboard(Activity.Window.DecorView, false);
 			});
 		}
 
@@ -318,7 +325,8 @@ namespace AndroidHost
 						return () => toggle.IsToggled = !toggle.IsToggled;
 					case CheckBox checkBox:
 						return () => checkBox.IsChecked = !checkBox.IsChecked;
-					case RadioButton radio:
+					case RadioButton radio when !radio.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
+						// A radio drawn by a control template is checked by its own tap gesture, below.
 						return () => radio.IsChecked = true;
 				}
 				var taps = (current as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
@@ -361,7 +369,8 @@ namespace AndroidHost
 			{
 				foreach (var item in shell.Items.Where(i => i.IsVisible && i.FlyoutItemIsVisible || i.IsVisible && shell.Items.Count == 1))
 				{
-					if (shell.Items.Count > 1)
+					// Top-level items are the flyout's entries: with the flyout disabled nothing shows them.
+					if (shell.Items.Count > 1 && shell.FlyoutBehavior != FlyoutBehavior.Disabled)
 					{
 						lines.Add(new Line { Text = "<tab> " + item.Title + (item == shell.CurrentItem ? " *" : ""), Label = item.Title, Tap = () => shell.CurrentItem = item });
 					}
@@ -370,7 +379,7 @@ namespace AndroidHost
 				foreach (var section in sections.Where(s => sections.Count > 1))
 				{
 					var shellItem = shell.CurrentItem;
-					lines.Add(new Line { Text = "<tab> " + section.Title + (section == shellItem.CurrentItem ? " *" : ""), Label = section.Title, Tap = () => shellItem.CurrentItem = section });
+					lines.Add(new Line { Text = "<tab> " + section.Title + (section == shellItem.CurrentItem ? " *" : ""), Label = section.Title, Tap = () => ((IShellItemController)shellItem).ProposeSection(section) });
 				}
 				var contents = shell.CurrentItem?.CurrentItem?.Items.Where(c => c.IsVisible).ToList() ?? new List<ShellContent>();
 				foreach (var content in contents.Where(c => contents.Count > 1))
@@ -437,7 +446,14 @@ namespace AndroidHost
 					text = tag + (string.IsNullOrEmpty(s.Text) ? "(" + s.Placeholder + ")" : s.Text);
 					break;
 				case Switch sw:
-					text = tag + (sw.IsToggled ? "on" : "off");
+					// An unnamed switch is found by its state ("tap off").
+					label = sw.IsToggled ? "on" : "off";
+					text = tag + label;
+					break;
+				case WebView web:
+					text = web.Source is HtmlWebViewSource html
+						? "[web] " + System.Text.RegularExpressions.Regex.Replace(System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(html.Html ?? "", "<[^>]*>", " ")), @"\s+", " ").Trim()
+						: "[web] " + ((web.Source as UrlWebViewSource)?.Url ?? web.GetType().GetProperty("Uri")?.GetValue(web));
 					break;
 				case CheckBox c:
 					text = tag + (c.IsChecked ? "[x]" : "[ ]");
@@ -472,6 +488,10 @@ namespace AndroidHost
 			{
 				case ListView listView:
 					AddItems(listView, listView.ItemsSource, listView.IsGroupingEnabled, lines, names, all);
+					return;
+				case CarouselView carousel:
+					// A carousel shows one item: its current one.
+					AddItems(carousel, carousel.CurrentItem == null ? carousel.ItemsSource : new[] { carousel.CurrentItem }, false, lines, names, all);
 					return;
 				case ItemsView itemsView:
 					AddItems(itemsView, itemsView.ItemsSource, (itemsView as GroupableItemsView)?.IsGrouped == true, lines, names, all);
@@ -605,6 +625,11 @@ namespace AndroidHost
 				if (field.GetValue(element) is Element named && !names.ContainsKey(named) && named != element)
 				{
 					names[named] = field.Name;
+					// A popup's host page holds the popup, whose own fields name the content shown.
+					if (named is Xamarin.CommunityToolkit.UI.Views.Popup)
+					{
+						AddNames(named, names);
+					}
 				}
 			}
 		}

@@ -31,6 +31,9 @@ namespace Backend
         /// <summary>Card processor answer: declined unless a test sets this.</summary>
         public static bool ApproveCards { get; set; }
 
+        /// <summary>What the last built server keeps (tests read the codes it "sends" here).</summary>
+        public static Store Store { get; private set; }
+
         /// <summary>Starts the server on the given URL (e.g. http://127.0.0.1:5080) and returns it running.</summary>
         public static WebApplication Start(string url)
         {
@@ -44,7 +47,7 @@ namespace Backend
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
             var app = builder.Build();
-            var store = new Store();
+            var store = Store = new Store();
             var gate = new SemaphoreSlim(1, 1);
 
             // One request at a time: the store is plain collections.
@@ -214,18 +217,15 @@ namespace Backend
                 foreach (var (field, key) in new[] { ("firstName", "FirstName"), ("last1", "LastName"), ("last2", "SecondLastName") })
                 {
                     var v = S(b, key);
-                    if (v != null && !Regex.IsMatch(v.Trim(), key == "SecondLastName" ? @"^[\p{L} '.-]*$" : @"^[\p{L} '.-]+$"))
+                    if (!string.IsNullOrEmpty(v) && !Regex.IsMatch(v.Trim(), key == "SecondLastName" ? @"^[\p{L} '.-]*$" : @"^[\p{L} '.-]+$"))
                     {
                         errors[field] = new[] { "InvalidName" };
                     }
                 }
-                if (S(b, "Zip") is string zip && !Regex.IsMatch(zip, @"^\d{5}$"))
+                // Each sign-up step sends the fields of the other steps empty: those are not checked.
+                if (S(b, "Zip") is string zip && zip != "" && !Regex.IsMatch(zip, @"^\d{5}$"))
                 {
                     errors["zip"] = new[] { "InvalidZipCode" };
-                }
-                if (S(b, "Address") is string address && address.Trim() == "")
-                {
-                    errors["address"] = new[] { "AddressRequired" };
                 }
                 return errors.Count > 0 ? Results.Json(new { message = "Validation errors", errors }, statusCode: 400) : J(new { validationsOk = true });
             });
@@ -556,8 +556,9 @@ namespace Backend
                 store.Preps[p.Id] = p;
                 return J(new { preparationId = p.Id, transactionId = p.TransactionId, origStateAbbr = state, origCountryAbbr = "USA" });
             }
+            // Without a hash the caller is placed where a device was last located (the stand-in has no IP lookup).
             app.MapGet("/pricing/api/startpreparation", (HttpContext c) =>
-                store.LocationHashes.TryGetValue(Q(c, "hash"), out var state) ? Start(state) : Error("location", "OutsideUS"));
+                store.LocationHashes.TryGetValue(Q(c, "hash"), out var state) || Q(c, "hash") == "" && (state = store.LocationHashes.Values.LastOrDefault()) != null ? Start(state) : Error("location", "OutsideUS"));
             app.MapGet("/pricing/api/startpreparation/getpreparationidwithip", (HttpContext c) => Error("ipAddress", "LocationNotFound"));
 
             app.MapGet("/pricing/api/deliverymethodstyleoptions", () => J(new
@@ -914,6 +915,13 @@ namespace Backend
                     return Error("recipientId", "NoPreviousTransfer");
                 }
                 var p = t.Prep;
+                // The new preparation takes the last transfer's corridor, delivery, amount, recipient, payer and payment.
+                if (PrepOf(store, S(b, "_PreparationId")) is Prep copy && copy.Pin == null)
+                {
+                    (copy.DestCountry, copy.DestCurrency, copy.StyleId, copy.TranTypeId, copy.DeliveryType, copy.RecipientId) = (p.DestCountry, p.DestCurrency, p.StyleId, p.TranTypeId, p.DeliveryType, p.RecipientId);
+                    (copy.PayerCode, copy.BranchId, copy.BankAccountId, copy.PaymentMethodId) = (p.PayerCode, p.BranchId, p.BankAccountId, p.PaymentMethodId);
+                    copy.Quote = store.Price(p.DestCountry, p.DestCurrency, p.StyleId, p.PayerCode, null, p.Quote.OriAmount, null, null);
+                }
                 return J(new
                 {
                     preparationId = S(b, "_PreparationId"),
@@ -1096,19 +1104,28 @@ namespace Backend
             });
 
             // integrityAndConsistency.validResult: 0 ok, 1 amount, 2 bank, 3 payer, 4 recipient, 5 payment method.
-            (bool Ok, object Result) Validate(Prep p)
+            // With this transfer, the sender's last 30 days over Limits.MonthlyAmount: accumulators 2 (over the limit);
+            // over Limits.ComplianceAmount while the sender has submitted no documents: compliance 1 (ID, DOB, wire and income info).
+            // The same recipient and amount sent in the last day: a potential duplicate.
+            (bool Ok, object Result) Validate(Prep p, User u)
             {
                 var cash = p.TranTypeId != 3;
                 var code = p.Quote == null ? 1 : p.RecipientId == null ? 4 : cash && p.PayerCode == null ? 3 : !cash && p.BankAccountId == null ? 2 : p.PaymentMethodId == null ? 5 : 0;
                 var messages = new[] { "", "Enter the amount to send.", "Choose the bank account.", "Choose where the money is picked up.", "Choose the recipient.", "Choose how you pay." };
-                return (code == 0, new
+                var recent = u.Transfers.Where(t => t.Date > DateTime.Now.AddDays(-30)).ToList();
+                var sent = recent.Sum(t => t.Prep.Quote.OriAmount);
+                var available = Math.Max(0, seed.Limits.MonthlyAmount - sent);
+                var over = code == 0 && p.Quote.OriAmount > available;
+                var needs = code == 0 && !over && sent + p.Quote.OriAmount > seed.Limits.ComplianceAmount && u.Documents.Count == 0;
+                var duplicate = recent.Any(t => t.Date > DateTime.Now.AddDays(-1) && t.Recipient.RecipientId == p.RecipientId && t.Prep.Quote.OriAmount == p.Quote?.OriAmount);
+                return (code == 0 && !over && !needs, new
                 {
-                    potentialDuplicate = false,
+                    potentialDuplicate = duplicate,
                     duplicateError = "",
                     duplicateWire = (object)null,
                     integrityAndConsistency = new { validResult = code, errorCode = code == 0 ? "" : code.ToString(), userErrorMessage = messages[code], logErrorMessage = "", returnValue = code, pendingACH = false, pendingACHAvailableDateMsg = "", requireCVV = false },
-                    accumulators = new { validResult = 0, messageToShow = "", availableAmount = 2999.0 },
-                    compliance = new { validResult = 0, errorCode = "", userErrorMessage = "", logErrorMessage = "", stsComplianceOk = true, requireWireAddInfo = false, requierePhotoID = false, requiereSS = false, requireDOB = false, requireNationality = false, requiereIncomeVerif = false, payerIDRequirementMsgToShow = "", requirePhotoIdImage = false, photoIdInfo = "", photoIdRecordId = 0 },
+                    accumulators = new { validResult = over ? 2 : 0, messageToShow = over ? FormattableString.Invariant($"You can send up to {available:F2} USD more in 30 days.") : "", availableAmount = available },
+                    compliance = new { validResult = needs ? 1 : 0, errorCode = "", userErrorMessage = "", logErrorMessage = "", stsComplianceOk = !needs, requireWireAddInfo = needs, requierePhotoID = needs, requiereSS = false, requireDOB = needs, requireNationality = false, requiereIncomeVerif = needs, payerIDRequirementMsgToShow = "", requirePhotoIdImage = false, photoIdInfo = "", photoIdRecordId = 0 },
                 });
             }
 
@@ -1119,7 +1136,7 @@ namespace Backend
                 {
                     return Error("preparationId", "PreparationNotFound");
                 }
-                return J(Validate(prep).Result);
+                return J(Validate(prep, U(c)).Result);
             });
 
             auth.MapPost("/wire/api/wire", async (HttpContext c) =>
@@ -1135,7 +1152,7 @@ namespace Backend
                 {
                     return Results.Json(new { message = "TransactionId already exists", errors = new Dictionary<string, string[]> { ["transactionId"] = new[] { "TransactionId already exists" } } }, statusCode: 400);
                 }
-                var (ok, validation) = Validate(prep);
+                var (ok, validation) = Validate(prep, u);
                 if (!ok)
                 {
                     return Results.Json(new { pinNumber = (string)null, msgToShow = "", isHold = false, isCancel = false, validatedWireResponse = validation }, statusCode: 400);
@@ -1153,7 +1170,8 @@ namespace Backend
                     Input = b
                 };
                 u.Transfers.Add(transfer);
-                return J(new { pinNumber = prep.Pin, msgToShow = "Your transfer was sent.", isHold = false, isCancel = false, deliveryDate = transfer.Date.AddDays(prep.TranTypeId == 3 ? 1 : 0) });
+                var hold = prep.Quote.OriAmount > seed.Limits.HoldAmount;
+                return J(new { pinNumber = prep.Pin, msgToShow = hold ? "Your transfer is on hold for review." : "Your transfer was sent.", isHold = hold, isCancel = false, deliveryDate = transfer.Date.AddDays(prep.TranTypeId == 3 ? 1 : 0) });
             });
 
             auth.MapGet("/wire/api/preparation", (HttpContext c) =>

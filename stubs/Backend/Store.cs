@@ -35,6 +35,15 @@ namespace Backend
         public JsonArray Relations { get; set; }
         public JsonArray Occupations { get; set; }
         public List<Address> Addresses { get; set; }
+        public Limits Limits { get; set; }
+    }
+
+    /// <summary>Amounts in USD over which a transfer is refused, needs the sender's documents, or is held.</summary>
+    public class Limits
+    {
+        public double MonthlyAmount { get; set; }
+        public double ComplianceAmount { get; set; }
+        public double HoldAmount { get; set; }
     }
 
     public class Country

@@ -1,4 +1,4 @@
-// Stand-in for Rg.Plugins.Popup's PopupNavigation: popup pages are pushed on the main page's modal stack.
+// Stand-in for Rg.Plugins.Popup's PopupNavigation: popup pages are pushed on the host's modal stack.
 using System.Linq;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Pages;
@@ -7,13 +7,16 @@ using Xamarin.Forms;
 namespace Rg.Plugins.Popup.Services
 {
     /// <summary>
-    /// Shows and closes PopupPages as modal pages of Application.Current.MainPage.
+    /// Shows and closes PopupPages as modal pages of the application.
     /// </summary>
     public class PopupNavigation
     {
         public static PopupNavigation Instance { get; } = new PopupNavigation();
 
-        static INavigation Navigation => Application.Current.MainPage.Navigation;
+        /// <summary>
+        /// The host's modal stack: a popup is shown by the platform, not by the Shell's navigation.
+        /// </summary>
+        static INavigation Navigation => Application.Current.NavigationProxy;
 
         public Task PushAsync(PopupPage page, bool animate = true)
         {

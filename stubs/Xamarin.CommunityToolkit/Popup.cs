@@ -1,7 +1,8 @@
 // Stand-in for Xamarin.CommunityToolkit's Popup: how a popup is shown.
 // ShowPopup/ShowPopupAsync wrap the popup in a PopupHostPage (a ContentPage whose Content is the
-// popup's Content) and push it with PushModalAsync on Application.Current.MainPage.Navigation, so
-// the popup is the top page of the modal stack. Dismiss pops that page. The back button on it is
+// popup's Content) and push it with PushModalAsync on the application's own navigation (the host's
+// modal stack, not the Shell's, whose OnNavigating a real popup never passes), so the popup is the
+// top page of the modal stack. Dismiss pops that page. The back button on it is
 // the light dismiss: it dismisses with null when IsLightDismissEnabled, else it is ignored.
 using System.Linq;
 using System.Threading.Tasks;
@@ -68,9 +69,9 @@ namespace Xamarin.CommunityToolkit.UI.Views
         {
             var mainPage = Application.Current.MainPage;
 
-            // Like the real popup, it hangs off the main page, so its Navigation is the app's.
+            // Like the real popup, it hangs off the main page, and is shown by the platform.
             Parent = mainPage;
-            navigation = mainPage.Navigation;
+            navigation = Application.Current.NavigationProxy;
             completion = new TaskCompletionSource<object>();
             host = new PopupHostPage(this);
             navigation.PushModalAsync(host, false);

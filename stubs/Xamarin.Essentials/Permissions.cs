@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Essentials Permissions: every permission is granted.
+// Stand-in for Xamarin.Essentials Permissions: every permission is granted; location is disabled while the phone's location is off (BELDARO_LOCATION unset).
+using System;
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
@@ -7,7 +8,9 @@ namespace Xamarin.Essentials
     {
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>()
         {
-            return Task.FromResult(PermissionStatus.Granted);
+            bool location = typeof(TPermission) == typeof(LocationWhenInUse) || typeof(TPermission) == typeof(LocationAlways);
+            bool off = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("BELDARO_LOCATION"));
+            return Task.FromResult(location && off ? PermissionStatus.Disabled : PermissionStatus.Granted);
         }
 
         public static Task<PermissionStatus> RequestAsync<TPermission>()

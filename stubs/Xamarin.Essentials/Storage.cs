@@ -13,7 +13,7 @@ namespace Xamarin.Essentials
         /// <summary>
         /// The app's data folder: LocalApplicationData/BeldaRo (~/.local/share/BeldaRo) unless set, e.g. by a test.
         /// </summary>
-        public static string AppDataDirectory { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BeldaRo");
+        public static string AppDataDirectory { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "BeldaRo");
     }
 
     /// <summary>

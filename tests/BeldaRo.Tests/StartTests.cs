@@ -1,20 +1,121 @@
+using System;
+using System.IO;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace BeldaRo.Tests
 {
     /// <summary>
-    /// The app's start through MainActivity: first launch, language, location gate, Home.
+    /// The app's start through MainActivity: first launch, language, location gate, Home, update prompt.
     /// </summary>
     public class StartTests
     {
+        const string Dallas = "32.8746,-96.8483";
+
         [Fact]
-        public void FirstLaunchShowsOnboarding()
+        public void FirstLaunchShowsOnboardingThenHomeAndNotAgain()
         {
             var phone = Phone.Start();
+            var folder = FileSystem.AppDataDirectory;
+            Assert.Contains("== OnBoardingPage ==", phone.Text);
+            Assert.Contains("Crea una cuenta o inicia sesión en tu cuenta", phone.Text);
 
-            var screen = phone.Text;
-            Assert.Contains("== OnBoardingPage ==", screen);
-            Assert.Contains("Crea una cuenta o inicia sesión en tu cuenta", screen);
+            Assert.Contains("Ingresa tus datos de pago", phone.Do("tap SIGUIENTE"));
+            var last = phone.Do("tap SIGUIENTE");
+            Assert.Contains("Sigue el avance de tu transferencia", last);
+            Assert.Contains("[CERRAR]", last);
+            Assert.Contains("¿Necesitas ayuda?", phone.Do("tap Ayuda"));
+            Assert.Contains("== OnBoardingPage ==", phone.Do("tap closeImage"));
+
+            // The slide is kept in a static, which a new process on a phone starts at 0.
+            var home = phone.Do("tap CERRAR");
+            BeldaRo.AppShell.CarruselPosition = 0;
+            Assert.Contains("<tab> TELBEDOR *", home);
+            Assert.Contains("<tab> Transferencias", home);
+            Assert.Contains("<tab> Más", home);
+
+            var again = Phone.Start(Dallas, folder);
+            Assert.DoesNotContain("OnBoardingPage", again.Text);
+            Assert.Contains("<tab> TELBEDOR *", again.Text);
+        }
+
+        [Fact]
+        public void LanguageSwitchRetitlesTabsAndStaysAfterRestart()
+        {
+            var phone = Phone.Start();
+            var folder = FileSystem.AppDataDirectory;
+            var english = phone.Do("tap Agradecimientos");
+            Assert.Contains("Create an account", english);
+            Assert.Contains("[SKIP]", english);
+
+            var home = phone.Do("tap SKIP");
+            Assert.Contains("<tab> Transfers", home);
+            Assert.Contains("<tab> More", home);
+
+            var restarted = Phone.Start(Dallas, folder);
+            Assert.Contains("<tab> Transfers", restarted.Text);
+            restarted.Do("tap Help button");
+            var spanish = restarted.Do("tap Acknowledgements", "tap closeImage");
+            Assert.Contains("<tab> Transferencias", spanish);
+            Assert.Contains("Inicia sesión o regístrate", spanish);
+        }
+
+        [Fact]
+        public void LocationGateKeepsIdsInsideUsAndStopsOutside()
+        {
+            Phone.Start().Do("tap OMITIR");
+            Assert.True(Preferences.Get("IsInUS", false));
+            Assert.False(string.IsNullOrEmpty(Preferences.Get("PreparationId", "")));
+            Assert.False(string.IsNullOrEmpty(Preferences.Get("TransactionId", "")));
+
+            var outside = Phone.Start("19.4326,-99.1332");
+            Assert.Contains("== alert: Fuera de EE. UU. ==", outside.Do("tap OMITIR"));
+            Assert.Contains("== alert: Fuera de EE. UU. ==", outside.Do("answer Aceptar", "tap Transferencias"));
+            Assert.Contains("<tab> TELBEDOR *", outside.Do("answer Aceptar"));
+
+            var gps = Phone.Start("").Do("tap OMITIR");
+            Assert.Contains("== GPSPage ==", gps);
+            Assert.Contains("[Activar servicios de ubicación]", gps);
+            Assert.Contains("== alert: Fuera de EE. UU. ==", Phone.Start("").Do("tap OMITIR", "tap Omitir"));
+        }
+
+        [Fact]
+        public void HomeSignedOutOffersSignInRatesAndItsEntryPoints()
+        {
+            var phone = Phone.Start();
+            var home = phone.Do("tap OMITIR");
+            Assert.Contains("[Inicia sesión o regístrate]", home);
+
+            Assert.Contains("<tab> Transferencias *", phone.Do("tap SeeMoreTransfersButton"));
+            Assert.Contains("NotificationsPage", phone.Do("tap TELBEDOR", "tap cancelButton"));
+        }
+
+        [Fact]
+        public void RequiredUpdateShowsPopup()
+        {
+            Phone.Start();
+            var version = Backend.BackendServer.Store.Seed.AppVersion;
+            version["lastVersion"] = "9.0.0";
+            version["isRequired"] = true;
+            try
+            {
+                // A new process on a phone starts with the check not yet made.
+                BeldaRo.App.UpdateServiceCalled = false;
+                var phone = Phone.Start();
+                var popup = phone.Text;
+                for (var i = 0; i < 50 && !popup.Contains("UpdateVersionPopup"); i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    popup = phone.Do("");
+                }
+                Assert.Contains("== UpdateVersionPopup ==", popup);
+                Assert.Contains("[Actualizar]", popup);
+            }
+            finally
+            {
+                version["lastVersion"] = "";
+                version["isRequired"] = false;
+            }
         }
     }
 }

@@ -8,6 +8,8 @@ namespace BeldaRo.Controls
     {
         private sealed partial class _Xamarin_Forms_DataTemplate
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one row: a card with overlapping currency logos on the left and two lines of
             /// text on the right.

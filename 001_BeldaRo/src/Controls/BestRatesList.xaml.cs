@@ -15,6 +15,7 @@ namespace BeldaRo.Controls
         {
             // Must run first so markup-defined properties exist before use.
             InitializeComponent();
+            ItemTemplate = new DataTemplate(new _Xamarin_Forms_DataTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
         }
 
         /// <summary>

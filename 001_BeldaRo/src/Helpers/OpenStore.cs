@@ -91,9 +91,9 @@ namespace BeldaRo.Helpers
             }).ContinueWith(t =>
             {
 
-               // Runs after every outcome, including caught errors. The returned Task is not
-               // awaited.
-               return DisplayUpdateVersionModal();
+               // Runs after every outcome, including caught errors; the popup is shown on the
+               // main thread.
+               MainThread.BeginInvokeOnMainThread(() => DisplayUpdateVersionModal());
 
             });
         }

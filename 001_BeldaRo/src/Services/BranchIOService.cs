@@ -1,6 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
+using BranchXamarinSDK;
 
 namespace BeldaRo.Services
 {
@@ -11,7 +10,12 @@ namespace BeldaRo.Services
     {
         public void TrackEvent(string eventName, params (string key, string value)[] data)
         {
-            Write(eventName, data.Select(d => d.key + "=" + d.value));
+            var branchEvent = new BranchEvent(eventName);
+            foreach (var (key, value) in data)
+            {
+                branchEvent.AddCustomData(key, value);
+            }
+            Send(branchEvent);
         }
 
         /// <summary>
@@ -20,39 +24,61 @@ namespace BeldaRo.Services
         public void TrackEventExtraData(string eventName, string alias, string description = null, string affiliation = null,
             float? revenue = null, float? exchangeRate = null, float? fee = null, List<string> customData = null)
         {
-            var values = new List<string> { "alias=" + alias };
-            if (description != null) values.Add("description=" + description);
-            if (affiliation != null) values.Add("affiliation=" + affiliation);
-            if (revenue != null) values.Add("revenue=" + revenue);
-            if (exchangeRate != null) values.Add("rate=" + exchangeRate);
-            if (fee != null) values.Add("fee=" + fee);
-            if (customData != null) values.Add("data=" + string.Join("|", customData));
-            Write(eventName, values);
+            var branchEvent = new BranchEvent(eventName);
+            branchEvent.SetAlias(alias);
+            if (description != null)
+            {
+                branchEvent.SetDescription(description);
+            }
+            if (affiliation != null)
+            {
+                branchEvent.SetAffiliation(affiliation);
+            }
+            if (revenue != null)
+            {
+                branchEvent.SetRevenue(revenue.Value);
+            }
+            if (exchangeRate != null)
+            {
+                branchEvent.AddCustomData("exchange_rate", exchangeRate.ToString());
+            }
+            if (fee != null)
+            {
+                branchEvent.AddCustomData("fee", fee.ToString());
+            }
+            if (customData != null)
+            {
+                branchEvent.AddCustomData("data", string.Join("|", customData));
+            }
+            Send(branchEvent);
         }
 
         public void TrackCommerceEvent()
         {
-            Write("PURCHASE", Enumerable.Empty<string>());
+            Send(new BranchEvent("PURCHASE"));
         }
 
         public void TrackContentEvent()
         {
-            Write("VIEW_ITEM", Enumerable.Empty<string>());
+            Send(new BranchEvent("VIEW_ITEM"));
         }
 
         public void TrackLifeEvent()
         {
-            Write("COMPLETE_REGISTRATION", Enumerable.Empty<string>());
+            Send(new BranchEvent("COMPLETE_REGISTRATION"));
         }
 
         public void TrackCustomEvent(string eventName, string key, string value)
         {
-            Write(eventName, new[] { key + "=" + value });
+            var branchEvent = new BranchEvent(eventName);
+            branchEvent.AddCustomData(key, value);
+            Send(branchEvent);
         }
 
-        static void Write(string eventName, IEnumerable<string> values)
+        static void Send(BranchEvent branchEvent)
         {
-            Console.WriteLine(("[branch] " + eventName + " " + string.Join(", ", values)).TrimEnd().ReplaceLineEndings(" "));
+            // The namespace Branch hides the type's simple name here.
+            BranchXamarinSDK.Branch.GetInstance().SendEvent(branchEvent);
         }
     }
 }

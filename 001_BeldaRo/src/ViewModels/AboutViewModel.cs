@@ -202,6 +202,7 @@ namespace BeldaRo.ViewModels
 
         private async void BeneficiaryLastWireCommandExecute(long recipientId)
         {
+            await BeneficiaryValidators.ShortCut_Transfer(Navigation, recipientId);
         }
 
         /// <summary>
@@ -543,13 +544,14 @@ namespace BeldaRo.ViewModels
                     GetBestRates();
                 }
 
-                // GetLastTransactions is awaited only inside itself, so ReloadControls returns
-                // before transfers arrive. GetLastRecipients is not called here.
+                // GetLastTransactions and GetLastRecipients are awaited only inside themselves, so
+                // ReloadControls returns before transfers and recipients arrive.
                 if (AppShell.IsLogged)
                 {
                     GlobalValues.IsLogIn = true;
                     ShowSiginOrSignup = false;
                     GetLastTransactions();
+                    GetLastRecipients();
                 }
                 else
                 {

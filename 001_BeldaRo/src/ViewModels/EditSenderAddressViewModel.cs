@@ -740,7 +740,9 @@ namespace BeldaRo.ViewModels
                                     }
 
                                     // In the transfer flow, the profile is built from
-                                    // CurrentSender, and terms are marked as agreed.
+                                    // CurrentSender, and terms are marked as agreed; a new
+                                    // account's password and device come from the stored sender.
+                                    var storedSender = string.IsNullOrWhiteSpace(SqlData.SenderInfo) ? null : JsonConvert.DeserializeObject<ProfileOutput>(SqlData.SenderInfo);
                                     TmpCurrentSender = new ProfileOutput
                                     {
                                         FirstName = CurrentSender.FirstName,
@@ -760,7 +762,8 @@ namespace BeldaRo.ViewModels
                                         Email = CurrentSender.Email,
                                         DefaultLanguageId = CurrentSender.DefaultLanguageId,
                                         SmsNotification = AppShell.AllowNotifications,
-                                        DeviceId = CurrentSender.DeviceId,
+                                        Password = storedSender?.Password,
+                                        DeviceId = storedSender?.DeviceId ?? CurrentSender.DeviceId,
                                         AgreedTermsAndConditions = true
                                     };
 

@@ -319,6 +319,7 @@ namespace BeldaRo.ViewModels
                                     AgreedTermsAndConditions = tmpSender == null ? null : tmpSender.AgreedTermsAndConditions
                                 };
 
+                                bool registrationStarted = false;
                                 try
                                 {
                                     // Registration starts only for a user who is not signed in and
@@ -364,6 +365,7 @@ namespace BeldaRo.ViewModels
                                                 BranchService.TrackEvent("Registrations", (Preferences.Get("tempEmail", ""), "Device: " + (DeviceInfo.Platform == DevicePlatform.iOS ? "iOS" : "Android")));
                                             }
                                             await Navigation.PushAsync(new TwoFactorPage(true));
+                                            registrationStarted = true;
                                         }
 
                                     }
@@ -398,9 +400,11 @@ namespace BeldaRo.ViewModels
                                 }
 
                                 Preferences.Set("tempPhone", CurrentSender.Phone);
-                                // This push runs even after the registration path has already
-                                // pushed TwoFactorPage.
-                                await Navigation.PushAsync(new EditSenderPhoneFirstStepPage(TmpCurrentSender));
+                                // A started registration goes on in TwoFactorPage.
+                                if (!registrationStarted)
+                                {
+                                    await Navigation.PushAsync(new EditSenderPhoneFirstStepPage(TmpCurrentSender));
+                                }
                             }
                             else
                             {

@@ -150,11 +150,11 @@ namespace BeldaRo.Views
                         // request.
                         if (detector.Brand == CardIssuer.MasterCard)
                         {
-                            CardTypeCode = "001";
+                            CardTypeCode = "002";
                         }
                         else if (detector.Brand == CardIssuer.Visa)
                         {
-                            CardTypeCode = "002";
+                            CardTypeCode = "001";
                         }
                         else
                         {

@@ -67,7 +67,7 @@ namespace BeldaRo.Views
                 frame.SetValue(CustomFrame.BorderThicknessProperty, 4);
                 // With the templated parent as binding context, bindings inside the presented
                 // content resolve against the control using this template rather than the page.
-                frame.SetBinding(BindableObject.BindingContextProperty, new Binding { Source = RelativeBindingSource.TemplatedParent });
+                frame.SetBinding(BindableObject.BindingContextProperty, new Binding { Path = ".", Source = RelativeBindingSource.TemplatedParent });
                 frame.SetDynamicResource(VisualElement.BackgroundColorProperty, "LightRadioButtonColor");
                 frame.SetDynamicResource(Frame.BorderColorProperty, "CharcoalGray60");
 

@@ -9,7 +9,7 @@ namespace Android.Content
 	{
 		public const string InputMethodService = "input_method";
 
-		public string PackageName => "beldaro.droid";
+		public string PackageName => "com.beldaro.app";
 
 		public object GetSystemService(string name)
 		{

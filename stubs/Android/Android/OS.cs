@@ -23,6 +23,7 @@ namespace Android.OS
 
 	public enum BuildVersionCodes
 	{
+		Q = 29,
 		Tiramisu = 33
 	}
 
@@ -158,7 +159,8 @@ namespace Android.OS
 				{
 					if (_queue.Count == 0)
 					{
-						Monitor.Wait(_gate, waitUntil - DateTime.UtcNow > TimeSpan.Zero ? waitUntil - DateTime.UtcNow : TimeSpan.Zero);
+						var wait = waitUntil - DateTime.UtcNow;
+						Monitor.Wait(_gate, wait > TimeSpan.Zero ? wait : TimeSpan.Zero);
 					}
 				}
 			}

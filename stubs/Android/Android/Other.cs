@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's smaller namespaces: locations, URIs, settings, colours, widgets and the Java object handle.
+// Stand-in for Mono.Android's smaller namespaces: locations, permissions, URIs, settings, colours, widgets and the Java object handle.
 using System;
 using System.Globalization;
 using Android.Content;
@@ -37,6 +37,26 @@ namespace Android.Locations
 	}
 }
 
+namespace Android
+{
+	public static class Manifest
+	{
+		public static class Permission
+		{
+			public const string Camera = "android.permission.CAMERA";
+		}
+	}
+}
+
+namespace Android.Content.PM
+{
+	public enum Permission
+	{
+		Denied = -1,
+		Granted = 0
+	}
+}
+
 namespace Android.Net
 {
 	public class Uri
@@ -65,6 +85,8 @@ namespace Android.Provider
 	public static class Settings
 	{
 		public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
+
+		public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
 	}
 }
 

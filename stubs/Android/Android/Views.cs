@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Views: the window (flags and status-bar colour kept for tests), views and menus.
+// Stand-in for Mono.Android's Android.Views: the window (flags and status-bar colour kept for tests), views, menus and the soft keyboard.
 using System;
 using Android.Content;
 using Android.Graphics;
@@ -67,6 +67,14 @@ namespace Android.Views
 	public class ViewTreeObserver
 	{
 		public event EventHandler GlobalLayout;
+
+		/// <summary>
+		/// A layout pass of the view tree, as when the window's size changes.
+		/// </summary>
+		public void DispatchOnGlobalLayout()
+		{
+			GlobalLayout?.Invoke(this, EventArgs.Empty);
+		}
 	}
 
 	public class View : IDisposable
@@ -124,11 +132,23 @@ namespace Android.Views.InputMethods
 {
 	public class InputMethodManager : Android.Runtime.IJavaObject
 	{
+		static bool s_acceptingText;
+
 		/// <summary>
-		/// No soft keyboard here.
+		/// True while the soft keyboard is up for a text field.
 		/// </summary>
-		public bool IsAcceptingText => false;
+		public bool IsAcceptingText => s_acceptingText;
 
 		public IntPtr Handle => new IntPtr(1);
+
+		/// <summary>
+		/// The phone's soft keyboard comes up for a focused text field, or goes: the window whose
+		/// decor view is given lays out again.
+		/// </summary>
+		public static void SetSoftKeyboard(Android.Views.View decorView, bool shown)
+		{
+			s_acceptingText = shown;
+			decorView.ViewTreeObserver.DispatchOnGlobalLayout();
+		}
 	}
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Android.OS;
 using Xamarin.Forms.Internals;
@@ -13,14 +14,15 @@ namespace Xamarin.Forms.Platform.Android
 		readonly List<Page> _modalStack = new List<Page>();
 		readonly List<object> _dialogs = new List<object>();
 		List<Page> _visible = new List<Page>();
+		readonly ConditionalWeakTable<CarouselView, object> _carouselPositions = new ConditionalWeakTable<CarouselView, object>();
 
 		internal Platform(Application application)
 		{
 			Application = application;
 			application.NavigationProxy.Inner = this;
-			MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => _dialogs.Add(args));
-			MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => _dialogs.Add(args));
-			MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => _dialogs.Add(args));
+			MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => AddDialog(page, args));
+			MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => AddDialog(page, args));
+			MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => AddDialog(page, args));
 			Looper.MainLooper.AfterWork = UpdateVisiblePages;
 			Looper.MainLooper.WaitsForUser = () => _dialogs.Count > 0;
 		}
@@ -108,6 +110,24 @@ namespace Xamarin.Forms.Platform.Android
 			return Application.MainPage?.SendBackButtonPressed() == true;
 		}
 
+		/// <summary>
+		/// Keeps a dialog of a page of this application; one of an application started before in
+		/// the same process (its activity is gone) is not shown.
+		/// </summary>
+		void AddDialog(Page page, object args)
+		{
+			Element root = page;
+			while (root.Parent != null)
+			{
+				root = root.Parent;
+			}
+			if (root is Application application && application != Application)
+			{
+				return;
+			}
+			_dialogs.Add(args);
+		}
+
 		internal void Detach()
 		{
 			MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
@@ -121,6 +141,10 @@ namespace Xamarin.Forms.Platform.Android
 		/// </summary>
 		void UpdateVisiblePages()
 		{
+			foreach (var page in VisiblePages)
+			{
+				SyncCarousels(page);
+			}
 			for (var i = 0; i < 10; i++)
 			{
 				var visible = VisiblePages;
@@ -142,6 +166,38 @@ namespace Xamarin.Forms.Platform.Android
 				foreach (var page in now.Where(p => !before.Contains(p)))
 				{
 					page.SendAppearing();
+				}
+			}
+		}
+
+		/// <summary>
+		/// What a carousel's renderer keeps: the shown item is CurrentItem, a new Position moves it,
+		/// and it is the item at Position when CurrentItem is not among the items (at first, or
+		/// after new items).
+		/// </summary>
+		void SyncCarousels(Element element)
+		{
+			foreach (var child in ((IElementController)element).LogicalChildren)
+			{
+				if (child is CarouselView carousel && carousel.ItemsSource != null)
+				{
+					var items = carousel.ItemsSource.Cast<object>().ToList();
+					var moved = _carouselPositions.TryGetValue(carousel, out var last) && (int)last != carousel.Position;
+					var index = items.IndexOf(carousel.CurrentItem);
+					if (items.Count > 0 && (moved || index < 0))
+					{
+						index = Math.Clamp(carousel.Position, 0, items.Count - 1);
+						carousel.CurrentItem = items[index];
+					}
+					if (index >= 0)
+					{
+						carousel.Position = index;
+					}
+					_carouselPositions.AddOrUpdate(carousel, carousel.Position);
+				}
+				if (!(child is Page))
+				{
+					SyncCarousels(child);
 				}
 			}
 		}

@@ -94,7 +94,37 @@ namespace Xamarin.Forms.Platform.Android
 
 		public IIsolatedStorageFile GetUserStoreForApplication()
 		{
-			throw new NotSupportedException("No isolated storage on the host stand-in.");
+			return new FolderStorage(Path.Combine(Path.GetTempPath(), "beldaro-host-store"));
+		}
+
+		/// <summary>
+		/// The app's isolated storage (Forms keeps its image cache there), as a plain folder.
+		/// </summary>
+		sealed class FolderStorage : IIsolatedStorageFile
+		{
+			readonly string _root;
+
+			public FolderStorage(string root)
+			{
+				_root = root;
+				Directory.CreateDirectory(root);
+			}
+
+			public Task CreateDirectoryAsync(string path)
+			{
+				Directory.CreateDirectory(Path.Combine(_root, path));
+				return Task.CompletedTask;
+			}
+
+			public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Path.Combine(_root, path)));
+
+			public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Path.Combine(_root, path)));
+
+			public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Path.Combine(_root, path))));
+
+			public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(File.Open(Path.Combine(_root, path), mode, access));
+
+			public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(File.Open(Path.Combine(_root, path), mode, access, share));
 		}
 
 		public void OpenUriAction(Uri uri)

@@ -1,4 +1,4 @@
-// Stand-in for Plugin.CurrentActivity, Firebase.Analytics, AndroidX.Core and Google.Android.Material as the head calls them.
+// Stand-in for Plugin.CurrentActivity, Firebase.Analytics, AndroidX.Core, Google.Android.Material and Branch's Android init as the head calls them.
 using System;
 using Android.App;
 using Android.Content;
@@ -60,6 +60,22 @@ namespace Firebase.Analytics
 	}
 }
 
+namespace BranchXamarinSDK
+{
+	public static class BranchAndroid
+	{
+		/// <summary>
+		/// Starts the Branch session: no link opened the app here, so the session completes with
+		/// no link data.
+		/// </summary>
+		public static void Init(Context context, string branchKey, IBranchSessionInterface callback)
+		{
+			Console.WriteLine("[branch] session started");
+			callback.InitSessionComplete(new System.Collections.Generic.Dictionary<string, object> { ["+clicked_branch_link"] = false });
+		}
+	}
+}
+
 namespace AndroidX.Core.Content
 {
 	public static class ContextCompat
@@ -70,6 +86,14 @@ namespace AndroidX.Core.Content
 		public static int GetColor(Context context, int id)
 		{
 			return unchecked((int)0xFF000000);
+		}
+
+		/// <summary>
+		/// Every permission the app asks for is granted here.
+		/// </summary>
+		public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission)
+		{
+			return Android.Content.PM.Permission.Granted;
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace BeldaRo.Data.Senders.NewPaymentMethodsOutput
         /// 3 is a debit card, 4 a credit card, others a bank account.
         /// </summary>
         [JsonProperty("senderPaymentMethodId")]
-        public int SenderPaymentMethodId { get; set; }
+        public long SenderPaymentMethodId { get; set; }
 
         [JsonProperty("isAvailable")]
         public bool IsAvailable { get; set; }

@@ -1,0 +1,181 @@
+using System;
+using BeldaRo.Data.SQLite;
+using BeldaRo.Views;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+using Xunit;
+
+namespace BeldaRo.Tests
+{
+    /// <summary>
+    /// Paying for a transfer: payment method, card page, validation, summary, sending and result.
+    /// </summary>
+    public class PaymentTests
+    {
+        static readonly string[] CardForm = { "type cardname Ana Lopez", "type expiration 12/29", "type cvv 123", "type street 100 Main Street", "type city Dallas", "pick StatePicker Texas", "type postalcode 75201", "tap Siguiente" };
+
+        [Fact]
+        public void DeclinedCardIsRefusedThenAnApprovedCardIsSavedWithItsCodeAndTheTransferIsSent()
+        {
+            var phone = AtPayment(2, out var user);
+            phone.Do("tap Credit card", "type cardnumber 4111111111111111");
+            Assert.Contains("La tarjeta fue rechazada", phone.Do(CardForm));
+            Assert.Empty(user.PaymentMethods);
+            Assert.Contains("Choose how you pay.", phone.Do("answer Aceptar"));
+
+            Backend.BackendServer.ApproveCards = true;
+            try
+            {
+                phone.Do("tap Modificar", "tap Credit card", "type cardnumber 4111111111111111");
+                phone.Do(CardForm);
+                Assert.Equal("001", Assert.Single(user.PaymentMethods).CardTypeCode);
+                var summary = phone.Do("tap Credit card ****1111");
+                Assert.Contains("#acceptCheck: [ ]", summary);
+
+                var result = phone.Do("tap acceptCheck", "tap NextBtn2");
+                Assert.Contains("== TransferConfirmationPage ==", result);
+                Assert.Contains(Assert.Single(user.Transfers).Pin, result);
+                phone.Do("tap cancelButtonLabel");
+            }
+            finally
+            {
+                Backend.BackendServer.ApproveCards = false;
+            }
+        }
+
+        static readonly string[] BankForm = { "type routing 111000025", "type account 123456789", "type street 100 Main Street", "type city Dallas", "pick StatePicker Texas", "type postalcode 75201", "tap iauthorize" };
+
+        static Backend.Prep Prep => Backend.BackendServer.Store.Preps[Xamarin.Essentials.Preferences.Get("PreparationId", "")];
+
+        /// <summary>
+        /// Pays by a new bank account (checking) and returns the screen after Next.
+        /// </summary>
+        static string PayByBank(Phone phone)
+        {
+            phone.Do("tap Bank account");
+            phone.Do(BankForm);
+            return phone.Do("tap Siguiente");
+        }
+
+        [Fact]
+        public void BankAccountWithItsHelpPageIsSavedAsSavingsAndPatchedIntoTheTransfer()
+        {
+            var phone = AtPayment(1, out var user);
+            phone.Do("tap Bank account");
+            Assert.Contains("== RoutingNumberPage ==", phone.Do("tap Ejemplo de cheque anulado"));
+            Assert.Contains("== BankAccountMethodPage ==", phone.Do("back"));
+            phone.Do(BankForm);
+            phone.Do("tap _switchNitendo");
+
+            Assert.Contains("== SummaryPage ==", phone.Do("tap Siguiente"));
+            var method = Assert.Single(user.PaymentMethods);
+            Assert.Equal(1, method.SenderPaymentMethodId);
+            Assert.Equal("111000025", method.Input["AbaCode"]?.ToString());
+            Assert.Equal("2", method.Input["AccountType"]?.ToString());
+            Assert.Equal(method.Id, Prep.PaymentMethodId);
+            phone.Do("tap cancelButton");
+        }
+
+        [Fact]
+        public void OverTheLimitTheAmountPopupReQuotesAndCancelGoesHome()
+        {
+            var phone = AtPayment(1, out _, 3500);
+            Assert.Contains("You can send up to 2999.00 USD more in 30 days.", PayByBank(phone));
+            phone.Do("tap Modificar", "answer Cambiar monto*");
+            Assert.Contains("== SummaryPage ==", phone.Do("type OriginAmount 400", "tap Guardar"));
+            Assert.Equal(400, Prep.Quote.OriAmount);
+            phone.Do("tap cancelButton");
+
+            phone = AtPayment(1, out _, 3500);
+            PayByBank(phone);
+            Assert.Contains("#SeeMoreTransfersButton", phone.Do("tap BtnCancel"));
+        }
+
+        [Fact]
+        public void OverTheComplianceAmountTheSenderInformationPagesOpen()
+        {
+            var phone = AtPayment(1, out _, 1200);
+            Assert.Contains("== SenderAdditionalInfoOnePage ==", PayByBank(phone));
+            phone.Do("tap cancelButtonLabel");
+        }
+
+        [Fact]
+        public void PromoEditSendReceiptNotifyThenRepeatFromHomeAsksAboutTheDuplicate()
+        {
+            var phone = AtPayment(1, out var user);
+            PayByBank(phone);
+            phone.Do("tap promoCodeBtn", "type x WELCOME");
+            Assert.Contains("WELCOME", phone.Do("answer Aplicar"));
+            Assert.Equal("WELCOME", Prep.PromoCode);
+            Assert.Contains("#promoCodeBtn", phone.Do("tap WELCOME"));
+            Assert.Null(Prep.PromoCode);
+            Assert.Contains("== SelectPaymentMethodPage ==", phone.Do("tap L26"));
+            Assert.Contains("== SummaryPage ==", phone.Do("tap Bank account ****6789"));
+
+            var result = phone.Do("tap acceptCheck", "tap NextBtn2");
+            var pin = Assert.Single(user.Transfers).Pin;
+            Assert.Contains("== TransferConfirmationPage ==", result);
+            Assert.Contains("PIN " + pin, phone.Do("tap ViewRecseiptBtn"));
+            phone.Do("back", "tap ViewReceiptBtn");
+            Assert.Contains("te envio 1,711.82 MXN por medio de Banco del Sol. PIN: " + pin, phone.Printed("answer En español"));
+
+            phone.Do("tap cancelButtonLabel");
+            var repeat = phone.Do("tap Luis Perez");
+            Assert.Contains("== SummaryPage ==", repeat);
+            Assert.Contains("Banco del Sol Centro", repeat);
+            Assert.NotEqual(user.Transfers[0].Prep.Id, Prep.Id);
+            Assert.Contains("== DuplicateWirePopup ==", phone.Do("tap acceptCheck", "tap NextBtn2"));
+            Assert.Contains("== TransferConfirmationPage ==", phone.Do("tap Sí, continuar"));
+            Assert.Equal(2, user.Transfers.Count);
+            phone.Do("tap cancelButtonLabel");
+        }
+
+        [Fact]
+        public void OverTheHoldAmountTheTransferIsOnHold()
+        {
+            var phone = AtPayment(1, out _, 600);
+            PayByBank(phone);
+            var result = phone.Do("tap acceptCheck", "tap NextBtn2");
+            Assert.Contains("== TransferOnHoldPage ==", result);
+            Assert.Contains("Your transfer is on hold for review.", result);
+            phone.Do("tap cancelButton");
+        }
+
+        /// <summary>
+        /// A signed-in phone on the payment step of a cash transfer of 100 USD (or the amount given) to Mexico, left as the
+        /// earlier steps leave it: the preparation quoted with its recipient and payer in the backend,
+        /// Preferences PreparationId/TransactionId, the SQLite row, and the payment page pushed.
+        /// </summary>
+        static Phone AtPayment(int styleId, out Backend.User user, double amount = 100)
+        {
+            var phone = Phone.SignedIn(out var email);
+            var store = Backend.BackendServer.Store;
+            user = store.Users[email];
+            var recipient = new Backend.Recipient { RecipientId = store.NextId() };
+            foreach (var (key, value) in new[] { ("FirstName", "Luis"), ("Last1", "Perez"), ("Country", "Mexico"), ("CountryAbbr", "MEX"), ("State", "Jalisco"), ("City", "Guadalajara"), ("Address", "Calle 1"), ("Phone", "3312345678") })
+            {
+                recipient.Fields[key] = value;
+            }
+            user.Recipients.Add(recipient);
+            var prep = new Backend.Prep { Id = Guid.NewGuid().ToString(), TransactionId = Guid.NewGuid().ToString(), OriState = "TX", DestCountry = "MEX", DestCurrency = "MXN", StyleId = styleId, TranTypeId = 1, DeliveryType = "W", RecipientId = recipient.RecipientId, PayerCode = "MX-0001", BranchId = 10011 };
+            prep.Quote = store.Price("MEX", "MXN", styleId, prep.PayerCode, null, amount, null, null);
+            store.Preps[prep.Id] = prep;
+            Xamarin.Essentials.Preferences.Set("PreparationId", prep.Id);
+            Xamarin.Essentials.Preferences.Set("TransactionId", prep.TransactionId);
+            var row = new TransactionFlow
+            {
+                PreparationId = Guid.Parse(prep.Id), DestCountryAbbr = "MEX", DestCountry = "Mexico", DestCurrency = "MXN", OriCurrency = "USD", OriAmount = amount, DestAmount = prep.Quote.DestAmount,
+                TotalAmount = prep.Quote.Total, TranTypeId = 1, StyleId = styleId, DeliveryType = "W", AgPayerCode = prep.PayerCode, AgPayerId = "1001", BranchId = "10011", OriStateAbbr = "TX", DestState = "Jalisco", DestCity = "Guadalajara",
+                RecipientInfo = JsonConvert.SerializeObject(new BeldaRo.Data.Recipients.RecipientsDetails.RecipientsDetails { RecipientId = recipient.RecipientId, FirstName = "Luis", Last1 = "Perez", FullName = "Luis Perez", Country = "Mexico", CountryAbbr = "MEX", State = "Jalisco", City = "Guadalajara", CashHomeCity = "Guadalajara", CashHomeState = "Jalisco" })
+            };
+            BeldaRo.Data.GlobalValues.PayerName = "Banco del Sol";
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                await App.TransactionFlowDatabase.Insert(row);
+                await Shell.Current.Navigation.PushAsync(new SelectPaymentMethodPage());
+            });
+            phone.Do("");
+            return phone;
+        }
+    }
+}

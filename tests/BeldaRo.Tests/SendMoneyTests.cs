@@ -1,0 +1,145 @@
+using System.Linq;
+using Backend;
+using Xunit;
+
+namespace BeldaRo.Tests
+{
+    /// <summary>
+    /// Send money from Home: amount, destination and delivery.
+    /// </summary>
+    public class SendMoneyTests
+    {
+        /// <summary>
+        /// Home's send button, then Mexico from the country search.
+        /// </summary>
+        static string ToMexico(Phone phone)
+        {
+            return phone.Do("tap SendMoneyText", "type searchBar Mex", "tap Mexico");
+        }
+
+        [Fact]
+        public void QuoteFollowsEachChangeAndNextAsksToSignIn()
+        {
+            var phone = Phone.Start();
+            phone.Do("tap OMITIR");
+
+            var screen = ToMexico(phone);
+            Assert.Contains("#searchBar: MEXICO", screen);
+            Assert.Contains("Cash pickup", screen);
+            Assert.Contains("1 USD = 17.05 MXN**", screen);
+
+            screen = phone.Do("type OriginAmount 100");
+            Assert.Contains("#DestinationAmount: 1705", screen);
+            screen = phone.Do("type DestinationAmount 3410");
+            Assert.Contains("#OriginAmount: 200", screen);
+            screen = phone.Do("type OriginAmount 1..5");
+            Assert.Contains("#OriginAmount: 1.5", screen);
+            screen = phone.Do("type OriginAmount");
+            Assert.Contains("#OriginAmount: 1\n", screen.Replace("\r", ""));
+
+            screen = phone.Do("tap Fast");
+            Assert.Contains("llegaMinutes", screen);
+            Assert.Contains("Debit card\nUSD $7.49", screen.Replace("\r", ""));
+            screen = phone.Do("tap _switchNitendo");
+            Assert.Contains("Bank deposit", screen);
+
+            Assert.Contains("Avisos legales", phone.Do("tap Ver información legal"));
+            phone.Do("tap OK");
+
+            Assert.Contains("== SignInSignUpPage ==", phone.Do("tap Siguiente"));
+        }
+
+        /// <summary>
+        /// Signed in: Mexico, 100 USD, bank deposit when asked, then Next.
+        /// </summary>
+        static string AmountThenNext(Phone phone, bool bank)
+        {
+            ToMexico(phone);
+            if (bank)
+            {
+                phone.Do("tap _switchNitendo");
+            }
+            return phone.Do("type OriginAmount 100", "tap Siguiente");
+        }
+
+        static Prep PrepOf(string email)
+        {
+            return BackendServer.Store.Preps.Values.Last(p => p.RecipientId == null || BackendServer.Store.Users[email].Recipients.Any(r => r.RecipientId == p.RecipientId));
+        }
+
+        [Fact]
+        public void IncompleteProfileIsAskedAndSavedThenRecipients()
+        {
+            var phone = Phone.SignedIn(out var email);
+            var profile = BackendServer.Store.Users[email].Profile;
+            foreach (var key in new[] { "firstName", "last1", "address", "city", "state", "zip", "phone" })
+            {
+                profile.Remove(key);
+            }
+
+            Assert.Contains("== EditSenderNamePage ==", AmountThenNext(phone, false));
+            phone.Do("type NameEntry Ana", "type Last1Entry Lopez", "tap Siguiente", "type cityEntry 100 Main", "tap 100 Main Street, Dallas, TX, USA", "tap Siguiente");
+            Assert.Contains("== EditSenderPhoneFirstStepPage ==", phone.Do("type phoneEntry 2145550199", "tap Siguiente"));
+            var screen = phone.Do("type codeEntry " + Phone.Code(email), "tap Siguiente");
+
+            Assert.Contains("== RecipientsPage ==", screen);
+            Assert.Equal("Ana", profile["firstName"]?.ToString());
+            Assert.Equal("Dallas", profile["city"]?.ToString(), ignoreCase: true);
+            Assert.Equal("2145550199", profile["phone"]?.ToString());
+        }
+
+        [Fact]
+        public void SavedRecipientAndSavedAccountGoOnTheBankTransfer()
+        {
+            var phone = Phone.SignedIn(out var email);
+            var store = BackendServer.Store;
+            var luis = new Recipient { RecipientId = store.NextId() };
+            foreach (var (key, value) in new[] { ("FirstName", "Luis"), ("Last1", "Gomez"), ("CountryAbbr", "MEX"), ("Phone", "3312345678"), ("State", "Jalisco"), ("City", "Guadalajara") })
+            {
+                luis.Fields[key] = value;
+            }
+            luis.BankAccounts.Add(new BankAccount { AccountId = store.NextId(), AccountNumber = "12345678", AccountTypeId = 1, PayerCode = "MX-0001", BankName = "Banco del Sol", Country = "MEX" });
+            store.Users[email].Recipients.Add(luis);
+
+            Assert.Contains("Luis Gomez", AmountThenNext(phone, true));
+            Assert.Contains("== RecipientBankPage ==", phone.Do("tap Luis Gomez"));
+            Assert.Contains("== SelectPaymentMethodPage ==", phone.Do("tap 12345678"));
+
+            var prep = PrepOf(email);
+            Assert.Equal(3, prep.TranTypeId);
+            Assert.Equal(luis.RecipientId, prep.RecipientId);
+            Assert.Equal(luis.BankAccounts[0].AccountId, prep.BankAccountId);
+        }
+
+        [Fact]
+        public void NewRecipientCashPickupBranchAndRequiredInfo()
+        {
+            var phone = Phone.SignedIn(out var email);
+            var branches = BackendServer.Store.Seed.Branches;
+            if (!branches.Any(b => b.City == "Zapopan"))
+            {
+                branches.AddRange(Enumerable.Range(1, 5).Select(i => new Backend.Branch { BranchId = 19000 + i, PayerCode = "MX-0001", City = "Zapopan", BrPlaceName = "Zapopan " + i, BrAddress = "Calle " + i }));
+            }
+
+            AmountThenNext(phone, false);
+            Assert.Contains("== CashPickupHomeDeliveryPage ==", phone.Do("tap Nuevo destinatario", "type NameEntry Maria", "type Last1Entry Perez", "tap Siguiente"));
+            phone.Do("type cityEntry Zapo", "tap Zapopan, Jalisco");
+            var screen = phone.Do("tap Banco del Sol");
+            Assert.Equal(4, screen.Split('\n').Count(l => l.StartsWith("( )")));
+            screen = phone.Do("tap Cargar más");
+            Assert.Equal(5, screen.Split('\n').Count(l => l.StartsWith("( )")));
+            phone.Do("tap Xamarin.Forms.StackLayout");
+            var prep = PrepOf(email);
+            Assert.Equal("MX-0001", prep.PayerCode);
+            Assert.Equal(19001, prep.BranchId);
+
+            screen = phone.Do("tap Siguiente");
+            Assert.Contains("== RecipientAdditionalInfoPage ==", screen);
+            Assert.Contains("== RecipientAdditionalInfoPage ==", phone.Do("pick StatePicker Jalisco", "pick CityPicker Zapopan", "tap Siguiente"));
+            Assert.Contains("== SelectPaymentMethodPage ==", phone.Do("tap CheckPhone", "tap Siguiente"));
+            var maria = BackendServer.Store.Users[email].Recipients.Single();
+            Assert.Equal(maria.RecipientId, prep.RecipientId);
+            Assert.Equal("Zapopan", maria.F("City"));
+        }
+    }
+}
