@@ -65,7 +65,7 @@ namespace AndroidHost
 		}
 
 		/// <summary>
-		/// Runs one command line: tap, type, pick, back, answer.
+		/// Runs one command line: tap, type, pick, back, answer, wait.
 		/// </summary>
 		public void Execute(string line)
 		{
@@ -90,11 +90,14 @@ namespace AndroidHost
 				case "answer":
 					Answer(rest);
 					break;
+				case "wait":
+					Wait(TimeSpan.FromSeconds(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)));
+					break;
 				case "":
 					Run(() => { });
 					break;
 				default:
-					throw new InvalidOperationException("unknown command: " + parts[0] + " (tap, type, pick, back, answer, quit)");
+					throw new InvalidOperationException("unknown command: " + parts[0] + " (tap, type, pick, back, answer, wait, quit)");
 			}
 		}
 
@@ -194,6 +197,14 @@ namespace AndroidHost
 		public void Back()
 		{
 			Run(Activity.OnBackPressed);
+		}
+
+		/// <summary>
+		/// Lets that much time pass on the phone: its timers run as they come due.
+		/// </summary>
+		public void Wait(TimeSpan span)
+		{
+			_looper.Wait(span, Timeout);
 		}
 
 		/// <summary>

@@ -45,6 +45,7 @@ namespace Android.OS
 		readonly List<(DateTime Due, Action Work)> _timers = new List<(DateTime, Action)>();
 		readonly LooperSynchronizationContext _context;
 		int _operations;
+		TimeSpan _waited;
 
 		Looper()
 		{
@@ -59,6 +60,11 @@ namespace Android.OS
 		public bool IsCurrentThread => Thread.CurrentThread == Thread;
 
 		public bool Quitting { get; private set; }
+
+		/// <summary>
+		/// The loop's clock: real time plus the time the user has waited (see <see cref="Wait"/>).
+		/// </summary>
+		DateTime Now => DateTime.UtcNow + _waited;
 
 		/// <summary>
 		/// Runs after each piece of work (the Forms platform sends Appearing/Disappearing there).
@@ -93,7 +99,7 @@ namespace Android.OS
 		{
 			lock (_gate)
 			{
-				_timers.Add((DateTime.UtcNow + delay, work));
+				_timers.Add((Now + delay, work));
 				Monitor.PulseAll(_gate);
 			}
 		}
@@ -101,6 +107,30 @@ namespace Android.OS
 		public void Quit()
 		{
 			Quitting = true;
+		}
+
+		/// <summary>
+		/// The user waits that long: the clock moves on from timer to timer, running each one's work.
+		/// </summary>
+		public void Wait(TimeSpan span, TimeSpan timeout)
+		{
+			var end = Now + span;
+			while (!Quitting)
+			{
+				DateTime? next;
+				lock (_gate)
+				{
+					next = _timers.Where(t => t.Due <= end).Select(t => (DateTime?)t.Due).Min();
+				}
+				if (next == null)
+				{
+					break;
+				}
+				_waited += next.Value > Now ? next.Value - Now : TimeSpan.Zero;
+				RunUntilIdle(timeout);
+			}
+			_waited += end > Now ? end - Now : TimeSpan.Zero;
+			RunUntilIdle(timeout);
 		}
 
 		/// <summary>
@@ -119,7 +149,7 @@ namespace Android.OS
 				var waitUntil = DateTime.UtcNow.AddMilliseconds(10);
 				lock (_gate)
 				{
-					var now = DateTime.UtcNow;
+					var now = Now;
 					foreach (var timer in _timers.Where(t => t.Due <= now).ToList())
 					{
 						_timers.Remove(timer);
@@ -141,7 +171,7 @@ namespace Android.OS
 				lock (_gate)
 				{
 					busy = (_operations > 0 && WaitsForUser?.Invoke() != true)
-						|| _timers.Any(t => t.Due <= DateTime.UtcNow.AddMilliseconds(100));
+						|| _timers.Any(t => t.Due <= Now.AddMilliseconds(100));
 				}
 				if (busy)
 				{

@@ -24,7 +24,8 @@ namespace Xamarin.Forms.Platform.Android
 			MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => AddDialog(page, args));
 			MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, args) => AddDialog(page, args));
 			Looper.MainLooper.AfterWork = UpdateVisiblePages;
-			Looper.MainLooper.WaitsForUser = () => _dialogs.Count > 0;
+			// The user is awaited while a dialog is open, or a toolkit popup (its PopupHostPage) is on top.
+			Looper.MainLooper.WaitsForUser = () => _dialogs.Count > 0 || _modalStack.LastOrDefault()?.GetType().Name == "PopupHostPage";
 		}
 
 		public static Platform Current { get; internal set; }
