@@ -103,7 +103,8 @@ namespace AndroidHost
 
 		/// <summary>
 		/// Taps the element with that name or text: a button, an image button, a view with a tap
-		/// gesture, a list item, a switch or check box, a radio button, a toolbar item or a tab.
+		/// gesture, a list item, a switch or check box, a radio button, a toolbar item, a tab or a
+		/// text field (it takes the focus).
 		/// </summary>
 		public void Tap(string target)
 		{
@@ -232,6 +233,18 @@ namespace AndroidHost
 					var text = Matches(prompt.Accept, button) ? _promptText ?? prompt.InitialValue ?? "" : Matches(prompt.Cancel, button) ? null : button;
 					answer = () => prompt.SetResult(text);
 					break;
+				case DatePickerDialog dateDialog:
+					// A date is chosen on the calendar, then OK pressed.
+					var ok = !Matches(dateDialog.CancelText, button);
+					answer = () =>
+					{
+						if (ok && !Matches(dateDialog.OkText, button))
+						{
+							dateDialog.DatePicker.DateTime = DateTime.Parse(button, System.Globalization.CultureInfo.InvariantCulture);
+						}
+						dateDialog.Click(ok);
+					};
+					break;
 				default:
 					throw new InvalidOperationException("unknown dialog");
 			}
@@ -265,6 +278,10 @@ namespace AndroidHost
 					text.AppendLine(prompt.Message);
 					text.AppendLine("text: " + (_promptText ?? prompt.InitialValue ?? "(" + prompt.Placeholder + ")"));
 					text.AppendLine(string.Join(" ", new[] { prompt.Accept, prompt.Cancel }.Where(b => b != null).Select(b => "[" + b + "]")));
+					return text.ToString();
+				case DatePickerDialog dateDialog:
+					text.AppendLine("== date: " + dateDialog.DatePicker.DateTime.ToString("yyyy-MM-dd") + " ==");
+					text.AppendLine("[" + dateDialog.OkText + "] [" + dateDialog.CancelText + "]");
 					return text.ToString();
 			}
 			var page = Platform?.VisiblePages.LastOrDefault();
@@ -336,6 +353,9 @@ namespace AndroidHost
 						return () => toggle.IsToggled = !toggle.IsToggled;
 					case CheckBox checkBox:
 						return () => checkBox.IsChecked = !checkBox.IsChecked;
+					case Entry _:
+					case Editor _:
+						return () => ((IVisualElementController)current).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
 					case RadioButton radio when !radio.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
 						// A radio drawn by a control template is checked by its own tap gesture, below.
 						return () => radio.IsChecked = true;
@@ -444,6 +464,11 @@ namespace AndroidHost
 				case ImageButton _:
 					text = "[image]" + (name == null ? "" : " #" + name);
 					break;
+				case Image image when name == null && image.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
+					// A tappable image without a name is found by its file's name.
+					label = (image.Source as FileImageSource)?.File;
+					text = "[image] " + label;
+					break;
 				case Entry e:
 					label = e.Placeholder;
 					text = tag + (string.IsNullOrEmpty(e.Text) ? "(" + e.Placeholder + ")" : e.IsPassword ? new string('*', e.Text.Length) : e.Text);
@@ -470,7 +495,8 @@ namespace AndroidHost
 					text = tag + (c.IsChecked ? "[x]" : "[ ]");
 					break;
 				case RadioButton r:
-					label = r.Content?.ToString();
+					// A view as content is walked below, like the radio's template.
+					label = r.Content is View ? null : r.Content?.ToString();
 					text = (r.IsChecked ? "(o) " : "( ) ") + label;
 					break;
 				case Picker p:

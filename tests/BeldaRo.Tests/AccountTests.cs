@@ -67,9 +67,16 @@ namespace BeldaRo.Tests
         public void TwoFactorCode()
         {
             var phone = OnPasswordPage(out var email);
-            phone.Do("type passwordEntry " + Phone.Password, "tap Siguiente");
+            Assert.Contains("enviado al correo: " + email, phone.Do("type passwordEntry " + Phone.Password, "tap Siguiente"));
             Assert.Contains("Código numérico incorrecto", phone.Do("type codeEntry 12", "tap Siguiente"));
             Assert.Contains("InvalidVerificationCode", phone.Do("type codeEntry 000000", "tap Siguiente"));
+
+            // Resend is offered only once the 30 s countdown has run out; the new code signs in.
+            var first = Phone.Code(email);
+            phone.Do("tap Reenviar correo");
+            Assert.Equal(first, Phone.Code(email));
+            phone.Do("wait 31", "tap Reenviar correo");
+            Assert.NotEqual(first, Phone.Code(email));
             phone.Do("type codeEntry " + Phone.Code(email), "tap Siguiente");
             Assert.True(SignedInHome(phone), phone.Text);
         }
@@ -154,6 +161,15 @@ namespace BeldaRo.Tests
             Assert.Contains("tu sesión expiró", phone.Do("tap Transferencias"));
             phone.Do("type passwordEntry " + Phone.Password, "tap Siguiente");
             Assert.True(SignedInHome(phone), phone.Text);
+
+            // Inside a transfer, on a device the backend no longer trusts: after the code, back into the transfer.
+            phone = Phone.SignedIn(out email);
+            phone.Do("tap SendMoneyText", "type searchBar Mex", "tap Mexico", "type OriginAmount 100");
+            BackendServer.Store.Tokens.Clear();
+            BackendServer.Store.Users[email].TrustedDevices.Clear();
+            Assert.Contains("tu sesión expiró", phone.Do("tap Siguiente"));
+            phone.Do("type passwordEntry " + Phone.Password, "tap Siguiente");
+            Assert.Contains("== RecipientsPage ==", phone.Do("type codeEntry " + Phone.Code(email), "tap Siguiente"));
         }
     }
 }

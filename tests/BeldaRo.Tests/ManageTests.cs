@@ -10,12 +10,12 @@ namespace BeldaRo.Tests
     /// </summary>
     public class ManageTests
     {
-        [Fact(Skip = "hangs since the search popup changes; being mended")]
+        [Fact]
         public void TransferHistoryListsSearchesAndShowsDetails()
         {
             var phone = Phone.SignedIn(out var email);
-            var maria = AddTransfer(email, "Maria", DateTime.Now.AddDays(-3));
-            AddTransfer(email, "Luis", DateTime.Now.AddDays(-5));
+            AddTransfer(email, "Maria", DateTime.Now.AddDays(-3));
+            var luis = AddTransfer(email, "Luis", DateTime.Now.AddDays(-20));
 
             var list = phone.Do("tap Transferencias");
             Assert.Contains("Maria Perez", list);
@@ -29,13 +29,49 @@ namespace BeldaRo.Tests
             var empty = phone.Do("tap cancelButtonLabel", "tap SEARCH_Label");
             Assert.Contains("Maria Perez", empty);
 
-            var byCode = phone.Do("tap cancelButtonLabel", "tap off", "type trackingEntry " + maria.Pin, "tap SEARCH_Label");
-            Assert.DoesNotContain("Luis Perez", byCode);
+            var byDate = phone.Do("tap cancelButtonLabel", "tap ic_calendar.png", "answer " + DateTime.Now.AddDays(-10).ToString("yyyy-MM-dd"), "tap SEARCH_Label");
+            Assert.Contains("Maria Perez", byDate);
+            Assert.DoesNotContain("Luis Perez", byDate);
 
-            var details = phone.Do("tap Maria Perez");
+            var byCode = phone.Do("tap cancelButtonLabel", "tap off", "type trackingEntry " + luis.Pin, "tap SEARCH_Label");
+            Assert.DoesNotContain("Maria Perez", byCode);
+            Assert.Contains("Luis Perez", byCode);
+
+            var details = phone.Do("tap Luis Perez");
             Assert.Contains("== TransferDetails ==", details);
-            Assert.Contains(maria.Pin, details);
-            Assert.Contains("Receipt PIN " + maria.Pin, phone.Do("tap ViewReceiptBtn"));
+            Assert.Contains(luis.Pin, details);
+            Assert.Contains("Receipt PIN " + luis.Pin, phone.Do("tap ViewReceiptBtn"));
+            var printed = phone.Printed("back", "tap Llámanos", "tap Enviar instrucciones", "answer En español");
+            Assert.Contains("[opens] phone dialer", printed);
+            Assert.Contains("PIN: " + luis.Pin, printed);
+        }
+
+        [Fact]
+        public void ValidationErrorFromTheBackendShowsInTheErrorsPopup()
+        {
+            var phone = Phone.SignedIn(out var email);
+
+            phone.Do("tap Más", "tap L2", "tap Nombre completo", "type NameEntry Ana1");
+            var popup = phone.Do("tap Guardar cambios");
+            Assert.Contains("Atención", popup);
+            Assert.Contains("InvalidName", popup);
+            Assert.Contains("== EditSenderNamePage ==", phone.Do("tap OK"));
+            Assert.Equal("Ana", Backend.BackendServer.Store.Users[email].Profile["firstName"]?.ToString());
+        }
+
+        [Fact]
+        public void UnreachableBackendOffersTryAgainWhichRepeatsTheCall()
+        {
+            var phone = Phone.Start();
+            phone.Do("tap OMITIR", "tap SignInOrSignUpButton", "type emailEntry nobody@example.com");
+
+            // The phone loses the backend: its host name no longer resolves.
+            BeldaRo.Data.RestApiClient.Create("http://backend.invalid");
+            var alert = phone.Do("tap Siguiente");
+            Assert.Contains("Intentar de nuevo", alert);
+
+            BeldaRo.Data.RestApiClient.Create(Environment.GetEnvironmentVariable("BELDARO_API_URL"));
+            Assert.Contains("== SignUpPage ==", phone.Do("answer Intentar de nuevo"));
         }
 
         [Fact]
@@ -126,9 +162,7 @@ namespace BeldaRo.Tests
             Assert.Contains("Debit card ****1111", list);
             Assert.Contains("Credit card ****2222", list);
 
-            // The delete icon's tap (an image without text on the host's screen).
-            OnPage<BeldaRo.ViewModels.ManagePaymentOptionsViewModel>(vm => vm.DeleteCommand.Execute((int?)9001));
-            var after = phone.Do("");
+            var after = phone.Do("tap ic_delete");
             Assert.DoesNotContain("Debit card ****1111", after);
             Assert.Contains("Credit card ****2222", after);
         }

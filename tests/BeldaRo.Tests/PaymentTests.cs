@@ -100,6 +100,38 @@ namespace BeldaRo.Tests
         }
 
         [Fact]
+        public void SenderInformationWithPhotosIsSubmittedThenItsAnswersGoWithTheWire()
+        {
+            var phone = AtPayment(1, out var user, 1200);
+            PayByBank(phone);
+            var photo = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0xFF });
+            string[] Photo(string tile) => new[] { "tap " + tile, "answer Elegir de la galería", "type x " + photo, "answer OK" };
+            phone.Do("tap DOBDateEntry", "answer 1990-01-31", "tap IDPickerEntry", "answer Driver license", "type idnumber D1234567", "tap ExpirationDateEntry", "answer 2030-06-30",
+                "tap CountryPickerEntry", "answer United States", "tap StatePickerEntry", "answer Texas");
+            phone.Do(Photo("L8"));
+            phone.Do(Photo("L10"));
+            phone.Do("tap Siguiente", "tap TransferPickerEntry", "answer Family support", "tap Siguiente", "tap SourcePickerEntry", "answer Salary", "tap Siguiente", "tap RelationPickerEntry", "answer Sibling", "tap Siguiente");
+            phone.Do("tap OccupationPickerEntry", "answer Construction", "type employername Acme Builders", "type employerphone 2145550199", "tap IncomesPickerEntry", "answer Pay stub");
+            phone.Do(Photo("L6"));
+
+            Assert.Contains("== SummaryPage ==", phone.Do("tap Siguiente"));
+            var document = Assert.Single(user.Documents);
+            Assert.Equal("D1234567", document["IdNumber"]?.ToString());
+            Assert.True((bool)document["IdIsAvailable"]);
+            Assert.StartsWith("2030-06-30", document["IdExpirationDate"]?.ToString());
+            Assert.Equal(2, document["IdentificationImages"].AsArray().Count);
+            Assert.Single(document["IncomeVerificationImages"].AsArray());
+            Assert.Equal(3, user.Images.Count);
+            Assert.StartsWith("1990-01-31", user.Profile["dob"]?.ToString());
+
+            phone.Do("tap acceptCheck", "tap NextBtn2");
+            var wire = Assert.Single(user.Transfers).Input;
+            Assert.Equal("Family support|Salary|Sibling|Construction", string.Join("|", wire["wirePurpose"], wire["foundSource"], wire["sndRevRelationship"], wire["occupation"]));
+            phone.Do("tap cancelButton");
+        }
+
+        [Fact]
         public void PromoEditSendReceiptNotifyThenRepeatFromHomeAsksAboutTheDuplicate()
         {
             var phone = AtPayment(1, out var user);

@@ -88,10 +88,11 @@ namespace BeldaRo.Tests
             Assert.Equal("2145550199", profile["phone"]?.ToString());
         }
 
-        [Fact]
-        public void SavedRecipientAndSavedAccountGoOnTheBankTransfer()
+        /// <summary>
+        /// Luis Gomez in Mexico with a saved account at Banco del Sol, among the user's recipients.
+        /// </summary>
+        static Recipient AddLuis(string email)
         {
-            var phone = Phone.SignedIn(out var email);
             var store = BackendServer.Store;
             var luis = new Recipient { RecipientId = store.NextId() };
             foreach (var (key, value) in new[] { ("FirstName", "Luis"), ("Last1", "Gomez"), ("CountryAbbr", "MEX"), ("Phone", "3312345678"), ("State", "Jalisco"), ("City", "Guadalajara") })
@@ -100,6 +101,14 @@ namespace BeldaRo.Tests
             }
             luis.BankAccounts.Add(new BankAccount { AccountId = store.NextId(), AccountNumber = "12345678", AccountTypeId = 1, PayerCode = "MX-0001", BankName = "Banco del Sol", Country = "MEX" });
             store.Users[email].Recipients.Add(luis);
+            return luis;
+        }
+
+        [Fact]
+        public void SavedRecipientAndSavedAccountGoOnTheBankTransfer()
+        {
+            var phone = Phone.SignedIn(out var email);
+            var luis = AddLuis(email);
 
             Assert.Contains("Luis Gomez", AmountThenNext(phone, true));
             Assert.Contains("== RecipientBankPage ==", phone.Do("tap Luis Gomez"));
@@ -128,7 +137,7 @@ namespace BeldaRo.Tests
             Assert.Equal(4, screen.Split('\n').Count(l => l.StartsWith("( )")));
             screen = phone.Do("tap Cargar más");
             Assert.Equal(5, screen.Split('\n').Count(l => l.StartsWith("( )")));
-            phone.Do("tap Xamarin.Forms.StackLayout");
+            phone.Do("tap Zapopan 1");
             var prep = PrepOf(email);
             Assert.Equal("MX-0001", prep.PayerCode);
             Assert.Equal(19001, prep.BranchId);
@@ -140,6 +149,28 @@ namespace BeldaRo.Tests
             var maria = BackendServer.Store.Users[email].Recipients.Single();
             Assert.Equal(maria.RecipientId, prep.RecipientId);
             Assert.Equal("Zapopan", maria.F("City"));
+        }
+
+        [Fact]
+        public void TransferInProgressIsKeptInTheDatabaseAndReadBackWhenSteppingBack()
+        {
+            var phone = Phone.SignedIn(out var email);
+            AddLuis(email);
+            AmountThenNext(phone, true);
+            var row = Assert.Single(System.Threading.Tasks.Task.Run(() => App.TransactionFlowDatabase.Get()).Result);
+            Assert.Equal(Xamarin.Essentials.Preferences.Get("PreparationId", ""), row.PreparationId.ToString());
+            Assert.Equal(("MEX", 100d, 3), (row.DestCountryAbbr, row.OriAmount, row.TranTypeId));
+
+            // Closing the recipients step starts the amount step again from the saved row.
+            Assert.Contains("#searchBar: MEXICO", phone.Do("tap cancelButtonLabel"));
+            phone.Do("tap _switchNitendo", "type OriginAmount 120", "tap Siguiente", "tap Luis Gomez", "tap 12345678", "tap Bank account");
+            phone.Do("type routing 111000025", "type account 123456789", "type street 100 Main Street", "type city Dallas", "pick StatePicker Texas", "type postalcode 75201", "tap iauthorize");
+            Assert.Contains("== SummaryPage ==", phone.Do("tap Siguiente"));
+
+            // Editing the amount from the summary shows what the row holds.
+            var screen = phone.Do("tap Editar");
+            Assert.Contains("#OriginAmount: 120", screen);
+            Assert.Contains("#_switchNitendo: on", screen);
         }
     }
 }

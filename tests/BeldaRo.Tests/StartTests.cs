@@ -90,8 +90,26 @@ namespace BeldaRo.Tests
             Assert.Contains("NotificationsPage", phone.Do("tap TELBEDOR", "tap cancelButton"));
         }
 
+        /// <summary>
+        /// Starts the app again as a new process does (the update check not yet made) and
+        /// returns it once the check's answer has reached the screen.
+        /// </summary>
+        static Phone StartChecked(string folder)
+        {
+            BeldaRo.App.UpdateServiceCalled = false;
+            BeldaRo.Data.GlobalValues.UpdateVersionNumber = null;
+            var phone = Phone.Start(Dallas, folder);
+            for (var i = 0; i < 50 && BeldaRo.Data.GlobalValues.UpdateVersionNumber == null; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            System.Threading.Thread.Sleep(200);
+            phone.Do("");
+            return phone;
+        }
+
         [Fact]
-        public void RequiredUpdateShowsPopup()
+        public void RequiredUpdateShowsAlwaysAndUpdateOpensTheStore()
         {
             Phone.Start();
             var version = Backend.BackendServer.Store.Seed.AppVersion;
@@ -99,22 +117,44 @@ namespace BeldaRo.Tests
             version["isRequired"] = true;
             try
             {
-                // A new process on a phone starts with the check not yet made.
-                BeldaRo.App.UpdateServiceCalled = false;
-                var phone = Phone.Start();
-                var popup = phone.Text;
-                for (var i = 0; i < 50 && !popup.Contains("UpdateVersionPopup"); i++)
-                {
-                    System.Threading.Thread.Sleep(100);
-                    popup = phone.Do("");
-                }
-                Assert.Contains("== UpdateVersionPopup ==", popup);
-                Assert.Contains("[Actualizar]", popup);
+                var folder = Directory.CreateTempSubdirectory("beldaro").FullName;
+                var phone = StartChecked(folder);
+                Assert.Contains("== UpdateVersionPopup ==", phone.Text);
+                Assert.DoesNotContain("[Recordármelo más tarde]", phone.Text);
+
+                Assert.Contains("play.google.com/store/apps/details?id=com.beldaro.app", phone.Printed("tap Actualizar"));
+                Assert.Contains("== OnBoardingPage ==", phone.Text);
+                Assert.Contains("== UpdateVersionPopup ==", StartChecked(folder).Text);
             }
             finally
             {
                 version["lastVersion"] = "";
                 version["isRequired"] = false;
+                BeldaRo.Data.GlobalValues.IsUpdateAvailable = false;
+            }
+        }
+
+        [Fact]
+        public void OptionalUpdateShowsOncePerVersionAndLaterCloses()
+        {
+            Phone.Start();
+            var version = Backend.BackendServer.Store.Seed.AppVersion;
+            version["lastVersion"] = "2.0.0";
+            try
+            {
+                var folder = Directory.CreateTempSubdirectory("beldaro").FullName;
+                var phone = StartChecked(folder);
+                Assert.Contains("== UpdateVersionPopup ==", phone.Text);
+                Assert.Contains("== OnBoardingPage ==", phone.Do("tap Recordármelo más tarde"));
+
+                Assert.DoesNotContain("UpdateVersionPopup", StartChecked(folder).Text);
+                version["lastVersion"] = "2.1.0";
+                Assert.Contains("== UpdateVersionPopup ==", StartChecked(folder).Text);
+            }
+            finally
+            {
+                version["lastVersion"] = "";
+                BeldaRo.Data.GlobalValues.IsUpdateAvailable = false;
             }
         }
     }

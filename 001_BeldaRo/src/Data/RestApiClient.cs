@@ -1,11 +1,13 @@
 using System;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using BeldaRo.Abstractions;
 using BeldaRo.Data.Media;
 using BeldaRo.Data.Senders;
+using BeldaRo.Helpers;
 using Refit;
 using Xamarin.Forms;
 
@@ -66,13 +68,23 @@ namespace BeldaRo.Data
 
 		/// <summary>
 		/// On a 401 or 403 answer, sends the shell to sign-in and fails the call with the message
-		/// the catch blocks look for.
+		/// the catch blocks look for; so too when the backend's host is not found.
 		/// </summary>
 		private class UnauthorizedHandler : DelegatingHandler
 		{
 			protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
 			{
-				var response = await base.SendAsync(request, cancellationToken);
+				HttpResponseMessage response;
+				try
+				{
+					response = await base.SendAsync(request, cancellationToken);
+				}
+				catch (HttpRequestException e) when (e.InnerException is SocketException socket && socket.SocketErrorCode == SocketError.HostNotFound)
+				{
+					// The phone's network stack words a failed host lookup so; this machine's words differ.
+					throw new HttpRequestException(SomethingWentWrongAlertHelper.NoSuchHostIsKnow, e);
+				}
+
 				if (response.StatusCode == HttpStatusCode.Unauthorized || response.StatusCode == HttpStatusCode.Forbidden)
 				{
 					MessagingCenter.Send<string>("Redirect", "RedirectUnAuthorized");

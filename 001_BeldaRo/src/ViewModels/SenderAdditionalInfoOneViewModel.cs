@@ -111,7 +111,7 @@ namespace BeldaRo.ViewModels
             TakePictureCommand = new Command<string>((s) => TakePictureCommandExecute(s));
             DeletePhotoCommand = new Command<string>((s) => DeletePhotoCommandExecute(s));
 
-            GlobalValues.AdditionalInfoInput = new AdditionalInfoInput();
+            GlobalValues.AdditionalInfoInput = new AdditionalInfoInput { IdIsAvailable = IsEnabledIDInfo };
             GlobalValues.OptionalInfo = new WireInput();
             IsEnableNextBtn = false;
         }

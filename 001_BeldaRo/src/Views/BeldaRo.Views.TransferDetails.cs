@@ -44,7 +44,7 @@ namespace BeldaRo.Views
             transferAnyBranch.Text = AppResources.Transfer_Any_Branch;
             transferPaymentDetails.Text = AppResources.Transfer_Payment_Details;
             ViewReceiptBtn.Text = AppResources.Transfer_View_Receipt;
-            NextBtn.Text = AppResources.Transfer_Notify_Receipt;
+            NextBtn.Text = string.Format(AppResources.Transfer_Notify_Receipt, ((TransferDetailsViewModel)BindingContext).CurrentTransfer?.RecipientName);
             CallUsBtn.Text = AppResources.Transfer_Call_Us;
             ((TransferDetailsViewModel)BindingContext).LoadDetails();
         }

@@ -45,7 +45,7 @@ namespace BeldaRo.Views
             // title otherwise.
             header.Title = (BindingContext as EditSenderPhoneSecondStepViewModel).FromMore ? Localization.AppResources.Edit_SenderPhone_FS_Title : Localization.AppResources.SignIn_Sender_Title;
             L1.Text = Localization.AppResources.Edit_SenderPhone_SS_Title;
-            L2.Text = Localization.AppResources.Edit_SenderPhone_SS_warning;
+            L2.Text = string.Format(Localization.AppResources.Edit_SenderPhone_SS_warning, (BindingContext as EditSenderPhoneSecondStepViewModel).CurrentSender?.Phone);
             L3.Text = Localization.AppResources.Transfer_Recipient_Phone;
             phoneEntry.Placeholder = Localization.AppResources.Edit_SenderPhone_SS_Phone_PlaceHolder;
             SkipButton.Text = Localization.AppResources.Common_BackButton;

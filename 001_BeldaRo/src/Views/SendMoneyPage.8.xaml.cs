@@ -30,7 +30,7 @@ namespace BeldaRo.Views
                 {
                     Aspect = Aspect.AspectFit
                 };
-                flag.SetBinding(Image.SourceProperty, new Binding("CountryFlagUrl"));
+                flag.SetBinding(Image.SourceProperty, new Binding("Currencies[0].FlagUrl"));
                 Grid.SetColumn(flag, 0);
 
                 var description = new Label

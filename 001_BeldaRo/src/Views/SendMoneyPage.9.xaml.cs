@@ -60,7 +60,7 @@ namespace BeldaRo.Views
                 {
                     Aspect = Aspect.AspectFit
                 };
-                flagImage.SetBinding(Image.SourceProperty, new Binding("CountryFlagUrl"));
+                flagImage.SetBinding(Image.SourceProperty, new Binding("Currencies[0].FlagUrl"));
                 Grid.SetColumn(flagImage, 0);
                 grid.Children.Add(flagImage);
 

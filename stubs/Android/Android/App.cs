@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.App: the activity, the application context and the date dialog.
+// Stand-in for Mono.Android's Android.App: the activity, the application context and the date dialog (shown on the host's screen).
 using System;
 using Android.Content;
 using Android.OS;
@@ -75,10 +75,13 @@ namespace Android.App
 	}
 
 	/// <summary>
-	/// Never shown: there is no real screen.
+	/// Shown on the host's screen until one of its buttons is pressed or it is cancelled.
 	/// </summary>
 	public class DatePickerDialog : IDisposable
 	{
+		EventHandler<DialogClickEventArgs> _ok;
+		EventHandler<DialogClickEventArgs> _cancel;
+
 		public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int monthOfYear, int dayOfMonth)
 		{
 			DatePicker = new Android.Widget.DatePicker { DateTime = new DateTime(year, monthOfYear + 1, dayOfMonth) };
@@ -90,20 +93,54 @@ namespace Android.App
 
 		public Android.Widget.DatePicker DatePicker { get; }
 
+		public string OkText { get; private set; } = "OK";
+
+		public string CancelText { get; private set; } = "Cancel";
+
 		public void SetButton(string text, EventHandler<DialogClickEventArgs> handler)
 		{
+			OkText = text;
+			_ok = handler;
 		}
 
 		public void SetButton2(string text, EventHandler<DialogClickEventArgs> handler)
 		{
+			CancelText = text;
+			_cancel = handler;
 		}
 
 		public void Show()
 		{
+			Xamarin.Forms.Platform.Android.Platform.Current.ShowDialog(this);
 		}
 
 		public void Hide()
 		{
+			Xamarin.Forms.Platform.Android.Platform.Current?.RemoveDialog(this);
+		}
+
+		/// <summary>
+		/// A press on OK or Cancel (the buttons' handlers set by the caller); the dialog then closes.
+		/// </summary>
+		public void Click(bool ok)
+		{
+			(ok ? _ok : _cancel)?.Invoke(this, new DialogClickEventArgs());
+			Dismiss();
+		}
+
+		/// <summary>
+		/// The back key: cancelled, then closed.
+		/// </summary>
+		public void Cancel()
+		{
+			CancelEvent?.Invoke(this, EventArgs.Empty);
+			Dismiss();
+		}
+
+		void Dismiss()
+		{
+			Hide();
+			DismissEvent?.Invoke(this, EventArgs.Empty);
 		}
 
 		public void Dispose()

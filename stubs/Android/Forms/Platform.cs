@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.Android's Platform: the modal stack, Appearing/Disappearing and the alerts, with nothing drawn.
+// Stand-in for Xamarin.Forms.Platform.Android's Platform: the modal stack, Appearing/Disappearing, the alerts, picker dialogs and exported renderers, with nothing drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +15,7 @@ namespace Xamarin.Forms.Platform.Android
 		readonly List<object> _dialogs = new List<object>();
 		List<Page> _visible = new List<Page>();
 		readonly ConditionalWeakTable<CarouselView, object> _carouselPositions = new ConditionalWeakTable<CarouselView, object>();
+		readonly ConditionalWeakTable<VisualElement, object> _attached = new ConditionalWeakTable<VisualElement, object>();
 
 		internal Platform(Application application)
 		{
@@ -34,7 +35,8 @@ namespace Xamarin.Forms.Platform.Android
 
 		/// <summary>
 		/// Alerts, action sheets and prompts (Xamarin.Forms.Internals' AlertArguments,
-		/// ActionSheetArguments, PromptArguments) waiting for an answer; the last is on top.
+		/// ActionSheetArguments, PromptArguments; a picker's items come as an action sheet) and date
+		/// dialogs waiting for an answer; the last is on top.
 		/// </summary>
 		public IReadOnlyList<object> Dialogs => _dialogs;
 
@@ -77,6 +79,14 @@ namespace Xamarin.Forms.Platform.Android
 		}
 
 		/// <summary>
+		/// Puts a native dialog on the screen.
+		/// </summary>
+		internal void ShowDialog(object dialog)
+		{
+			_dialogs.Add(dialog);
+		}
+
+		/// <summary>
 		/// Takes the answered dialog off the screen.
 		/// </summary>
 		public void RemoveDialog(object dialog)
@@ -97,6 +107,7 @@ namespace Xamarin.Forms.Platform.Android
 				(dialog as AlertArguments)?.SetResult(false);
 				(dialog as ActionSheetArguments)?.SetResult(((ActionSheetArguments)dialog).Cancel);
 				(dialog as PromptArguments)?.SetResult(null);
+				(dialog as global::Android.App.DatePickerDialog)?.Cancel();
 				return true;
 			}
 			var modal = _modalStack.LastOrDefault();
@@ -145,6 +156,7 @@ namespace Xamarin.Forms.Platform.Android
 			foreach (var page in VisiblePages)
 			{
 				SyncCarousels(page);
+				Attach(page);
 			}
 			for (var i = 0; i < 10; i++)
 			{
@@ -169,6 +181,55 @@ namespace Xamarin.Forms.Platform.Android
 					page.SendAppearing();
 				}
 			}
+		}
+
+		/// <summary>
+		/// What the renderers of a shown page's views do: a view asked for focus takes it (a picker
+		/// opens its items' dialog), and a view of a type with an exported renderer gets one.
+		/// </summary>
+		void Attach(Element element)
+		{
+			foreach (var child in ((IElementController)element).LogicalChildren.Where(c => !(c is Page)))
+			{
+				if (child is View view && !_attached.TryGetValue(view, out _))
+				{
+					_attached.Add(view, null);
+					view.FocusChangeRequested += OnFocusChangeRequested;
+					var rendererType = Registrar.Registered.GetHandlerType(view.GetType());
+					if (rendererType != null && typeof(IVisualElementRenderer).IsAssignableFrom(rendererType))
+					{
+						((IVisualElementRenderer)Activator.CreateInstance(rendererType, Forms.Context)).SetElement(view);
+					}
+				}
+				Attach(child);
+			}
+		}
+
+		void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)
+		{
+			var view = (VisualElement)sender;
+			((IVisualElementController)view).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+			e.Result = true;
+			if (e.Focus && view is Picker picker)
+			{
+				ShowItems(picker);
+			}
+		}
+
+		/// <summary>
+		/// A picker's dialog: its items and Cancel; an item sets the selection, then the focus goes.
+		/// </summary>
+		async void ShowItems(Picker picker)
+		{
+			var items = picker.Items.ToList();
+			var sheet = new ActionSheetArguments(picker.Title, "Cancel", null, items);
+			_dialogs.Add(sheet);
+			var choice = await sheet.Result.Task;
+			if (choice != sheet.Cancel)
+			{
+				picker.SelectedIndex = items.IndexOf(choice);
+			}
+			((IVisualElementController)picker).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
 		}
 
 		/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.Android's renderer types: registered by ExportRenderer, never created (nothing is drawn).
+// Stand-in for Xamarin.Forms.Platform.Android's renderer types: registered by ExportRenderer; the platform creates a view's exported renderer, nothing is drawn.
 using System;
 using System.ComponentModel;
 using Android.Content;
@@ -19,13 +19,29 @@ namespace Xamarin.Forms.Platform.Android
 		public TElement NewElement { get; }
 	}
 
-	public class ViewRenderer<TView, TNativeView> : global::Android.Views.View where TView : View where TNativeView : global::Android.Views.View
+	public interface IVisualElementRenderer
+	{
+		void SetElement(VisualElement element);
+	}
+
+	public class ViewRenderer<TView, TNativeView> : global::Android.Views.View, IVisualElementRenderer where TView : View where TNativeView : global::Android.Views.View
 	{
 		public ViewRenderer(Context context) : base(context)
 		{
 		}
 
 		public TView Element { get; private set; }
+
+		/// <summary>
+		/// Takes the element: OnElementChanged, then OnElementPropertyChanged on each of its changes.
+		/// </summary>
+		public void SetElement(VisualElement element)
+		{
+			var old = Element;
+			Element = (TView)element;
+			element.PropertyChanged += OnElementPropertyChanged;
+			OnElementChanged(new ElementChangedEventArgs<TView>(old, Element));
+		}
 
 		public TNativeView Control { get; private set; }
 

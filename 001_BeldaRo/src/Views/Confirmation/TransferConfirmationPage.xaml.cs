@@ -86,7 +86,7 @@ namespace BeldaRo.Views.Confirmation
             this.L1.Text = AppResources.TransferConfirmation_ExpectedDeliveryLabel;
             this.L3.Text = AppResources.OnHold_TrackingNumber;
             this.ViewReceipsstBtn.Text = AppResources.OnHold_TransferDetails;
-            this.ViewReceiptBtn.Text = AppResources.Transfer_Notify_Receipt;
+            this.ViewReceiptBtn.SetBinding(Button.TextProperty, new Binding("ConvertedSqlData.RecipientInfo.FullName", stringFormat: AppResources.Transfer_Notify_Receipt));
             this.ViewRecseiptBtn.Text = AppResources.Transfer_View_Receipt;
         }
     }
