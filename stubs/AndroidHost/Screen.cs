@@ -65,7 +65,7 @@ namespace AndroidHost
 		}
 
 		/// <summary>
-		/// Runs one command line: tap, type, pick, back, answer, wait.
+		/// Runs one command line: tap, type, pick, back, answer, pull, wait.
 		/// </summary>
 		public void Execute(string line)
 		{
@@ -90,6 +90,9 @@ namespace AndroidHost
 				case "answer":
 					Answer(rest);
 					break;
+				case "pull":
+					Pull();
+					break;
 				case "wait":
 					Wait(TimeSpan.FromSeconds(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)));
 					break;
@@ -97,7 +100,7 @@ namespace AndroidHost
 					Run(() => { });
 					break;
 				default:
-					throw new InvalidOperationException("unknown command: " + parts[0] + " (tap, type, pick, back, answer, wait, quit)");
+					throw new InvalidOperationException("unknown command: " + parts[0] + " (tap, type, pick, back, answer, pull, wait, quit)");
 			}
 		}
 
@@ -198,6 +201,29 @@ namespace AndroidHost
 		public void Back()
 		{
 			Run(Activity.OnBackPressed);
+		}
+
+		/// <summary>
+		/// Pulls the page's content down: its refresh view refreshes.
+		/// </summary>
+		public void Pull()
+		{
+			NoDialog();
+			var refreshView = Descendants(Platform.VisiblePages.Last()).OfType<RefreshView>().FirstOrDefault(r => r.IsVisible && r.IsEnabled)
+				?? throw new InvalidOperationException("nothing on the screen refreshes");
+			Run(() => refreshView.IsRefreshing = true);
+		}
+
+		static IEnumerable<Element> Descendants(Element element)
+		{
+			foreach (var child in ((IElementController)element).LogicalChildren)
+			{
+				yield return child;
+				foreach (var descendant in Descendants(child))
+				{
+					yield return descendant;
+				}
+			}
 		}
 
 		/// <summary>
@@ -407,10 +433,12 @@ namespace AndroidHost
 					}
 				}
 				var sections = shell.CurrentItem?.Items.Where(s => s.IsVisible).ToList() ?? new List<ShellSection>();
+				var bottomView = (FormsPlatform.GetRenderer(shell) as Xamarin.Forms.Platform.Android.ShellRenderer)?.BottomView;
 				foreach (var section in sections.Where(s => sections.Count > 1))
 				{
 					var shellItem = shell.CurrentItem;
-					lines.Add(new Line { Text = "<tab> " + section.Title + (section == shellItem.CurrentItem ? " *" : ""), Label = section.Title, Tap = () => ((IShellItemController)shellItem).ProposeSection(section) });
+					var badge = bottomView?.GetBadge(sections.IndexOf(section));
+					lines.Add(new Line { Text = "<tab> " + section.Title + (badge?.Visible == true ? " (" + badge.Number + ")" : "") + (section == shellItem.CurrentItem ? " *" : ""), Label = section.Title, Tap = () => ((IShellItemController)shellItem).ProposeSection(section) });
 				}
 				var contents = shell.CurrentItem?.CurrentItem?.Items.Where(c => c.IsVisible).ToList() ?? new List<ShellContent>();
 				foreach (var content in contents.Where(c => contents.Count > 1))

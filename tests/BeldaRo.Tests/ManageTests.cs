@@ -20,6 +20,8 @@ namespace BeldaRo.Tests
             var list = phone.Do("tap Transferencias");
             Assert.Contains("Maria Perez", list);
             Assert.Contains("Luis Perez", list);
+            AddTransfer(email, "Jose", DateTime.Now.AddDays(-1));
+            Assert.Contains("Jose Perez", phone.Do("pull"));
 
             var byName = phone.Do("tap cancelButtonLabel", "type E1 luis", "tap SEARCH_Label");
             Assert.DoesNotContain("Maria Perez", byName);

@@ -146,6 +146,7 @@ namespace BeldaRo.Tests
                 var phone = StartChecked(folder);
                 Assert.Contains("== UpdateVersionPopup ==", phone.Text);
                 Assert.Contains("== OnBoardingPage ==", phone.Do("tap Recordármelo más tarde"));
+                Assert.Contains("<tab> Más (1)", phone.Do("tap OMITIR"));
 
                 Assert.DoesNotContain("UpdateVersionPopup", StartChecked(folder).Text);
                 version["lastVersion"] = "2.1.0";

@@ -16,6 +16,7 @@ namespace Xamarin.Forms.Platform.Android
 		List<Page> _visible = new List<Page>();
 		readonly ConditionalWeakTable<CarouselView, object> _carouselPositions = new ConditionalWeakTable<CarouselView, object>();
 		readonly ConditionalWeakTable<VisualElement, object> _attached = new ConditionalWeakTable<VisualElement, object>();
+		static readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> s_renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
 
 		internal Platform(Application application)
 		{
@@ -156,6 +157,7 @@ namespace Xamarin.Forms.Platform.Android
 			foreach (var page in VisiblePages)
 			{
 				SyncCarousels(page);
+				CreateRenderer(page);
 				Attach(page);
 			}
 			for (var i = 0; i < 10; i++)
@@ -195,14 +197,29 @@ namespace Xamarin.Forms.Platform.Android
 				{
 					_attached.Add(view, null);
 					view.FocusChangeRequested += OnFocusChangeRequested;
-					var rendererType = Registrar.Registered.GetHandlerType(view.GetType());
-					if (rendererType != null && typeof(IVisualElementRenderer).IsAssignableFrom(rendererType))
-					{
-						((IVisualElementRenderer)Activator.CreateInstance(rendererType, Forms.Context)).SetElement(view);
-					}
+					CreateRenderer(view);
 				}
 				Attach(child);
 			}
+		}
+
+		/// <summary>
+		/// The renderer the head exports for the element's type, made once, if there is one.
+		/// </summary>
+		static void CreateRenderer(VisualElement element)
+		{
+			var rendererType = Registrar.Registered.GetHandlerType(element.GetType());
+			if (rendererType != null && typeof(IVisualElementRenderer).IsAssignableFrom(rendererType) && !s_renderers.TryGetValue(element, out _))
+			{
+				var renderer = (IVisualElementRenderer)Activator.CreateInstance(rendererType, Forms.Context);
+				s_renderers.Add(element, renderer);
+				renderer.SetElement(element);
+			}
+		}
+
+		public static IVisualElementRenderer GetRenderer(VisualElement element)
+		{
+			return s_renderers.TryGetValue(element, out var renderer) ? renderer : null;
 		}
 
 		void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)

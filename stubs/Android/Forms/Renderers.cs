@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.Android's renderer types: registered by ExportRenderer; the platform creates a view's exported renderer, nothing is drawn.
+// Stand-in for Xamarin.Forms.Platform.Android's renderer types: the platform creates the ones the head exports; nothing is drawn.
 using System;
 using System.ComponentModel;
 using Android.Content;
@@ -67,10 +67,65 @@ namespace Xamarin.Forms.Platform.Android
 		void ResetAppearance(BottomNavigationView bottomView);
 	}
 
-	public class ShellRenderer
+	/// <summary>
+	/// The shell's tab bar: for each shown shell item a bottom view whose menu holds the item's
+	/// sections, dressed by the appearance tracker of that item.
+	/// </summary>
+	public class ShellRenderer : IVisualElementRenderer
 	{
+		readonly Context _context;
+
 		public ShellRenderer(Context context)
 		{
+			_context = context;
+		}
+
+		public BottomNavigationView BottomView { get; private set; }
+
+		public void SetElement(VisualElement element)
+		{
+			var shell = (Shell)element;
+			ShowItem(shell.CurrentItem);
+			shell.PropertyChanged += (sender, e) =>
+			{
+				if (e.PropertyName == nameof(Shell.CurrentItem))
+				{
+					ShowItem(shell.CurrentItem);
+				}
+			};
+		}
+
+		void ShowItem(ShellItem item)
+		{
+			BottomView = new BottomNavigationView(_context) { Menu = new SectionMenu(item) };
+			CreateBottomNavViewAppearanceTracker(item)?.SetAppearance(BottomView, null);
+		}
+
+		sealed class SectionMenu : global::Android.Views.IMenu
+		{
+			readonly ShellItem _item;
+
+			public SectionMenu(ShellItem item)
+			{
+				_item = item;
+			}
+
+			public global::Android.Views.IMenuItem GetItem(int index)
+			{
+				return _item != null && index < _item.Items.Count ? new SectionItem(_item.Items[index]) : null;
+			}
+		}
+
+		sealed class SectionItem : global::Android.Views.IMenuItem
+		{
+			readonly ShellSection _section;
+
+			public SectionItem(ShellSection section)
+			{
+				_section = section;
+			}
+
+			public string TitleCondensedFormatted => _section.Title;
 		}
 
 		protected virtual IShellBottomNavViewAppearanceTracker CreateBottomNavViewAppearanceTracker(ShellItem shellItem)

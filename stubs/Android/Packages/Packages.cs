@@ -144,6 +144,11 @@ namespace Google.Android.Material.BottomNavigation
 
 		public IMenu Menu { get; set; }
 
+		public Google.Android.Material.Badge.BadgeDrawable GetBadge(int menuItemId)
+		{
+			return _badges.TryGetValue(menuItemId, out var badge) ? badge : null;
+		}
+
 		public Google.Android.Material.Badge.BadgeDrawable GetOrCreateBadge(int menuItemId)
 		{
 			if (!_badges.TryGetValue(menuItemId, out var badge))
