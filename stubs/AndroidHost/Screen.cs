@@ -373,7 +373,7 @@ namespace AndroidHost
 				{
 					case Button button:
 						return button.SendClicked;
-					case ImageButton imageButton:
+					case ImageButton imageButton when !imageButton.InputTransparent:
 						return imageButton.SendClicked;
 					case Switch toggle:
 						return () => toggle.IsToggled = !toggle.IsToggled;

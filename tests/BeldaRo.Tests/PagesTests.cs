@@ -17,5 +17,16 @@ namespace BeldaRo.Tests
             var details = phone.Do("tap Transferencias", "tap Maria Perez");
             Assert.Contains("[Enviar instrucciones a Maria Perez]", details);
         }
+
+        [Fact]
+        public void HomeAndProfileShowTheirTextsNotResourceKeys()
+        {
+            var phone = Phone.SignedIn(out _);
+            Assert.Contains("== Inicio ==", phone.Text);
+
+            var profile = phone.Do("tap Más", "tap L2");
+            Assert.Contains("(Repite tu correo electrónico)", profile);
+            Assert.Contains("(Contraseña actual)", profile);
+        }
     }
 }
