@@ -600,7 +600,7 @@ namespace Backend
                     destAmount = q.DestAmount,
                     feeAmount = q.Fee,
                     totalAmount = q.Total,
-                    fxDisclaimer = "Exchange rate may change until the transfer is sent.",
+                    fxDisclaimer = Is(c.Request.Headers["LanguageId"], "1") ? "Exchange rate may change until the transfer is sent." : "El tipo de cambio puede variar hasta que se envíe la transferencia.",
                     paymentMethods = seed.Styles.SelectMany(s => seed.PaymentMethods.Select((pm, i) => new
                     {
                         styleId = s.StyleId,
@@ -877,6 +877,7 @@ namespace Backend
             {
                 var from = DateTime.TryParse(Q(c, "From"), CultureInfo.InvariantCulture, DateTimeStyles.None, out var f) ? f.Date : DateTime.MinValue;
                 var to = DateTime.TryParse(Q(c, "To"), CultureInfo.InvariantCulture, DateTimeStyles.None, out var t) ? t.Date.AddDays(1) : DateTime.MaxValue;
+                var english = Is(c.Request.Headers["LanguageId"], "1");
                 var list = U(c).Transfers.Where(x => x.Date >= from && x.Date < to && (Q(c, "RecipientId") == "" || x.Recipient.RecipientId.ToString() == Q(c, "RecipientId")))
                     .OrderByDescending(x => x.Date).Select(x => new
                     {
@@ -893,8 +894,8 @@ namespace Backend
                         wireTotalAmount = x.Prep.Quote.Total,
                         payerName = x.PayerName,
                         webAgentStatus = x.Paid ? 2 : 1,
-                        webAgentWireStatusName = x.Paid ? "Available" : "In process",
-                        wireStatusDesc = x.Paid ? "Ready to be paid" : "Waiting for payment",
+                        webAgentWireStatusName = english ? (x.Paid ? "Available" : "In process") : (x.Paid ? "Disponible" : "En proceso"),
+                        wireStatusDesc = english ? (x.Paid ? "Ready to be paid" : "Waiting for payment") : (x.Paid ? "Listo para pagarse" : "Esperando pago"),
                         agPayerCode = x.Prep.PayerCode,
                         style = (object)null
                     });
@@ -904,7 +905,7 @@ namespace Backend
             {
                 var u = U(c);
                 var t = Is(Q(c, "LastTransaction"), "true") ? u.Transfers.LastOrDefault() : u.Transfers.FirstOrDefault(x => x.Pin == Q(c, "PinNumber"));
-                return t == null ? Error("pinNumber", "TransferNotFound") : J(Detail(store, u, t));
+                return t == null ? Error("pinNumber", "TransferNotFound") : J(Detail(store, u, t, Is(c.Request.Headers["LanguageId"], "1")));
             });
             auth.MapPost("/senders/api/transaction/duplicate", async (HttpContext c) =>
             {
@@ -944,7 +945,7 @@ namespace Backend
             });
         }
 
-        private static object Detail(Store store, User u, Transfer t)
+        private static object Detail(Store store, User u, Transfer t, bool english)
         {
             var p = t.Prep;
             var q = p.Quote;
@@ -955,7 +956,7 @@ namespace Backend
             return new
             {
                 webAgentyUserLanguageId = (int)profile["defaultLanguageId"],
-                messageToShow = "Your transfer was received.",
+                messageToShow = english ? "Your transfer was received." : "Recibimos tu transferencia.",
                 legalEntityName = "MoneySend",
                 legalEntityAddress = "100 Example Plaza",
                 leCity = "Dallas",
@@ -1010,7 +1011,7 @@ namespace Backend
                 sndPaymentAccountNumber = "",
                 wireRcptDisclaimerHTM = "",
                 wireReceiptCommonDisclaimer = "",
-                instructionsToReceiver = "Bring an official ID and the PIN number.",
+                instructionsToReceiver = english ? "Bring an official ID and the PIN number." : "Lleva una identificación oficial y el número PIN.",
                 tranTypeId = p.TranTypeId,
                 deliveryMethodCode = p.DeliveryType,
                 bankAccountTypeName = account == null ? "" : store.Seed.AccountTypes.FirstOrDefault(a => a.Id == account.AccountTypeId)?.Name ?? "",
@@ -1019,7 +1020,7 @@ namespace Backend
                 agPayerRcvIdTypeRecordName = "",
                 rcvIdNumber = t.Recipient.F("IdNumber"),
                 webAgentWireStatus = t.Paid ? 2 : 1,
-                webAgentWireStatusDesc = t.Paid ? "Available" : "In process",
+                webAgentWireStatusDesc = english ? (t.Paid ? "Available" : "In process") : (t.Paid ? "Disponible" : "En proceso"),
                 receiptUrl = "",
                 styleId = p.StyleId,
                 style = new { styleId = style.StyleId, styleName = style.StyleName, paymentMethodTxt = style.PaymentMethodTxt, deliveryTxt = style.DeliveryTxt, styleAvailable = 1, isDefault = style.IsDefault },
@@ -1107,11 +1108,13 @@ namespace Backend
             // With this transfer, the sender's last 30 days over Limits.MonthlyAmount: accumulators 2 (over the limit);
             // over Limits.ComplianceAmount while the sender has submitted no documents: compliance 1 (ID, DOB, wire and income info).
             // The same recipient and amount sent in the last day: a potential duplicate.
-            (bool Ok, object Result) Validate(Prep p, User u)
+            (bool Ok, object Result) Validate(Prep p, User u, bool english)
             {
                 var cash = p.TranTypeId != 3;
                 var code = p.Quote == null ? 1 : p.RecipientId == null ? 4 : cash && p.PayerCode == null ? 3 : !cash && p.BankAccountId == null ? 2 : p.PaymentMethodId == null ? 5 : 0;
-                var messages = new[] { "", "Enter the amount to send.", "Choose the bank account.", "Choose where the money is picked up.", "Choose the recipient.", "Choose how you pay." };
+                var messages = english
+                    ? new[] { "", "Enter the amount to send.", "Choose the bank account.", "Choose where the money is picked up.", "Choose the recipient.", "Choose how you pay." }
+                    : new[] { "", "Ingresa el monto a enviar.", "Elige la cuenta bancaria.", "Elige dónde se recoge el dinero.", "Elige al destinatario.", "Elige cómo pagas." };
                 var recent = u.Transfers.Where(t => t.Date > DateTime.Now.AddDays(-30)).ToList();
                 var sent = recent.Sum(t => t.Prep.Quote.OriAmount);
                 var available = Math.Max(0, seed.Limits.MonthlyAmount - sent);
@@ -1124,7 +1127,7 @@ namespace Backend
                     duplicateError = "",
                     duplicateWire = (object)null,
                     integrityAndConsistency = new { validResult = code, errorCode = code == 0 ? "" : code.ToString(), userErrorMessage = messages[code], logErrorMessage = "", returnValue = code, pendingACH = false, pendingACHAvailableDateMsg = "", requireCVV = false },
-                    accumulators = new { validResult = over ? 2 : 0, messageToShow = over ? FormattableString.Invariant($"You can send up to {available:F2} USD more in 30 days.") : "", availableAmount = available },
+                    accumulators = new { validResult = over ? 2 : 0, messageToShow = !over ? "" : english ? FormattableString.Invariant($"You can send up to {available:F2} USD more in 30 days.") : FormattableString.Invariant($"Puedes enviar hasta {available:F2} USD más en 30 días."), availableAmount = available },
                     compliance = new { validResult = needs ? 1 : 0, errorCode = "", userErrorMessage = "", logErrorMessage = "", stsComplianceOk = !needs, requireWireAddInfo = needs, requierePhotoID = needs, requiereSS = false, requireDOB = needs, requireNationality = false, requiereIncomeVerif = needs, payerIDRequirementMsgToShow = "", requirePhotoIdImage = false, photoIdInfo = "", photoIdRecordId = 0 },
                 });
             }
@@ -1136,7 +1139,7 @@ namespace Backend
                 {
                     return Error("preparationId", "PreparationNotFound");
                 }
-                return J(Validate(prep, U(c)).Result);
+                return J(Validate(prep, U(c), Is(c.Request.Headers["LanguageId"], "1")).Result);
             });
 
             auth.MapPost("/wire/api/wire", async (HttpContext c) =>
@@ -1152,7 +1155,8 @@ namespace Backend
                 {
                     return Results.Json(new { message = "TransactionId already exists", errors = new Dictionary<string, string[]> { ["transactionId"] = new[] { "TransactionId already exists" } } }, statusCode: 400);
                 }
-                var (ok, validation) = Validate(prep, u);
+                var english = Is(c.Request.Headers["LanguageId"], "1");
+                var (ok, validation) = Validate(prep, u, english);
                 if (!ok)
                 {
                     return Results.Json(new { pinNumber = (string)null, msgToShow = "", isHold = false, isCancel = false, validatedWireResponse = validation }, statusCode: 400);
@@ -1171,7 +1175,7 @@ namespace Backend
                 };
                 u.Transfers.Add(transfer);
                 var hold = prep.Quote.OriAmount > seed.Limits.HoldAmount;
-                return J(new { pinNumber = prep.Pin, msgToShow = hold ? "Your transfer is on hold for review." : "Your transfer was sent.", isHold = hold, isCancel = false, deliveryDate = transfer.Date.AddDays(prep.TranTypeId == 3 ? 1 : 0) });
+                return J(new { pinNumber = prep.Pin, msgToShow = english ? (hold ? "Your transfer is on hold for review." : "Your transfer was sent.") : (hold ? "Tu transferencia está retenida para revisión." : "Tu transferencia fue enviada."), isHold = hold, isCancel = false, deliveryDate = transfer.Date.AddDays(prep.TranTypeId == 3 ? 1 : 0) });
             });
 
             auth.MapGet("/wire/api/preparation", (HttpContext c) =>

@@ -1,4 +1,4 @@
-// Stand-in for Plugin.Multilingual: the current culture is the UI culture of the process.
+// Stand-in for Plugin.Multilingual: the current culture is the culture and UI culture of the process.
 using System.Globalization;
 
 namespace Plugin.Multilingual
@@ -19,7 +19,7 @@ namespace Plugin.Multilingual
     internal class Multilingual : IMultilingual
     {
         /// <summary>
-        /// Reads and sets CultureInfo.CurrentUICulture and DefaultThreadCurrentUICulture.
+        /// Reads CultureInfo.CurrentUICulture; sets the UI and the formatting culture of the thread and of new threads.
         /// </summary>
         public CultureInfo CurrentCultureInfo
         {
@@ -28,6 +28,8 @@ namespace Plugin.Multilingual
             {
                 CultureInfo.CurrentUICulture = value;
                 CultureInfo.DefaultThreadCurrentUICulture = value;
+                CultureInfo.CurrentCulture = value;
+                CultureInfo.DefaultThreadCurrentCulture = value;
             }
         }
     }

@@ -147,7 +147,8 @@ namespace BeldaRo.Tests
             Assert.Contains("== ManageProfilePage ==", profile);
             Assert.Contains("Ana Lopez", profile);
 
-            phone.Do("tap Nombre completo", "type NameEntry Anita", "tap Guardar cambios");
+            Assert.Contains("== IDInformationPage ==", phone.Do("tap Nombre completo", "tap Datos de identificación – Usuario"));
+            phone.Do("back", "type NameEntry Anita", "tap Guardar cambios");
             Assert.Equal("Anita", Backend.BackendServer.Store.Users[email].Profile["firstName"]?.ToString());
             Assert.Contains("== EditSenderAddressPage ==", phone.Do("tap Dirección"));
         }

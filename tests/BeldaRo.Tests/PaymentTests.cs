@@ -21,7 +21,7 @@ namespace BeldaRo.Tests
             phone.Do("tap Credit card", "type cardnumber 4111111111111111");
             Assert.Contains("La tarjeta fue rechazada", phone.Do(CardForm));
             Assert.Empty(user.PaymentMethods);
-            Assert.Contains("Choose how you pay.", phone.Do("answer Aceptar"));
+            Assert.Contains("Elige cómo pagas.", phone.Do("answer Aceptar"));
 
             Backend.BackendServer.ApproveCards = true;
             try
@@ -35,6 +35,8 @@ namespace BeldaRo.Tests
                 var result = phone.Do("tap acceptCheck", "tap NextBtn2");
                 Assert.Contains("== TransferConfirmationPage ==", result);
                 Assert.Contains(Assert.Single(user.Transfers).Pin, result);
+                Assert.Contains("Tu transferencia fue enviada.", result);
+                Assert.Contains(DateTime.Now.ToString("MMMM dd, yyyy", new System.Globalization.CultureInfo("es-MX")), result);
                 phone.Do("tap cancelButtonLabel");
             }
             finally
@@ -63,7 +65,9 @@ namespace BeldaRo.Tests
             var phone = AtPayment(1, out var user);
             phone.Do("tap Bank account");
             Assert.Contains("== RoutingNumberPage ==", phone.Do("tap Ejemplo de cheque anulado"));
-            Assert.Contains("== BankAccountMethodPage ==", phone.Do("back"));
+            var page = phone.Do("back");
+            Assert.Contains("== BankAccountMethodPage ==", page);
+            Assert.Contains("Continúa al siguiente paso", page);
             phone.Do(BankForm);
             phone.Do("tap _switchNitendo");
 
@@ -80,7 +84,7 @@ namespace BeldaRo.Tests
         public void OverTheLimitTheAmountPopupReQuotesAndCancelGoesHome()
         {
             var phone = AtPayment(1, out _, 3500);
-            Assert.Contains("You can send up to 2999.00 USD more in 30 days.", PayByBank(phone));
+            Assert.Contains("Puedes enviar hasta 2999.00 USD más en 30 días.", PayByBank(phone));
             phone.Do("tap Modificar", "answer Cambiar monto*");
             Assert.Contains("== SummaryPage ==", phone.Do("type OriginAmount 400", "tap Guardar"));
             Assert.Equal(400, Prep.Quote.OriAmount);
@@ -169,7 +173,7 @@ namespace BeldaRo.Tests
             PayByBank(phone);
             var result = phone.Do("tap acceptCheck", "tap NextBtn2");
             Assert.Contains("== TransferOnHoldPage ==", result);
-            Assert.Contains("Your transfer is on hold for review.", result);
+            Assert.Contains("Tu transferencia está retenida para revisión.", result);
             phone.Do("tap cancelButton");
         }
 
