@@ -42,6 +42,7 @@ namespace BeldaRo.Tests
             var details = phone.Do("tap Luis Perez");
             Assert.Contains("== TransferDetails ==", details);
             Assert.Contains(luis.Pin, details);
+            Assert.Contains("[Enviar instrucciones a Luis Perez]", details);
             Assert.Contains("Receipt PIN " + luis.Pin, phone.Do("tap ViewReceiptBtn"));
             var printed = phone.Printed("back", "tap Llámanos", "tap Enviar instrucciones", "answer En español");
             Assert.Contains("[opens] phone dialer", printed);
@@ -142,10 +143,12 @@ namespace BeldaRo.Tests
         public void ManageProfileShowsTheProfileAndEditsTheName()
         {
             var phone = Phone.SignedIn(out var email);
+            Assert.Contains("== Inicio ==", phone.Text);
 
             var profile = phone.Do("tap Más", "tap L2");
             Assert.Contains("== ManageProfilePage ==", profile);
             Assert.Contains("Ana Lopez", profile);
+            Assert.Contains("(Contraseña actual)", profile);
 
             Assert.Contains("== IDInformationPage ==", phone.Do("tap Nombre completo", "tap Datos de identificación – Usuario"));
             phone.Do("back", "type NameEntry Anita", "tap Guardar cambios");

@@ -96,18 +96,10 @@ namespace BeldaRo.Tests
         }
 
         [Fact]
-        public void OverTheComplianceAmountTheSenderInformationPagesOpen()
-        {
-            var phone = AtPayment(1, out _, 1200);
-            Assert.Contains("== SenderAdditionalInfoOnePage ==", PayByBank(phone));
-            phone.Do("tap cancelButtonLabel");
-        }
-
-        [Fact]
         public void SenderInformationWithPhotosIsSubmittedThenItsAnswersGoWithTheWire()
         {
             var phone = AtPayment(1, out var user, 1200);
-            PayByBank(phone);
+            Assert.Contains("== SenderAdditionalInfoOnePage ==", PayByBank(phone));
             var photo = System.IO.Path.GetTempFileName();
             System.IO.File.WriteAllBytes(photo, new byte[] { 0xFF, 0xD8, 0xFF });
             string[] Photo(string tile) => new[] { "tap " + tile, "answer Elegir de la galería", "type x " + photo, "answer OK" };
