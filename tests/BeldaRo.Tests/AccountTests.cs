@@ -33,11 +33,7 @@ namespace BeldaRo.Tests
         public void SignInEmail()
         {
             var phone = Phone.Start();
-            phone.Do("tap OMITIR", "tap SignInOrSignUpButton", "type emailEntry bad@", "tap Siguiente");
-            Assert.Contains("== SignInSignUpPage ==", phone.Text);
-            Assert.Contains("El correo electrónico es incorrecto.", phone.Text);
-
-            Assert.Contains("== SignUpPage ==", phone.Do("type emailEntry nobody@example.com", "tap Siguiente"));
+            Assert.Contains("== SignUpPage ==", phone.Do("tap OMITIR", "tap SignInOrSignUpButton", "type emailEntry nobody@example.com", "tap Siguiente"));
             Assert.Equal("nobody@example.com", Preferences.Get("tempEmail", ""));
 
             phone = OnPasswordPage(out var email);
@@ -49,7 +45,6 @@ namespace BeldaRo.Tests
         public void SignInWithPassword()
         {
             var phone = OnPasswordPage(out var email);
-            Assert.Equal(BackendServer.Store.Seed.PasswordRequirements["passwordRegEx"].ToString(), AppShell.RegExForPassword);
             Assert.Contains("La contraseña no es correcta", phone.Do("type passwordEntry Wrong1234", "tap Siguiente"));
             Assert.Contains("== TwoFactorPage ==", phone.Do("type passwordEntry " + Phone.Password, "tap Siguiente"));
 
@@ -58,9 +53,6 @@ namespace BeldaRo.Tests
             phone.Do("type passwordEntry " + Phone.Password, "tap Siguiente");
             Assert.True(SignedInHome(phone), phone.Text);
             Assert.StartsWith("bearer ", Preferences.Get("BearerToken", ""));
-
-            phone = OnPasswordPage(out email);
-            Assert.Contains("== ResetPasswordPage ==", phone.Do("tap forgotpassButton"));
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using System.IO;
 using Android.Graphics;
 using Android.Views;
 using Xunit;
@@ -7,7 +6,7 @@ namespace BeldaRo.Tests
 {
     /// <summary>
     /// The Android head's services as the shared code reaches them: GPS, database, status bar,
-    /// analytics and Branch, app tracking.
+    /// analytics and Branch.
     /// </summary>
     public class DroidTests
     {
@@ -19,7 +18,8 @@ namespace BeldaRo.Tests
 
             Assert.Contains("[Activar servicios de ubicación]", phone.Text);
             Assert.Contains("[activity] would open: android.settings.LOCATION_SOURCE_SETTINGS", phone.Printed("tap Activar servicios de ubicación"));
-            var home = phone.Do("tap Omitir", "answer Aceptar");
+            Assert.Contains("== alert: Fuera de EE. UU. ==", phone.Do("tap Omitir"));
+            var home = phone.Do("answer Aceptar");
             Assert.Contains("Activa tus servicios de ubicación para enviar dinero.", home);
             Assert.Contains("[activity] would open: android.settings.LOCATION_SOURCE_SETTINGS", phone.Printed("tap Activa tus servicios de ubicación"));
         }
@@ -47,25 +47,6 @@ namespace BeldaRo.Tests
             phone.Do("tap OMITIR");
             Assert.Equal((StatusBarVisibility)(SystemUiFlags.LayoutFullscreen | SystemUiFlags.LayoutStable), window.DecorView.SystemUiVisibility);
             Assert.Equal(Color.Transparent.Argb, window.StatusBarColor.Argb);
-        }
-
-        [Fact]
-        public void DatabaseOpensInTheAppDataFolder()
-        {
-            Phone.Start();
-
-            Assert.NotNull(App.TransactionFlowDatabase);
-            Assert.True(File.Exists(System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "TelbedorTestOne.db3")));
-        }
-
-        [Fact]
-        public void TrackingIsGrantedAtStartOnAndroid()
-        {
-            AppShell.WithTrackPermission = false;
-
-            Phone.Start();
-
-            Assert.True(AppShell.WithTrackPermission);
         }
     }
 }

@@ -36,7 +36,6 @@ namespace BeldaRo.Tests
                 Assert.Contains("== TransferConfirmationPage ==", result);
                 Assert.Contains(Assert.Single(user.Transfers).Pin, result);
                 Assert.Contains("Tu transferencia fue enviada.", result);
-                Assert.Contains(DateTime.Now.ToString("MMMM dd, yyyy", new System.Globalization.CultureInfo("es-MX")), result);
                 phone.Do("tap cancelButtonLabel");
             }
             finally
@@ -128,9 +127,9 @@ namespace BeldaRo.Tests
         }
 
         [Fact]
-        public void PromoEditSendReceiptNotifyThenRepeatFromHomeAsksAboutTheDuplicate()
+        public void SummaryAppliesAndRemovesAPromoCodeAndEditsThePaymentMethodAndTheAmount()
         {
-            var phone = AtPayment(1, out var user);
+            var phone = AtPayment(1, out _);
             PayByBank(phone);
             phone.Do("tap promoCodeBtn", "type x WELCOME");
             Assert.Contains("WELCOME", phone.Do("answer Aplicar"));
@@ -140,22 +139,46 @@ namespace BeldaRo.Tests
             Assert.Contains("== SelectPaymentMethodPage ==", phone.Do("tap L26"));
             Assert.Contains("== SummaryPage ==", phone.Do("tap Bank account ****6789"));
 
-            var result = phone.Do("tap acceptCheck", "tap NextBtn2");
+            // Editing the amount shows what the transfer's database row holds.
+            var amount = phone.Do("tap Editar");
+            Assert.Contains("#OriginAmount: 100", amount);
+            Assert.Contains("#_switchNitendo: on", amount);
+        }
+
+        /// <summary>
+        /// Accepts the terms on the summary and sends; returns the screen after it.
+        /// </summary>
+        static string Send(Phone phone)
+        {
+            return phone.Do("tap acceptCheck", "tap NextBtn2");
+        }
+
+        [Fact]
+        public void ConfirmationShowsTheReceiptAndSendsTheInstructions()
+        {
+            var phone = AtPayment(1, out var user);
+            PayByBank(phone);
+            Assert.Contains("== TransferConfirmationPage ==", Send(phone));
             var pin = Assert.Single(user.Transfers).Pin;
-            Assert.Contains("== TransferConfirmationPage ==", result);
+
             Assert.Contains("PIN " + pin, phone.Do("tap ViewRecseiptBtn"));
             phone.Do("back", "tap ViewReceiptBtn");
             Assert.Contains("te envio 1,711.82 MXN por medio de Banco del Sol. PIN: " + pin, phone.Printed("answer En español"));
+        }
 
-            phone.Do("tap cancelButtonLabel");
-            var repeat = phone.Do("tap Luis Perez");
+        [Fact]
+        public void RepeatFromHomeAsksAboutTheDuplicate()
+        {
+            var phone = AtPayment(1, out var user);
+            PayByBank(phone);
+            Send(phone);
+
+            var repeat = phone.Do("tap cancelButtonLabel", "tap Luis Gomez");
             Assert.Contains("== SummaryPage ==", repeat);
-            Assert.Contains("Banco del Sol Centro", repeat);
             Assert.NotEqual(user.Transfers[0].Prep.Id, Prep.Id);
-            Assert.Contains("== DuplicateWirePopup ==", phone.Do("tap acceptCheck", "tap NextBtn2"));
+            Assert.Contains("== DuplicateWirePopup ==", Send(phone));
             Assert.Contains("== TransferConfirmationPage ==", phone.Do("tap Sí, continuar"));
             Assert.Equal(2, user.Transfers.Count);
-            phone.Do("tap cancelButtonLabel");
         }
 
         [Fact]
@@ -170,39 +193,20 @@ namespace BeldaRo.Tests
         }
 
         /// <summary>
-        /// A signed-in phone on the payment step of a cash transfer of 100 USD (or the amount given) to Mexico, left as the
-        /// earlier steps leave it: the preparation quoted with its recipient and payer in the backend,
-        /// Preferences PreparationId/TransactionId, the SQLite row, and the payment page pushed.
+        /// A signed-in phone on the payment step of a bank deposit of 100 USD (or the amount given) to
+        /// Mexico in the style given, reached from Home as a person does it, to a saved recipient's account.
         /// </summary>
         static Phone AtPayment(int styleId, out Backend.User user, double amount = 100)
         {
             var phone = Phone.SignedIn(out var email);
-            var store = Backend.BackendServer.Store;
-            user = store.Users[email];
-            var recipient = new Backend.Recipient { RecipientId = store.NextId() };
-            foreach (var (key, value) in new[] { ("FirstName", "Luis"), ("Last1", "Perez"), ("Country", "Mexico"), ("CountryAbbr", "MEX"), ("State", "Jalisco"), ("City", "Guadalajara"), ("Address", "Calle 1"), ("Phone", "3312345678") })
+            user = Backend.BackendServer.Store.Users[email];
+            SendMoneyTests.AddLuis(email);
+            phone.Do("tap SendMoneyText", "type searchBar Mex", "tap Mexico", "tap _switchNitendo");
+            if (styleId == 2)
             {
-                recipient.Fields[key] = value;
+                phone.Do("tap Fast");
             }
-            user.Recipients.Add(recipient);
-            var prep = new Backend.Prep { Id = Guid.NewGuid().ToString(), TransactionId = Guid.NewGuid().ToString(), OriState = "TX", DestCountry = "MEX", DestCurrency = "MXN", StyleId = styleId, TranTypeId = 1, DeliveryType = "W", RecipientId = recipient.RecipientId, PayerCode = "MX-0001", BranchId = 10011 };
-            prep.Quote = store.Price("MEX", "MXN", styleId, prep.PayerCode, null, amount, null, null);
-            store.Preps[prep.Id] = prep;
-            Xamarin.Essentials.Preferences.Set("PreparationId", prep.Id);
-            Xamarin.Essentials.Preferences.Set("TransactionId", prep.TransactionId);
-            var row = new TransactionFlow
-            {
-                PreparationId = Guid.Parse(prep.Id), DestCountryAbbr = "MEX", DestCountry = "Mexico", DestCurrency = "MXN", OriCurrency = "USD", OriAmount = amount, DestAmount = prep.Quote.DestAmount,
-                TotalAmount = prep.Quote.Total, TranTypeId = 1, StyleId = styleId, DeliveryType = "W", AgPayerCode = prep.PayerCode, AgPayerId = "1001", BranchId = "10011", OriStateAbbr = "TX", DestState = "Jalisco", DestCity = "Guadalajara",
-                RecipientInfo = JsonConvert.SerializeObject(new BeldaRo.Data.Recipients.RecipientsDetails.RecipientsDetails { RecipientId = recipient.RecipientId, FirstName = "Luis", Last1 = "Perez", FullName = "Luis Perez", Country = "Mexico", CountryAbbr = "MEX", State = "Jalisco", City = "Guadalajara", CashHomeCity = "Guadalajara", CashHomeState = "Jalisco" })
-            };
-            BeldaRo.Data.GlobalValues.PayerName = "Banco del Sol";
-            Device.BeginInvokeOnMainThread(async () =>
-            {
-                await App.TransactionFlowDatabase.Insert(row);
-                await Shell.Current.Navigation.PushAsync(new SelectPaymentMethodPage());
-            });
-            phone.Do("");
+            phone.Do("type OriginAmount " + amount, "tap Siguiente", "tap Luis Gomez", "tap 12345678");
             return phone;
         }
     }

@@ -18,7 +18,7 @@ namespace BeldaRo.Tests
         }
 
         [Fact]
-        public void QuoteFollowsEachChangeAndNextAsksToSignIn()
+        public void QuoteFollowsTheAmountsTheStyleAndTheDelivery()
         {
             var phone = Phone.Start();
             phone.Do("tap OMITIR");
@@ -42,11 +42,17 @@ namespace BeldaRo.Tests
             Assert.Contains("Debit card\nUSD $7.49", screen.Replace("\r", ""));
             screen = phone.Do("tap _switchNitendo");
             Assert.Contains("Bank deposit", screen);
+        }
+
+        [Fact]
+        public void SignedOutTheLegalInformationShowsAndNextAsksToSignIn()
+        {
+            var phone = Phone.Start();
+            phone.Do("tap OMITIR");
+            ToMexico(phone);
 
             Assert.Contains("Avisos legales", phone.Do("tap Ver información legal"));
-            phone.Do("tap OK");
-
-            Assert.Contains("== SignInSignUpPage ==", phone.Do("tap Siguiente"));
+            Assert.Contains("== SignInSignUpPage ==", phone.Do("tap OK", "type OriginAmount 100", "tap Siguiente"));
         }
 
         /// <summary>
@@ -91,7 +97,7 @@ namespace BeldaRo.Tests
         /// <summary>
         /// Luis Gomez in Mexico with a saved account at Banco del Sol, among the user's recipients.
         /// </summary>
-        static Recipient AddLuis(string email)
+        internal static Recipient AddLuis(string email)
         {
             var store = BackendServer.Store;
             var luis = new Recipient { RecipientId = store.NextId() };
@@ -163,14 +169,6 @@ namespace BeldaRo.Tests
 
             // Closing the recipients step starts the amount step again from the saved row.
             Assert.Contains("#searchBar: MEXICO", phone.Do("tap cancelButtonLabel"));
-            phone.Do("tap _switchNitendo", "type OriginAmount 120", "tap Siguiente", "tap Luis Gomez", "tap 12345678", "tap Bank account");
-            phone.Do("type routing 111000025", "type account 123456789", "type street 100 Main Street", "type city Dallas", "pick StatePicker Texas", "type postalcode 75201", "tap iauthorize");
-            Assert.Contains("== SummaryPage ==", phone.Do("tap Siguiente"));
-
-            // Editing the amount from the summary shows what the row holds.
-            var screen = phone.Do("tap Editar");
-            Assert.Contains("#OriginAmount: 120", screen);
-            Assert.Contains("#_switchNitendo: on", screen);
         }
     }
 }

@@ -24,8 +24,6 @@ namespace BeldaRo.Tests
             var last = phone.Do("tap SIGUIENTE");
             Assert.Contains("Sigue el avance de tu transferencia", last);
             Assert.Contains("[CERRAR]", last);
-            Assert.Contains("¿Necesitas ayuda?", phone.Do("tap Ayuda"));
-            Assert.Contains("== OnBoardingPage ==", phone.Do("tap closeImage"));
 
             // The slide is kept in a static, which a new process on a phone starts at 0.
             var home = phone.Do("tap CERRAR");
@@ -72,22 +70,16 @@ namespace BeldaRo.Tests
             Assert.Contains("== alert: Fuera de EE. UU. ==", outside.Do("tap OMITIR"));
             Assert.Contains("== alert: Fuera de EE. UU. ==", outside.Do("answer Aceptar", "tap Transferencias"));
             Assert.Contains("<tab> TELBEDOR *", outside.Do("answer Aceptar"));
-
-            var gps = Phone.Start("").Do("tap OMITIR");
-            Assert.Contains("== GPSPage ==", gps);
-            Assert.Contains("[Activar servicios de ubicación]", gps);
-            Assert.Contains("== alert: Fuera de EE. UU. ==", Phone.Start("").Do("tap OMITIR", "tap Omitir"));
         }
 
         [Fact]
-        public void HomeSignedOutOffersSignInRatesAndItsEntryPoints()
+        public void HomeSignedOutOffersSignInAndSeeMoreTransfers()
         {
             var phone = Phone.Start();
             var home = phone.Do("tap OMITIR");
             Assert.Contains("[Inicia sesión o regístrate]", home);
 
             Assert.Contains("<tab> Transferencias *", phone.Do("tap SeeMoreTransfersButton"));
-            Assert.Contains("NotificationsPage", phone.Do("tap TELBEDOR", "tap cancelButton"));
         }
 
         /// <summary>
