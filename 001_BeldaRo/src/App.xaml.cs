@@ -112,6 +112,7 @@ namespace BeldaRo
             });
 
             DependencyService.Register<MockDataStore>();
+            ServiceContainer.Resolve<IPushNotificationActionService>().ActionTriggered += NotificationActionTriggered;
             MessagingCenter.Subscribe<string>("TrackPermissionsRequest", "TrackPermissionsRequest", (s) =>
             {
                 TrackPermissionsRequest(s);

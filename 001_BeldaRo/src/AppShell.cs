@@ -241,10 +241,9 @@ namespace BeldaRo
                         string fromDate = DateTime.Now.AddDays(-90).ToString("yyyy-MM-dd");
                         string toDate = DateTime.Now.ToString("yyyy-MM-dd");
                         var response = await RestApiClient.SendersApiService.GetTransfers(agentId, Preferences.Get("BearerToken", ""), fromDate, toDate, null, 100000, null, "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
-                        if (response != null && response.Records.Count > 0)
+                        var transferTmp = response?.Records.FirstOrDefault(f => f.pinNumber.ToUpper().Trim().Equals(incoming.PinNumber.ToUpper().Trim()));
+                        if (transferTmp != null)
                         {
-                            var transferTmp = response.Records.FirstOrDefault(f => f.pinNumber.ToUpper().Trim().Equals(incoming.PinNumber.ToUpper().Trim()));
-
                             var icon = StatusStyles.Estatus.FirstOrDefault(f => transferTmp.webAgentStatus == f.WebAgentStatus) == null ? "ic_faq" : StatusStyles.Estatus.FirstOrDefault(f => transferTmp.webAgentStatus == f.WebAgentStatus).Icon;
                             var color = StatusStyles.Estatus.FirstOrDefault(f => transferTmp.webAgentStatus == f.WebAgentStatus) == null ? "#B00020" : StatusStyles.Estatus.FirstOrDefault(f => transferTmp.webAgentStatus == f.WebAgentStatus).Color;
 

@@ -1,12 +1,16 @@
 using Android.App;
+using Android.Content;
+using Android.Content.PM;
 using Android.OS;
+using BeldaRo.Data.Notification;
 using BeldaRo.DependencyServices;
 using BeldaRo.Droid.DependencyServices;
+using Newtonsoft.Json;
 using Xamarin.Forms;
 
 namespace BeldaRo.Droid
 {
-	[Activity(MainLauncher = true)]
+	[Activity(MainLauncher = true, LaunchMode = LaunchMode.SingleTop)]
 	public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
 	{
 		/// <summary>
@@ -38,6 +42,19 @@ namespace BeldaRo.Droid
 		{
 			base.OnWindowFocusChanged(hasFocus);
 			App.OnWindowFocusChangedAction?.Invoke();
+		}
+
+		/// <summary>
+		/// A tapped notification brings its data here as extras; one naming a PIN opens that transfer.
+		/// </summary>
+		protected override void OnNewIntent(Intent intent)
+		{
+			base.OnNewIntent(intent);
+			var pinNumber = intent.GetStringExtra("PinNumber");
+			if (pinNumber != null)
+			{
+				MessagingCenter.Send(JsonConvert.SerializeObject(new NotificationPush { PinNumber = pinNumber }), "RedirectNotification");
+			}
 		}
 	}
 }

@@ -60,12 +60,13 @@ namespace AndroidHost
 				instrumentation.CallActivityOnCreate(activity, null);
 				instrumentation.CallActivityOnStart(activity);
 				activity.OnWindowFocusChanged(true);
+				Firebase.Messaging.FirebaseMessagingService.Start(activity);
 			});
 			return screen;
 		}
 
 		/// <summary>
-		/// Runs one command line: tap, type, pick, back, answer, pull, wait.
+		/// Runs one command line: tap, type, pick, back, answer, pull, wait, push (a push notification with that JSON data, opened).
 		/// </summary>
 		public void Execute(string line)
 		{
@@ -96,11 +97,14 @@ namespace AndroidHost
 				case "wait":
 					Wait(TimeSpan.FromSeconds(double.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)));
 					break;
+				case "push":
+					Run(() => Firebase.Messaging.FirebaseMessagingService.Deliver(Activity, rest));
+					break;
 				case "":
 					Run(() => { });
 					break;
 				default:
-					throw new InvalidOperationException("unknown command: " + parts[0] + " (tap, type, pick, back, answer, pull, wait, quit)");
+					throw new InvalidOperationException("unknown command: " + parts[0] + " (tap, type, pick, back, answer, pull, wait, push, quit)");
 			}
 		}
 

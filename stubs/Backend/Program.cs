@@ -412,6 +412,7 @@ namespace Backend
             app.MapPost("/notifications/api/devices", (HttpContext c) =>
             {
                 store.Devices[Q(c, "DeviceId")] = Q(c, "Handle");
+                Console.WriteLine($"device {Q(c, "DeviceId")} registered for push: {Q(c, "Handle")}");
                 return J(new { success = true });
             });
             app.MapPost("/notifications/api/notifications", (HttpContext c) =>

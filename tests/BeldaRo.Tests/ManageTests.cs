@@ -110,8 +110,7 @@ namespace BeldaRo.Tests
             var phone = Phone.SignedIn(out var email);
             var transfer = AddTransfer(email, "Maria", DateTime.Now.AddDays(-1));
 
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Xamarin.Forms.MessagingCenter.Send("{\"PinNumber\":\"" + transfer.Pin + "\"}", "RedirectNotification"));
-            var details = phone.Do("");
+            var details = phone.Do("push {\"PinNumber\":\"" + transfer.Pin + "\"}");
             Assert.Contains("== TransferDetails ==", details);
             Assert.Contains(transfer.Pin, details);
         }
@@ -199,14 +198,10 @@ namespace BeldaRo.Tests
         [Fact]
         public void NewPushTokenRegistersTheDeviceWithTheBackend()
         {
-            var phone = Phone.SignedIn(out _);
+            Phone.SignedIn(out _);
 
-            // What the host's push service does on a new token.
-            System.Threading.Tasks.Task registration = null;
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => registration = BeldaRo.Services.ServiceContainer.Resolve<BeldaRo.Abstractions.INotificationRegistrationService>().RefreshRegistrationAsync("fcm-token-1"));
-            phone.Do("");
-            Assert.True(registration.Wait(10000));
-            Assert.Contains("fcm-token-1", Backend.BackendServer.Store.Devices.Values);
+            // The token Firebase handed this launch at start, kept by the app, is the device's one at the backend.
+            Assert.Equal(Xamarin.Essentials.Preferences.Get("FirebaseToken", ""), Backend.BackendServer.Store.Devices[Plugin.DeviceInfo.CrossDeviceInfo.Current.Id]);
         }
 
         [Fact]

@@ -6,13 +6,14 @@ using Xamarin.Forms;
 namespace BeldaRo.Services
 {
     /// <summary>
-    /// Hands out the shared push registration service; any other type comes from DependencyService.
+    /// Hands out the shared push registration and notification action services; any other type comes from DependencyService.
     /// </summary>
     public static class ServiceContainer
     {
         static readonly Dictionary<Type, object> services = new Dictionary<Type, object>
         {
             [typeof(INotificationRegistrationService)] = new NotificationRegistrationService(),
+            [typeof(IPushNotificationActionService)] = new PushNotificationActionService(),
         };
 
         public static T Resolve<T>() where T : class

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.App: the activity, the application context and the date dialog (shown on the host's screen).
+// Stand-in for Mono.Android's Android.App: the activity, services, the application context and the date dialog (shown on the host's screen).
 using System;
 using Android.Content;
 using Android.OS;
@@ -13,6 +13,34 @@ namespace Android.App
 	public sealed class ActivityAttribute : Attribute
 	{
 		public bool MainLauncher { get; set; }
+
+		public Android.Content.PM.LaunchMode LaunchMode { get; set; }
+	}
+
+	/// <summary>
+	/// Marks a service of the app's manifest.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ServiceAttribute : Attribute
+	{
+	}
+
+	/// <summary>
+	/// The intents a service or activity of the manifest answers.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class IntentFilterAttribute : Attribute
+	{
+		public IntentFilterAttribute(string[] actions)
+		{
+			Actions = actions;
+		}
+
+		public string[] Actions { get; }
+	}
+
+	public class Service : Context
+	{
 	}
 
 	public class Activity : Context
@@ -28,6 +56,13 @@ namespace Android.App
 		}
 
 		public virtual void OnWindowFocusChanged(bool hasFocus)
+		{
+		}
+
+		/// <summary>
+		/// A new intent for this (single top) activity, e.g. from a tapped notification.
+		/// </summary>
+		protected virtual void OnNewIntent(Intent intent)
 		{
 		}
 
@@ -48,6 +83,11 @@ namespace Android.App
 		{
 			OnStart();
 		}
+
+		internal void PerformNewIntent(Intent intent)
+		{
+			OnNewIntent(intent);
+		}
 	}
 
 	/// <summary>
@@ -63,6 +103,11 @@ namespace Android.App
 		public void CallActivityOnStart(Activity activity)
 		{
 			activity.PerformStart();
+		}
+
+		public void CallActivityOnNewIntent(Activity activity, Intent intent)
+		{
+			activity.PerformNewIntent(intent);
 		}
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Content: context, intents and dialog clicks.
+// Stand-in for Mono.Android's Android.Content: context, intents (with extras), launch modes and dialog clicks.
 using System;
 using Android.Locations;
 using Android.Views.InputMethods;
@@ -67,6 +67,19 @@ namespace Android.Content
 
 		public ActivityFlags Flags { get; private set; }
 
+		readonly System.Collections.Generic.Dictionary<string, string> _extras = new System.Collections.Generic.Dictionary<string, string>();
+
+		public Intent PutExtra(string name, string value)
+		{
+			_extras[name] = value;
+			return this;
+		}
+
+		public string GetStringExtra(string name)
+		{
+			return _extras.TryGetValue(name, out var value) ? value : null;
+		}
+
 		public Intent SetAction(string action)
 		{
 			Action = action;
@@ -103,5 +116,14 @@ namespace Android.Content
 
 	public class DialogClickEventArgs : EventArgs
 	{
+	}
+}
+
+namespace Android.Content.PM
+{
+	public enum LaunchMode
+	{
+		Multiple = 0,
+		SingleTop = 1
 	}
 }
