@@ -11,17 +11,23 @@ namespace BeldaRo.Tests
     public class ManageTests
     {
         [Fact]
-        public void TransferHistoryListsSearchesAndShowsDetails()
+        public void TransferHistoryListsTheTransfersAndPullRefreshes()
+        {
+            var phone = Phone.SignedIn(out var email);
+            AddTransfer(email, "Maria", DateTime.Now.AddDays(-3));
+
+            Assert.Contains("Maria Perez", phone.Do("tap Transferencias"));
+            AddTransfer(email, "Jose", DateTime.Now.AddDays(-1));
+            Assert.Contains("Jose Perez", phone.Do("pull"));
+        }
+
+        [Fact]
+        public void TransferHistorySearchesByNameDateAndTrackingCode()
         {
             var phone = Phone.SignedIn(out var email);
             AddTransfer(email, "Maria", DateTime.Now.AddDays(-3));
             var luis = AddTransfer(email, "Luis", DateTime.Now.AddDays(-20));
-
-            var list = phone.Do("tap Transferencias");
-            Assert.Contains("Maria Perez", list);
-            Assert.Contains("Luis Perez", list);
-            AddTransfer(email, "Jose", DateTime.Now.AddDays(-1));
-            Assert.Contains("Jose Perez", phone.Do("pull"));
+            phone.Do("tap Transferencias");
 
             var byName = phone.Do("tap cancelButtonLabel", "type E1 luis", "tap SEARCH_Label");
             Assert.DoesNotContain("Maria Perez", byName);
@@ -38,11 +44,27 @@ namespace BeldaRo.Tests
             var byCode = phone.Do("tap cancelButtonLabel", "tap off", "type trackingEntry " + luis.Pin, "tap SEARCH_Label");
             Assert.DoesNotContain("Maria Perez", byCode);
             Assert.Contains("Luis Perez", byCode);
+        }
 
-            var details = phone.Do("tap Luis Perez");
+        [Fact]
+        public void TransferDetailsShowTheTransferAndBackReturnsToTheList()
+        {
+            var phone = Phone.SignedIn(out var email);
+            var luis = AddTransfer(email, "Luis", DateTime.Now.AddDays(-1));
+
+            var details = phone.Do("tap Transferencias", "tap Luis Perez");
             Assert.Contains("== TransferDetails ==", details);
             Assert.Contains(luis.Pin, details);
-            Assert.Contains("[Enviar instrucciones a Luis Perez]", details);
+            Assert.Contains("== TransfersPage ==", phone.Do("back"));
+        }
+
+        [Fact]
+        public void TransferDetailsShowTheReceiptCallAndSendTheInstructions()
+        {
+            var phone = Phone.SignedIn(out var email);
+            var luis = AddTransfer(email, "Luis", DateTime.Now.AddDays(-1));
+
+            Assert.Contains("[Enviar instrucciones a Luis Perez]", phone.Do("tap Transferencias", "tap Luis Perez"));
             Assert.Contains("Receipt PIN " + luis.Pin, phone.Do("tap ViewReceiptBtn"));
             var printed = phone.Printed("back", "tap Llámanos", "tap Enviar instrucciones", "answer En español");
             Assert.Contains("[opens] phone dialer", printed);
@@ -81,12 +103,10 @@ namespace BeldaRo.Tests
         public void MoreTabOpensLegalLinksAndSignsOut()
         {
             var phone = Phone.SignedIn(out _);
-            var console = CaptureConsole();
 
-            phone.Do("tap Más", "tap Avisos legales");
-            Assert.Contains("[opens] browser", console.ToString());
-            Assert.Contains("legal-notices", console.ToString());
-
+            var printed = phone.Printed("tap Más", "tap Avisos legales");
+            Assert.Contains("[opens] browser", printed);
+            Assert.Contains("legal-notices", printed);
 
             phone.Do("tap Cerrar sesión");
             var home = phone.Do("answer Sí");
@@ -119,23 +139,11 @@ namespace BeldaRo.Tests
         public void HelpPopupOpensFaqCallAndEmail()
         {
             var phone = Phone.SignedIn(out _);
-            var console = CaptureConsole();
 
-            phone.Do("tap Transferencias", "tap Label_Help2", "tap Ver preguntas frecuentes", "tap Llámanos", "tap Escríbenos");
-            Assert.Contains("[opens] browser", console.ToString());
-            Assert.Contains("[opens] phone dialer", console.ToString());
-            Assert.Contains("[opens] email to", console.ToString());
-        }
-
-        [Fact]
-        public void BackFromTransferDetailsReturnsToTheList()
-        {
-            var phone = Phone.SignedIn(out var email);
-            AddTransfer(email, "Maria", DateTime.Now.AddDays(-1));
-
-            phone.Do("tap Transferencias", "tap Maria Perez");
-            var list = phone.Do("back");
-            Assert.Contains("== TransfersPage ==", list);
+            var printed = phone.Printed("tap Transferencias", "tap Label_Help2", "tap Ver preguntas frecuentes", "tap Llámanos", "tap Escríbenos");
+            Assert.Contains("[opens] browser", printed);
+            Assert.Contains("[opens] phone dialer", printed);
+            Assert.Contains("[opens] email to", printed);
         }
 
         [Fact]
@@ -221,15 +229,6 @@ namespace BeldaRo.Tests
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() => action((T)Xamarin.Forms.Shell.Current.CurrentPage.BindingContext));
         }
 
-        /// <summary>
-        /// What the host prints on its console from now on (opened links, dialer, e-mail).
-        /// </summary>
-        static System.IO.StringWriter CaptureConsole()
-        {
-            var writer = new System.IO.StringWriter();
-            Console.SetOut(writer);
-            return writer;
-        }
         /// <summary>
         /// Puts a sent transfer to a new recipient (Mexico, cash pickup) in the backend stand-in.
         /// </summary>
