@@ -113,12 +113,22 @@ namespace AndroidHost
 		{
 			NoDialog();
 			var line = Find(target);
-			// A list item takes the tap of the view under the finger: its text's nearest tappable view.
+			// A list item takes the tap of the view under the finger: its text's nearest tappable view;
+			// a named view without a tap of its own (a NavigationButton) lands on the button it shows.
 			var action = line.Tap ?? TapAction(line.Element)
-				?? Lines(true).Where(l => l.List != null && l.List == line.List && l.Label == line.Label && l.Element != line.Element).Select(l => TapAction(l.Element)).FirstOrDefault(a => a != null);
+				?? Lines(true).Where(l => l.List != null && l.List == line.List && l.Label == line.Label && l.Element != line.Element).Select(l => TapAction(l.Element)).FirstOrDefault(a => a != null)
+				?? (line.Element == null ? null : Descendants(line.Element).OfType<Button>().Select(b => (Action)b.SendClicked).FirstOrDefault());
 			if (action == null)
 			{
 				throw new InvalidOperationException("\"" + target + "\" can't be tapped");
+			}
+			// A disabled view or layout takes the touches on it and inside it: nothing happens.
+			for (var e = line.Element; e != null; e = e.Parent)
+			{
+				if (e is VisualElement visual && !visual.IsEnabled)
+				{
+					return;
+				}
 			}
 			Run(action);
 		}
@@ -402,6 +412,13 @@ namespace AndroidHost
 
 		readonly Dictionary<Element, Action> _itemTaps = new Dictionary<Element, Action>();
 
+		readonly Dictionary<string, int> _imageCounts = new Dictionary<string, int>();
+
+		static bool Taps(View view)
+		{
+			return view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+		}
+
 		sealed class Line
 		{
 			public string Text;
@@ -420,6 +437,7 @@ namespace AndroidHost
 		{
 			var lines = new List<Line>();
 			_itemTaps.Clear();
+			_imageCounts.Clear();
 			var pages = Platform.VisiblePages;
 			var names = new Dictionary<Element, string>();
 			foreach (var shell in pages.OfType<Shell>())
@@ -487,14 +505,19 @@ namespace AndroidHost
 					break;
 				case Button b:
 					label = b.Text;
-					text = "[" + b.Text + "]" + (name == null ? "" : " #" + name);
+					// A control's own button (a NavigationButton's) shows the control's name.
+					var owner = name ?? (b.Parent?.Parent is ContentView control && names.TryGetValue(control, out var controlName) ? controlName : null);
+					text = "[" + b.Text + "]" + (owner == null ? "" : " #" + owner);
 					break;
 				case ImageButton _:
 					text = "[image]" + (name == null ? "" : " #" + name);
 					break;
-				case Image image when name == null && image.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
-					// A tappable image without a name is found by its file's name.
+				case Image image when name == null && (Taps(image) || image.Parent is ContentView holder && Taps(holder)):
+					// A tappable image (or one a tappable view holds) without a name is found by its
+					// file's name, numbered from its second on the screen: ic_edit.png (2).
 					label = (image.Source as FileImageSource)?.File;
+					_imageCounts[label ?? ""] = _imageCounts.TryGetValue(label ?? "", out var count) ? count + 1 : 1;
+					label += count > 0 ? " (" + (count + 1) + ")" : "";
 					text = "[image] " + label;
 					break;
 				case Entry e:
@@ -665,6 +688,12 @@ namespace AndroidHost
 
 		static string NameOf(Element element, Dictionary<Element, string> names)
 		{
+			// The page's x:Name comes first: a control named in its own XAML (x:Name="this") keeps
+			// that StyleId.
+			if (names.TryGetValue(element, out var name))
+			{
+				return name;
+			}
 			if (!string.IsNullOrEmpty(element.StyleId))
 			{
 				return element.StyleId;
@@ -673,7 +702,7 @@ namespace AndroidHost
 			{
 				return element.AutomationId;
 			}
-			return names.TryGetValue(element, out var name) ? name : null;
+			return null;
 		}
 
 		/// <summary>

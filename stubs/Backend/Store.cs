@@ -1,7 +1,9 @@
 // Stand-in for the backend's storage: what the app sends, kept in memory, plus the seed reference data.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -268,7 +270,7 @@ namespace Backend
 
         public Store()
         {
-            using var stream = typeof(Store).Assembly.GetManifestResourceStream("seed.json");
+            using var stream = File.OpenRead(typeof(Store).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "SeedFile").Value);
             Seed = JsonSerializer.Deserialize<Seed>(stream, new JsonSerializerOptions(JsonSerializerDefaults.Web));
         }
 

@@ -153,6 +153,9 @@ namespace BeldaRo.Tests
             Assert.Contains("== IDInformationPage ==", phone.Do("tap Nombre completo", "tap Datos de identificación – Usuario"));
             phone.Do("back", "type NameEntry Anita", "tap Guardar cambios");
             Assert.Equal("Anita", Backend.BackendServer.Store.Users[email].Profile["firstName"]?.ToString());
+            phone.Do("tap Enviar documentos", "pick IdTypePicker Passport", "type IdNumberEntry P7654321");
+            Assert.Contains("== ManageProfilePage ==", phone.Do("tap NextBtn", "answer Aceptar"));
+            Assert.Equal("P7654321", Assert.Single(Backend.BackendServer.Store.Users[email].Documents)["IdNumber"]?.ToString());
             Assert.Contains("== EditSenderAddressPage ==", phone.Do("tap Dirección"));
         }
 
@@ -174,26 +177,23 @@ namespace BeldaRo.Tests
         }
 
         [Fact]
-        public void ManageRecipientsEditsNamePhoneAndAddress()
+        public void ManageRecipientsEditsNamePhoneAndAddressThenDeletes()
         {
             var phone = Phone.SignedIn(out var email);
             AddTransfer(email, "Maria", DateTime.Now.AddDays(-1));
             var recipient = Backend.BackendServer.Store.Users[email].Recipients[0];
 
             Assert.Contains("- Maria Perez", phone.Do("tap RecipientsLabel"));
-            // The edit icons' taps (images without text on the host's screen).
-            OnPage<BeldaRo.ViewModels.RecipientsViewModel>(vm => vm.EditRecipientCommand.Execute(recipient.RecipientId));
-            phone.Do("");
-            OnPage<BeldaRo.ViewModels.EditRecipientViewModel>(vm => vm.EditRecipientNameCommand.Execute(vm.CurrentRecipient));
-            phone.Do("", "type Last1Entry Gomez", "tap Guardar cambios");
-            OnPage<BeldaRo.ViewModels.EditRecipientViewModel>(vm => vm.EditRecipientPhoneCommand.Execute(vm.CurrentRecipient));
-            phone.Do("", "tap CheckPhone", "pick StatePicker Nuevo Leon", "type StreetAddressEntry Calle 9", "tap Guardar cambios");
+            phone.Do("tap ic_edit.png", "tap ic_edit.png", "type Last1Entry Gomez", "tap Guardar cambios");
+            phone.Do("tap ic_edit.png (3)", "tap CheckPhone", "pick StatePicker Nuevo Leon", "type StreetAddressEntry Calle 9", "tap Guardar cambios");
             var list = phone.Do("tap Guardar cambios");
 
             Assert.Contains("- Maria Gomez", list);
             Assert.Equal("Gomez", recipient.Fields["Last1"]?.ToString());
             Assert.Equal("", recipient.Fields["Phone"]?.ToString());
             Assert.Equal("Monterrey", recipient.Fields["City"]?.ToString());
+            Assert.DoesNotContain("Maria Gomez", phone.Do("tap ic_edit.png", "tap Eliminar", "answer Aceptar"));
+            Assert.Empty(Backend.BackendServer.Store.Users[email].Recipients);
         }
 
         [Fact]
@@ -215,15 +215,6 @@ namespace BeldaRo.Tests
             var phone = Phone.SignedIn(out _);
 
             Assert.Contains("== NotificationsPage ==", phone.Do("tap cancelButton"));
-        }
-
-        /// <summary>
-        /// Runs an action on the shown page's view model on the main thread, as a tap on a
-        /// text-less image of that page does.
-        /// </summary>
-        static void OnPage<T>(Action<T> action)
-        {
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() => action((T)Xamarin.Forms.Shell.Current.CurrentPage.BindingContext));
         }
 
         /// <summary>

@@ -163,6 +163,8 @@ namespace BeldaRo.Tests
         {
             var phone = AtPayment(1, out _, 600);
             PayByBank(phone);
+            // Send stays disabled until the terms are accepted.
+            Assert.Contains("== SummaryPage ==", phone.Do("tap NextBtn2"));
             var result = phone.Do("tap acceptCheck", "tap NextBtn2");
             Assert.Contains("== TransferOnHoldPage ==", result);
             Assert.Contains("Tu transferencia está retenida para revisión.", result);
