@@ -22,6 +22,9 @@ namespace BeldaRo.Views
             InitializeComponent();
             ((MoreViewModel)this.BindingContext).Navigation = this.Navigation;
             AttachEventhandlers();
+            // The shell takes white with the theme blue once, at construction; leaving restores it.
+            Shell.SetBackgroundColor(AppShell.Current, Color.White);
+            Shell.SetForegroundColor(AppShell.Current, (Color)Xamarin.Forms.Application.Current.Resources["Blue"]);
         }
         void UpdateControls(object s = null)
         {
@@ -138,6 +141,8 @@ namespace BeldaRo.Views
             // This pairs with the Subscribe in Appearing and keeps the page from refreshing labels
             // while it is off screen.
             MessagingCenter.Unsubscribe<string>("FromAllPages", "ChangeLanguage");
+            Shell.SetBackgroundColor(AppShell.Current, Color.FromRgba(0, 104, 183, 0.1));
+            Shell.SetForegroundColor(AppShell.Current, Color.FromRgba(0, 104, 183, 1));
         }
         private async void Switch_Toggled(object sender, ToggledEventArgs e)
         {
