@@ -211,6 +211,16 @@ namespace BeldaRo.ViewModels
             }
         }
 
+        /// <summary>
+        /// The hardware back key goes the Back button's way and returns true, so the page is not
+        /// popped a second time.
+        /// </summary>
+        public bool OnBackPressed()
+        {
+            BackCommandExecute();
+            return true;
+        }
+
         public async void NextCommandExecute()
         {
             try

@@ -10,8 +10,6 @@ namespace BeldaRo.Views
 {
     public partial class PickupLocationPage : ContentPage, IBackPage
     {
-        public static string TAG = "PickupLocationPage";
-
         /// <summary>
         /// Returning true keeps the page on screen; when the view model is bound, its result alone
         /// decides, so the default back navigation never runs.
