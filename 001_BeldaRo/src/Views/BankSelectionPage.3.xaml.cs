@@ -11,14 +11,9 @@ namespace BeldaRo.Views
 {
 	public partial class BankSelectionPage : ContentPage, IBackPage
 	{
-        public BankSelectionPage ()
-		{
-			InitializeComponent ();
-
-            In.IsVisible = false;
-            testingMethod();
-		}
-
+        /// <summary>
+        /// Fades the bank list in from the opacity 0 that BankSelectionPage.xaml gives it.
+        /// </summary>
         public async void testingMethod()
         {
             await In.FadeTo(1, 503);
