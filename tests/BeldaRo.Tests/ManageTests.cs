@@ -86,11 +86,13 @@ namespace BeldaRo.Tests
             phone.Do("tap Más", "tap Avisos legales");
             Assert.Contains("[opens] browser", console.ToString());
             Assert.Contains("legal-notices", console.ToString());
+            Assert.Equal(Xamarin.Forms.Color.White, Xamarin.Forms.Shell.GetBackgroundColor(Xamarin.Forms.Shell.Current));
 
 
             phone.Do("tap Cerrar sesión");
             var home = phone.Do("answer Sí");
             Assert.Contains("SignInOrSignUpButton", home);
+            Assert.Equal(Xamarin.Forms.Color.FromRgba(0, 104, 183, 0.1), Xamarin.Forms.Shell.GetBackgroundColor(Xamarin.Forms.Shell.Current));
         }
 
         [Fact]
@@ -122,10 +124,12 @@ namespace BeldaRo.Tests
             var phone = Phone.SignedIn(out _);
             var console = CaptureConsole();
 
-            phone.Do("tap Transferencias", "tap Label_Help2", "tap Ver preguntas frecuentes", "tap Llámanos", "tap Escríbenos");
+            phone.Do("tap Transferencias", "tap Label_Help2", "tap Llámanos", "tap Ver preguntas frecuentes", "tap Label_Help2", "tap Escríbenos");
             Assert.Contains("[opens] browser", console.ToString());
             Assert.Contains("[opens] phone dialer", console.ToString());
             Assert.Contains("[opens] email to", console.ToString());
+            Assert.Contains("== TransfersPage ==", phone.Do("tap Label_Help2", "tap closeImage"));
+            Assert.Contains("[opens] https://play.google.com/store/apps/details?id=", console.ToString());
         }
 
         [Fact]

@@ -112,7 +112,8 @@ namespace BeldaRo.Tests
 
             Assert.Contains("Luis Gomez", AmountThenNext(phone, true));
             Assert.Contains("== RecipientBankPage ==", phone.Do("tap Luis Gomez"));
-            Assert.Contains("== SelectPaymentMethodPage ==", phone.Do("tap 12345678"));
+            Assert.Contains("- BETTER RATE | Banco del Sol | Tipo de cambio: 17.1182", phone.Do("tap Nueva cuenta del destinatario"));
+            Assert.Contains("== SelectPaymentMethodPage ==", phone.Do("back", "tap 12345678"));
 
             var prep = PrepOf(email);
             Assert.Equal(3, prep.TranTypeId);

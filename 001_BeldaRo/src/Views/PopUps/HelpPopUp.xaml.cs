@@ -89,6 +89,8 @@ namespace BeldaRo.Views.PopUps
 
         async void FAQTapped(object sender, System.EventArgs e)
         {
+            // The popup closes before the link opens.
+            Dismiss(null);
             var url = string.Empty;
             // This uses the same test as the language toggle, so only "en-US" opens the English
             // FAQ and every other value opens the Spanish one.
@@ -115,6 +117,7 @@ namespace BeldaRo.Views.PopUps
 
         private async void EmailTapped(object sender, System.EventArgs e)
         {
+            Dismiss(null);
             var subject = "";
             var body = "";
             await Email.ComposeAsync(subject, body, "support@moneytransfer.example");
@@ -122,7 +125,19 @@ namespace BeldaRo.Views.PopUps
 
         private void TapGestureRecognizer_Tapped_1(object sender, System.EventArgs e)
         {
+            // Steps run in a fixed order: the closed event is sent first, then the popup closes,
+            // and only then is the rating asked for.
+            Analytics.TrackEvent($"{TAG}-Closed");
             Dismiss(null);
+            Rate();
+        }
+
+        /// <summary>
+        /// Asks for a rating: opens the app's page in the store, where it is rated.
+        /// </summary>
+        private async void Rate()
+        {
+            await Helpers.OpenStore.OpenStoreForUpdate();
         }
     }
 }
