@@ -134,9 +134,9 @@ namespace BeldaRo.ViewModels
                         }
                         else
                         {
-                            PhoneBKChecked = string.IsNullOrEmpty(ValidateAdditionalRecipientInfoOutput.RecipientDetails.Phone);
+                            PhoneBKChecked = string.IsNullOrEmpty(ValidateAdditionalRecipientInfoOutput.RecipientDetails.Phone) && string.IsNullOrWhiteSpace(CurrentRecipient.Phone);
                             CurrentRecipient.PhoneNotAvailable = string.IsNullOrEmpty(ValidateAdditionalRecipientInfoOutput.RecipientDetails.Phone);
-                            CurrentRecipient.Phone = ValidateAdditionalRecipientInfoOutput.RecipientDetails.Phone;
+                            CurrentRecipient.Phone = string.IsNullOrWhiteSpace(ValidateAdditionalRecipientInfoOutput.RecipientDetails.Phone) ? CurrentRecipient.Phone : ValidateAdditionalRecipientInfoOutput.RecipientDetails.Phone;
                         }
                         if (!AppShell.fieldsToShow.ShowAddress && string.IsNullOrEmpty(ValidateAdditionalRecipientInfoOutput.RecipientDetails.Address) && ShowCheckAddress)
                         {
