@@ -206,16 +206,16 @@ namespace BeldaRo.ViewModels
                                 switch (SqlData.TranTypeId)
                                 {
                                     case 1://cash
-                                        // Delivery type "W" (any case) opens the home-delivery
-                                        // form; every other value opens cash pickup. A null
+                                        // Delivery type "W" (any case) opens the cash-pickup
+                                        // form; every other value opens home delivery. A null
                                         // DeliveryType throws and is caught.
                                         if (SqlData.DeliveryType.ToUpper().Equals("W"))
                                         {
-                                            await Navigation.PushAsync(new CashPickupHomeDeliveryPage(isCashPickup: false, fromValidateInfo: false, shortcut: false));
+                                            await Navigation.PushAsync(new CashPickupHomeDeliveryPage(isCashPickup: true, fromValidateInfo: false, shortcut: false));
                                         }
                                         else
                                         {
-                                            await Navigation.PushAsync(new CashPickupHomeDeliveryPage(isCashPickup: true, fromValidateInfo: false, shortcut: false));
+                                            await Navigation.PushAsync(new CashPickupHomeDeliveryPage(isCashPickup: false, fromValidateInfo: false, shortcut: false));
                                         }
                                         break;
                                     case 3://bank
