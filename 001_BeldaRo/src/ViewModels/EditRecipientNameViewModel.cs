@@ -78,13 +78,14 @@ namespace BeldaRo.ViewModels
 
         /// <summary>
         /// Uses the recipient passed in; without one, the transfer's recipient when fixing
-        /// validated info, else an empty new recipient.
+        /// validated info, else (also from the summary's Edit, which opens it to add one) an
+        /// empty new recipient.
         /// </summary>
         public async void LoadReceiverDetails(RecipientUpdateInput recipient)
         {
             try
             {
-                if (recipient == null && FromValidateInfo)
+                if (recipient == null && FromValidateInfo && !AppShell.SummaryEdit)
                 {
                     var sqlData = await GetSqlData();
                     if (sqlData != null && !string.IsNullOrWhiteSpace(sqlData.RecipientInfo))
@@ -256,6 +257,8 @@ namespace BeldaRo.ViewModels
                     RecipientId = Convert.ToInt64(added.RecipientId)
                 });
                 MessagingCenter.Send(this, "reload");
+                // One added from the summary's Edit goes through the next steps as in a new transfer.
+                AppShell.SummaryEdit = false;
 
                 // Same next step as choosing a saved recipient (RecipientsViewModel).
                 switch (sqlData.TranTypeId)
