@@ -111,10 +111,10 @@ namespace BeldaRo.ViewModels.Confirmation
             UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
             try
             {
-                // Unlike the confirmation screen, this asks for page 100000 and tracks only the
+                // Unlike the confirmation screen, this asks for one page of up to 100000 and tracks only the
                 // error. It shows no alert on failure and handles no ApiException on its own.
                 var result = await RestApiClient.SendersApiService.GetTransfers(
-                    SendTokenApps, Preferences.Get("BearerToken", ""), PageSize: null, From: DateTime.Now.ToString("yyyy-MM-dd"), To: null, PageIndex: 100000, OrderBy: "WireDateTime", languageid: Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    SendTokenApps, Preferences.Get("BearerToken", ""), PageSize: 100000, From: DateTime.Now.ToString("yyyy-MM-dd"), To: null, PageIndex: null, OrderBy: "WireDateTime", languageid: Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
 
                 var listado = new ObservableCollection<TransferViewModel>();
 
