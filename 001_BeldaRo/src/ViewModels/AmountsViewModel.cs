@@ -179,9 +179,9 @@ namespace BeldaRo.ViewModels
                                         "YOUR_API_KEY",
                                         OriAmount.ToString(),
                                         null,
-                                        languageId,
-                                        null,
-                                        1);
+                                        SqlData.SenderPaymentMethodId == 0 ? (int?)null : SqlData.SenderPaymentMethodId,
+                                        string.IsNullOrEmpty(SqlData.AgPayerCode) ? null : SqlData.AgPayerCode,
+                                        languageId);
                         }
                         else if (DestAmount != null && DestAmount > 0 && OriAmount == null)
                         {
@@ -199,9 +199,9 @@ namespace BeldaRo.ViewModels
                                         "YOUR_API_KEY",
                                         null,
                                         DestAmount.ToString(),
-                                        languageId,
-                                        null,
-                                        1);
+                                        SqlData.SenderPaymentMethodId == 0 ? (int?)null : SqlData.SenderPaymentMethodId,
+                                        string.IsNullOrEmpty(SqlData.AgPayerCode) ? null : SqlData.AgPayerCode,
+                                        languageId);
                         }
                         else
                         {
@@ -220,9 +220,9 @@ namespace BeldaRo.ViewModels
                                         "YOUR_API_KEY",
                                         OriAmount > 0 ? OriAmount.ToString() : "1",
                                         null,
-                                        languageId,
-                                        null,
-                                        1);
+                                        SqlData.SenderPaymentMethodId == 0 ? (int?)null : SqlData.SenderPaymentMethodId,
+                                        string.IsNullOrEmpty(SqlData.AgPayerCode) ? null : SqlData.AgPayerCode,
+                                        languageId);
                         }
 
                         if (FeeRates_Output != null)
