@@ -19,12 +19,14 @@ namespace BeldaRo.Views
     public partial class SummaryPage : ContentPage
     {
         /// <summary>
-        /// The view model comes from the XAML; the page hands it its Navigation.
+        /// The view model comes from the XAML; the page hands it its Navigation. The labels that
+        /// need the transfer's data are filled again once its recipient has loaded.
         /// </summary>
         public SummaryPage()
         {
             InitializeComponent();
             ((SummaryViewModel)BindingContext).Navigation = Navigation;
+            ((SummaryViewModel)BindingContext).PropertyChanged += (s, e) => { if (e.PropertyName == nameof(SummaryViewModel.RecipientDetail)) UpdateControls(); };
         }
 
         protected override void OnAppearing()
@@ -51,7 +53,7 @@ namespace BeldaRo.Views
         {
             try
             {               
-                header.Title = AppResources.Accessibility_TransferSummary_SummaryHint;
+                header.Title = AppResources.Transfer_ConfirmationStepTitle;
                 // header1 is cleared so that only the main header shows a title on this page.
                 header1.Title = "";
                 header.TextToShow = AppResources.Cancel;
