@@ -121,6 +121,13 @@ namespace Backend
 
         private static bool Is(string a, string b) => string.Equals(a?.Trim(), b?.Trim(), StringComparison.OrdinalIgnoreCase);
 
+        /// <summary>A message in the request's language: English for LanguageId 1, else Spanish.</summary>
+        private static string Say(HttpContext c, string english, string spanish) => Is(c.Request.Headers["LanguageId"], "1") ? english : spanish;
+
+        private static string BadCode(HttpContext c) => Say(c, "The verification code is not valid.", "El código de verificación no es válido.");
+
+        private static string BadZip(HttpContext c) => Say(c, "Enter a 5-digit ZIP code.", "Ingresa un código postal de 5 dígitos.");
+
         private static object Page<T>(IEnumerable<T> all, int size, int index)
         {
             var list = all.ToList();
@@ -207,7 +214,7 @@ namespace Backend
         private static void MapUser(WebApplication app, RouteGroupBuilder auth, Store store)
         {
             app.MapGet("/user/api/password/requirements", () => J(store.Seed.PasswordRequirements));
-            app.MapGet("/user/api/phone/requirements", () => J(store.Seed.PhoneRequirements));
+            app.MapGet("/user/api/phone/requirements", (HttpContext c) => J(store.Seed.PhoneRequirements.Select(r => new { countryName = S(r.AsObject(), "countryName"), phoneRequirementsMessage = Say(c, S(r.AsObject(), "phoneRequirementsMessage"), S(r.AsObject(), "phoneRequirementsMessageEs")), phoneRegEx = S(r.AsObject(), "phoneRegEx") })));
             app.MapGet("/user/api/auth/validateemail", (HttpContext c) => J(new { email = Q(c, "Email"), exists = store.Users.ContainsKey(Q(c, "Email")) }));
 
             app.MapPost("/user/api/registration/validate", async (HttpContext c) =>
@@ -219,13 +226,13 @@ namespace Backend
                     var v = S(b, key);
                     if (!string.IsNullOrEmpty(v) && !Regex.IsMatch(v.Trim(), key == "SecondLastName" ? @"^[\p{L} '.-]*$" : @"^[\p{L} '.-]+$"))
                     {
-                        errors[field] = new[] { "InvalidName" };
+                        errors[field] = new[] { Say(c, "Use letters only in the name.", "Usa solo letras en el nombre.") };
                     }
                 }
                 // Each sign-up step sends the fields of the other steps empty: those are not checked.
                 if (S(b, "Zip") is string zip && zip != "" && !Regex.IsMatch(zip, @"^\d{5}$"))
                 {
-                    errors["zip"] = new[] { "InvalidZipCode" };
+                    errors["zip"] = new[] { BadZip(c) };
                 }
                 return errors.Count > 0 ? Results.Json(new { message = "Validation errors", errors }, statusCode: 400) : J(new { validationsOk = true });
             });
@@ -255,7 +262,7 @@ namespace Backend
                 var p = store.TakeCode(S(b, "TransactionId"), S(b, "VerificationCode"), "register");
                 if (p == null)
                 {
-                    return Error("verificationCode", "InvalidVerificationCode");
+                    return Error("verificationCode", BadCode(c));
                 }
                 var u = new User { Email = p.Email, Password = S(p.Data, "Password"), SenderId = store.NextId() };
                 SetProfile(u, p.Data, ("firstName", "FirstName"), ("last1", "Last1"), ("last2", "Last2"), ("address", "Address"), ("country", "Country"), ("state", "State"), ("city", "City"), ("zip", "ZipCode"), ("phone", "CellPhone"));
@@ -284,7 +291,7 @@ namespace Backend
                 var p = store.TakeCode(S(b, "TransactionId"), S(b, "VerificationCode"), "login");
                 if (p == null || !store.Users.TryGetValue(p.Email, out var u))
                 {
-                    return Error("verificationCode", "InvalidVerificationCode");
+                    return Error("verificationCode", BadCode(c));
                 }
                 if (Is(S(b, "IsTrustedDevice"), "true"))
                 {
@@ -306,7 +313,7 @@ namespace Backend
                 var p = store.TakeCode(S(b, "TransactionId"), S(b, "VerificationCode"), "reset");
                 if (p == null)
                 {
-                    return Error("verificationCode", "InvalidVerificationCode");
+                    return Error("verificationCode", BadCode(c));
                 }
                 var transactionId = Guid.NewGuid().ToString();
                 store.Codes[transactionId] = new Pending { Purpose = "newpassword", Email = p.Email };
@@ -779,11 +786,11 @@ namespace Backend
                 var u = U(c);
                 if (S(b, "VerificationCode") != null && store.TakeCode(S(b, "transactionId"), S(b, "VerificationCode"), "profile") == null)
                 {
-                    return Error("verificationCode", "InvalidVerificationCode");
+                    return Error("verificationCode", BadCode(c));
                 }
                 if (S(b, "Zip") is string zip && zip != "" && !Regex.IsMatch(zip, @"^\d{5}$"))
                 {
-                    return Error("zip", "InvalidZipCode");
+                    return Error("zip", BadZip(c));
                 }
                 SetProfile(u, b, ProfileKeys);
                 return J(ProfileOf(u));
@@ -831,7 +838,7 @@ namespace Backend
                 }
                 if (!card && !Regex.IsMatch(S(b, "AbaCode") ?? "", @"^\d{9}$"))
                 {
-                    return Error("abaCode", "InvalidAbaCode");
+                    return Error("abaCode", Say(c, "Enter the 9-digit routing number.", "Ingresa el número de ruta de 9 dígitos."));
                 }
                 if (u.PaymentMethods.Any(m => m.SenderPaymentMethodId == type && m.FourDigits == digits))
                 {
