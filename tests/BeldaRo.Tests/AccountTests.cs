@@ -69,7 +69,7 @@ namespace BeldaRo.Tests
             var phone = OnPasswordPage(out var email);
             Assert.Contains("enviado al correo: " + email, phone.Do("type passwordEntry " + Phone.Password, "tap Siguiente"));
             Assert.Contains("Código numérico incorrecto", phone.Do("type codeEntry 12", "tap Siguiente"));
-            Assert.Contains("InvalidVerificationCode", phone.Do("type codeEntry 000000", "tap Siguiente"));
+            Assert.Contains("El código de verificación no es válido.", phone.Do("type codeEntry 000000", "tap Siguiente"));
 
             // Resend is offered only once the 30 s countdown has run out; the new code signs in.
             var first = Phone.Code(email);
@@ -93,7 +93,7 @@ namespace BeldaRo.Tests
             Assert.Contains("100 Main Street, Dallas, TX, USA", phone.Do("type cityEntry 100 Main"));
             Assert.Contains("#ZipEntry: 75201", phone.Do("tap 100 Main Street"));
             phone.Do("tap Siguiente", "type phoneEntry 2145550100");
-            Assert.Contains("Enter a 10-digit US phone number.", phone.Do("type phoneEntry 123", "tap Siguiente"));
+            Assert.Contains("Ingresa un número de teléfono de EE. UU. de 10 dígitos.", phone.Do("type phoneEntry 123", "tap Siguiente"));
             Assert.Contains("== TwoFactorPage ==", phone.Do("type phoneEntry 2145550100", "tap Siguiente"));
             phone.Do("type codeEntry " + Phone.Code(email), "tap Siguiente");
 

@@ -57,7 +57,7 @@ namespace BeldaRo.Tests
             phone.Do("tap Más", "tap L2", "tap Nombre completo", "type NameEntry Ana1");
             var popup = phone.Do("tap Guardar cambios");
             Assert.Contains("Atención", popup);
-            Assert.Contains("InvalidName", popup);
+            Assert.Contains("Usa solo letras en el nombre.", popup);
             Assert.Contains("== EditSenderNamePage ==", phone.Do("tap OK"));
             Assert.Equal("Ana", Backend.BackendServer.Store.Users[email].Profile["firstName"]?.ToString());
         }

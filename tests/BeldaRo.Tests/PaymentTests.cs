@@ -71,13 +71,24 @@ namespace BeldaRo.Tests
             phone.Do(BankForm);
             phone.Do("tap _switchNitendo");
 
-            Assert.Contains("== SummaryPage ==", phone.Do("tap Siguiente"));
+            var summary = phone.Do("tap Siguiente").Replace("\r", "");
+            Assert.Contains("== SummaryPage ==", summary);
+            Assert.Contains("Confirmación", summary);
+            Assert.Contains("Monto\n100.0", summary);
+            Assert.Contains("Enviando a\n1711.82", summary);
+            Assert.Contains("Tipo de cambio: 17.1182\nImpuesto sobre la comisión\n0\nComisión total\n3.99", summary);
+            Assert.Contains("Efectivo\nPunto de retiro", summary);
+            Assert.Contains("Editar\nCuenta bancaria", summary);
             var method = Assert.Single(user.PaymentMethods);
             Assert.Equal(1, method.SenderPaymentMethodId);
             Assert.Equal("111000025", method.Input["AbaCode"]?.ToString());
             Assert.Equal("2", method.Input["AccountType"]?.ToString());
             Assert.Equal(method.Id, Prep.PaymentMethodId);
-            phone.Do("tap cancelButton");
+
+            // A new recipient from the summary's Edit is added, and the transfer goes on with it.
+            Assert.Contains("== CashPickupHomeDeliveryPage ==", phone.Do("tap L10", "tap Nuevo destinatario", "type NameEntry Rosa", "type Last1Entry Diaz", "tap Siguiente"));
+            Assert.Equal("Luis Perez|Rosa Diaz", string.Join("|", user.Recipients.ConvertAll(r => r.FullName)));
+            Assert.Equal(user.Recipients[1].RecipientId, Prep.RecipientId);
         }
 
         [Fact]
@@ -87,7 +98,8 @@ namespace BeldaRo.Tests
             Assert.Contains("Puedes enviar hasta 2999.00 USD más en 30 días.", PayByBank(phone));
             phone.Do("tap Modificar", "answer Cambiar monto*");
             Assert.Contains("== SummaryPage ==", phone.Do("type OriginAmount 400", "tap Guardar"));
-            Assert.Equal(400, Prep.Quote.OriAmount);
+            var quote = Backend.BackendServer.Store.Price("MEX", "MXN", 1, "MX-0001", 1, 400, null, null);
+            Assert.Equal((400, quote.Rate, quote.Fee), (Prep.Quote.OriAmount, Prep.Quote.Rate, Prep.Quote.Fee));
             phone.Do("tap cancelButton");
 
             phone = AtPayment(1, out _, 3500);
@@ -166,7 +178,11 @@ namespace BeldaRo.Tests
             var result = phone.Do("tap acceptCheck", "tap NextBtn2");
             Assert.Contains("== TransferOnHoldPage ==", result);
             Assert.Contains("Tu transferencia está retenida para revisión.", result);
-            phone.Do("tap cancelButton");
+            var details = phone.Do("tap ViewReceipsstBtn");
+            Assert.Contains("== TransferDetails ==", details);
+            Assert.Contains("Fecha\n" + DateTime.Now.ToString("MMM dd", new System.Globalization.CultureInfo("es-MX")).ToUpper() + "\n", details.Replace("\r", ""));
+            Assert.Contains("Cualquier sucursal", details);
+            Assert.DoesNotContain("Cuenta\n", details.Replace("\r", ""));
         }
 
         /// <summary>

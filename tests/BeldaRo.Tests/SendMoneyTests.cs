@@ -118,6 +118,11 @@ namespace BeldaRo.Tests
             Assert.Equal(3, prep.TranTypeId);
             Assert.Equal(luis.RecipientId, prep.RecipientId);
             Assert.Equal(luis.BankAccounts[0].AccountId, prep.BankAccountId);
+
+            // For cash pickup the saved recipient goes on to the pickup city and then its branches.
+            phone.Do("tap cancelButtonLabel", "type OriginAmount 100", "tap Siguiente");
+            Assert.Contains("Retiro en efectivo", phone.Do("tap Luis Gomez"));
+            Assert.Contains("== PickupLocationPage ==", phone.Do("type cityEntry Guadal", "tap Guadalajara, Jalisco", "tap Banco del Sol"));
         }
 
         [Fact]
@@ -145,10 +150,10 @@ namespace BeldaRo.Tests
             screen = phone.Do("tap Siguiente");
             Assert.Contains("== RecipientAdditionalInfoPage ==", screen);
             Assert.Contains("== RecipientAdditionalInfoPage ==", phone.Do("pick StatePicker Jalisco", "pick CityPicker Zapopan", "tap Siguiente"));
-            Assert.Contains("== SelectPaymentMethodPage ==", phone.Do("tap CheckPhone", "tap Siguiente"));
+            Assert.Contains("== SelectPaymentMethodPage ==", phone.Do("type PhoneEntry 3312345678", "tap Siguiente"));
             var maria = BackendServer.Store.Users[email].Recipients.Single();
             Assert.Equal(maria.RecipientId, prep.RecipientId);
-            Assert.Equal("Zapopan", maria.F("City"));
+            Assert.Equal(("Zapopan", "3312345678"), (maria.F("City"), maria.F("Phone")));
         }
 
         [Fact]
