@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using BeldaRo.Controls;
 using BeldaRo.ViewModels;
+using BeldaRo.Views.Interface;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.PlatformConfiguration;
@@ -10,7 +12,7 @@ using Xamarin.Forms.Xaml;
 namespace BeldaRo.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class NotificationsPage : ContentPage
+    public partial class NotificationsPage : ContentPage, IBackPage
     {
         public NotificationsPage()
         {
@@ -56,5 +58,26 @@ namespace BeldaRo.Views
             L1.Text = Localization.AppResources.Notifications_Empty;
             L2.Text = Localization.AppResources.Notifications_Label_Alert;
         }
+
+        #region IBackPage
+        /// <summary>
+        /// Both flags false: the shell leaves back to executeGoBack, which closes the page as the
+        /// header's close does.
+        /// </summary>
+        public Dictionary<string, bool> isDefaultGoBack()
+        {
+            var property = new Dictionary<string, bool>
+            {
+                { "defaultGoBack", false },
+                { "exceptionGoBack", false }
+            };
+            return property;
+        }
+
+        public void executeGoBack()
+        {
+            ((NotificationsViewModel)BindingContext).BackCommand.Execute(null);
+        }
+        #endregion
     }
 }
