@@ -12,7 +12,7 @@ namespace BeldaRo.CustomForms
         Action<string> action;
 
         public static readonly BindableProperty UriProperty =
-            BindableProperty.Create(nameof(Uri), typeof(string), typeof(CustomWebView), null);
+            BindableProperty.Create(nameof(Uri), typeof(string), typeof(CustomWebView), null, propertyChanged: OnUriChanged);
 
         public static readonly BindableProperty ForReceiptProperty =
             BindableProperty.Create(nameof(ForReceipt), typeof(bool), typeof(CustomWebView), false);
@@ -27,6 +27,17 @@ namespace BeldaRo.CustomForms
         {
             get { return (bool)GetValue(ForReceiptProperty); }
             set { SetValue(ForReceiptProperty, value); }
+        }
+
+        /// <summary>
+        /// The local page that Uri names is a resource of the app (chat.html); its HTML is shown.
+        /// </summary>
+        static void OnUriChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            using (var reader = new System.IO.StreamReader(typeof(CustomWebView).Assembly.GetManifestResourceStream((string)newValue)))
+            {
+                ((CustomWebView)bindable).Source = new HtmlWebViewSource { Html = reader.ReadToEnd() };
+            }
         }
 
         public void RegisterAction(Action<string> callback)

@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using Xamarin.Forms;
 using Acr.UserDialogs;
+using BeldaRo.Views.Interface;
 
 namespace BeldaRo.Views
 {
-    public partial class ErrorPage : ContentPage
+    public partial class ErrorPage : ContentPage, IBackPage
     {
         public ErrorPage()
         {
@@ -57,5 +59,31 @@ namespace BeldaRo.Views
 
         // Update Language Controls.
         void UpdateControls(object s = null) { }
+
+        void Close_Tapped(object sender, EventArgs e)
+        {
+            executeGoBack();
+        }
+
+        #region IBackPage
+        /// <summary>
+        /// Both flags false: the shell leaves back to executeGoBack, which leaves the chat as its
+        /// close does.
+        /// </summary>
+        public Dictionary<string, bool> isDefaultGoBack()
+        {
+            var property = new Dictionary<string, bool>
+            {
+                { "defaultGoBack", false },
+                { "exceptionGoBack", false }
+            };
+            return property;
+        }
+
+        public async void executeGoBack()
+        {
+            await Shell.Current.GoToAsync("..");
+        }
+        #endregion
     }
 }

@@ -30,5 +30,10 @@ namespace BeldaRo.Views.PopUps
                 Dismiss(null);
             });
         }
+
+        void Close_Tapped(object sender, System.EventArgs e)
+        {
+            Dismiss(null);
+        }
     }
 }
