@@ -30,6 +30,7 @@ namespace BeldaRo.ViewModels
         public Command EditPhoneCommand { get; set; }
         public Command SubmitDocumentsCommand { get; set; }
         public Command LoadCommand { get; set; }
+        public Command UpdateProfileCommand { get; set; }
         private bool executePatchAllowNotificationsAsync;
 
         private bool hasAllowNotifications;
@@ -99,6 +100,7 @@ namespace BeldaRo.ViewModels
             EditPhoneCommand = new Command<ProfileOutput>((ProfileOutput parameter) => EditPhoneCommandExecute(parameter));
             SubmitDocumentsCommand = new Command(() => SubmitDocumentsCommandExecute());
             LoadCommand = new Command(Load);
+            UpdateProfileCommand = new Command(() => UpdateProfileCommandExecute());
         }
 
         /// <summary>
@@ -458,6 +460,50 @@ namespace BeldaRo.ViewModels
                 }
             }
         }
+        /// <summary>
+        /// Save: sends the profile as the page shows it, with the device language, through the
+        /// same call as the language change.
+        /// </summary>
+        public async void UpdateProfileCommandExecute()
+        {
+            using (UserDialogs.Instance.Loading(AppResources.Loading_Label, null, null, true))
+            {
+                try
+                {
+                    int langTmp = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2;
+                    var input = new BeldaRo.Data.Senders.SaveProfileInput.SaveProfileInput()
+                    {
+                        FirstName = Profile.FirstName,
+                        Last1 = Profile.Last1,
+                        Last2 = Profile.Last2,
+                        Address = Profile.Address,
+                        Country = Profile.Country,
+                        State = Profile.State,
+                        City = Profile.City,
+                        DeviceId = Plugin.DeviceInfo.CrossDeviceInfo.Current.Id,
+                        Zip = Profile.Zip,
+                        Phone = Profile.Phone,
+                        Citizenship = Profile.Citizenship,
+                        Email = Profile.Email,
+                        DefaultLanguageId = langTmp,
+                        SmsNotification = AppShell.AllowNotifications,
+                        DOB = Profile.DOB,
+                        DOBShow = Profile.DOBShow
+                    };
+
+                    var output = await SendersApiService.SetProfile(App.LOCAL_GUID, Preferences.Get("BearerToken", ""), input, langTmp);
+                    if (output != null)
+                    {
+                        Profile.SenderId = output.SenderId;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                }
+            }
+        }
+
         /// <summary>
         /// Sends the switch state together with the push token and device details.
         /// AppShell.AllowNotifications changes only after the server call succeeds.
