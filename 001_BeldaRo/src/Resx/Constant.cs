@@ -1,15 +1,20 @@
+using BeldaRo.Localization;
+
 namespace BeldaRo.Resx
 {
+    /// <summary>
+    /// Texts of the password page, read from AppResources so they follow the language.
+    /// </summary>
     public static class Constant
     {
-        public const string TimedOut = "Session timed out";
-        public const string PasswordEntry = "Password";
-        public const string ForgotYourPassword = "Forgot your password?";
-        public const string IagreeToThe = "I agree to the";
-        public const string TermsAndConditions = "Terms and Conditions";
-        public const string AllTermsAndConditionsFullName = "User Agreement and Terms and Conditions";
-        public const string IaccepttheTermsandPrivacyAgreement = "I accept the Terms and Privacy Agreement";
-        public const string Next = "Next";
-        public const string Save = "Save";
+        public static string TimedOut => AppResources.SignIn_SessionExpiredLabel;
+        public static string PasswordEntry => AppResources.SignIn_PasswordEntry_Placeholder;
+        public static string ForgotYourPassword => AppResources.SignIn_PasswordEntry_ForgotPassword;
+        public static string IagreeToThe => AppResources.SignIn_PasswordEntry_IAccept;
+        public static string TermsAndConditions => AppResources.SignIn_Password_UserAgreementAndTermsAndConditionsLabel;
+        public static string AllTermsAndConditionsFullName => AppResources.SignIn_Password_AgreementsActionSheet_UserAgreementAndTermsAndConditionsOption;
+        public static string IaccepttheTermsandPrivacyAgreement => AppResources.SignIn_PasswordEntry_IAccept;
+        public static string Next => AppResources.Common_NextButton;
+        public static string Save => AppResources.Save;
     }
 }
