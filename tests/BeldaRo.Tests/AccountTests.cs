@@ -49,6 +49,7 @@ namespace BeldaRo.Tests
         public void SignInWithPassword()
         {
             var phone = OnPasswordPage(out var email);
+            Assert.DoesNotContain("Password", phone.Text);
             Assert.Equal(BackendServer.Store.Seed.PasswordRequirements["passwordRegEx"].ToString(), AppShell.RegExForPassword);
             Assert.Contains("La contraseña no es correcta", phone.Do("type passwordEntry Wrong1234", "tap Siguiente"));
             Assert.Contains("== TwoFactorPage ==", phone.Do("type passwordEntry " + Phone.Password, "tap Siguiente"));

@@ -86,7 +86,10 @@ namespace BeldaRo.Tests
             phone.Do("tap Más", "tap Avisos legales");
             Assert.Contains("[opens] browser", console.ToString());
             Assert.Contains("legal-notices", console.ToString());
-
+            Assert.Contains("[web] Chat", phone.Do("tap Chatea con nosotros"));
+            Assert.Contains("== MorePage ==", phone.Do("tap ic_close_black"));
+            phone.Do("tap Chatea con nosotros");
+            Assert.Contains("== MorePage ==", phone.Do("back"));
 
             phone.Do("tap Cerrar sesión");
             var home = phone.Do("answer Sí");
@@ -126,6 +129,8 @@ namespace BeldaRo.Tests
             Assert.Contains("[opens] browser", console.ToString());
             Assert.Contains("[opens] phone dialer", console.ToString());
             Assert.Contains("[opens] email to", console.ToString());
+            Assert.Contains("[web] Chat", phone.Do("tap Chatea con nosotros"));
+            Assert.Contains("== TransfersPage ==", phone.Do("back"));
         }
 
         [Fact]
@@ -149,6 +154,10 @@ namespace BeldaRo.Tests
             Assert.Contains("== ManageProfilePage ==", profile);
             Assert.Contains("Ana Lopez", profile);
             Assert.Contains("(Contraseña actual)", profile);
+            Assert.Contains("Dirección\n100 Main Street", profile.Replace("\r", ""));
+            Assert.Contains("(o) Español", profile);
+            phone.Do("type postal 75202", "tap Guardar");
+            Assert.Equal("75202", Backend.BackendServer.Store.Users[email].Profile["zip"]?.ToString());
 
             Assert.Contains("== IDInformationPage ==", phone.Do("tap Nombre completo", "tap Datos de identificación – Usuario"));
             phone.Do("back", "type NameEntry Anita", "tap Guardar cambios");
@@ -212,9 +221,18 @@ namespace BeldaRo.Tests
         [Fact]
         public void HomeOpensTheNotificationsPage()
         {
-            var phone = Phone.SignedIn(out _);
+            var phone = Phone.SignedIn(out var email);
+            AddTransfer(email, "Maria", DateTime.Now.AddDays(-3));
+            AddTransfer(email, "Luis", DateTime.Now.AddDays(-1));
 
             Assert.Contains("== NotificationsPage ==", phone.Do("tap cancelButton"));
+            var home = phone.Do("back");
+            Assert.Contains("Maria Perez", home);
+            Assert.Contains("Luis Perez", home);
+            phone.Do("tap cancelButton");
+            Assert.Contains("== Inicio ==", phone.Do("tap cancelButtonLabel"));
+            // The recipients strip above shows the name alone; the transfer's line goes on.
+            Assert.Contains("== TransferDetails ==", phone.Do("tap Maria Perez |"));
         }
 
         /// <summary>

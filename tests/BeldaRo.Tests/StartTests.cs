@@ -83,8 +83,8 @@ namespace BeldaRo.Tests
         public void HomeSignedOutOffersSignInRatesAndItsEntryPoints()
         {
             var phone = Phone.Start();
-            var home = phone.Do("tap OMITIR");
-            Assert.Contains("[Inicia sesión o regístrate]", home);
+            Assert.DoesNotContain("[error]", phone.Printed("tap OMITIR"));
+            Assert.Contains("[Inicia sesión o regístrate]", phone.Text);
 
             Assert.Contains("<tab> Transferencias *", phone.Do("tap SeeMoreTransfersButton"));
             Assert.Contains("NotificationsPage", phone.Do("tap TELBEDOR", "tap cancelButton"));
