@@ -152,23 +152,52 @@ namespace BeldaRo.Tests
         }
 
         [Fact]
-        public void ManageProfileShowsTheProfileAndEditsTheName()
+        public void ChatOpensFromMoreAndFromTheHelpPopupAndCloses()
+        {
+            var phone = Phone.SignedIn(out _);
+
+            Assert.Contains("[web] Chat", phone.Do("tap Más", "tap Chatea con nosotros"));
+            Assert.Contains("== MorePage ==", phone.Do("tap ic_close_black"));
+            phone.Do("tap Chatea con nosotros");
+            Assert.Contains("== MorePage ==", phone.Do("back"));
+            Assert.Contains("[web] Chat", phone.Do("tap Transferencias", "tap Label_Help2", "tap Chatea con nosotros"));
+            Assert.Contains("== TransfersPage ==", phone.Do("back"));
+        }
+
+        [Fact]
+        public void ManageProfileShowsTheProfileAndSavesIt()
         {
             var phone = Phone.SignedIn(out var email);
-            Assert.Contains("== Inicio ==", phone.Text);
 
             var profile = phone.Do("tap Más", "tap L2");
             Assert.Contains("== ManageProfilePage ==", profile);
             Assert.Contains("Ana Lopez", profile);
             Assert.Contains("(Contraseña actual)", profile);
+            Assert.Contains("Dirección\n100 Main Street", profile.Replace("\r", ""));
+            Assert.Contains("(o) Español", profile);
+            phone.Do("type postal 75202", "tap Guardar");
+            Assert.Equal("75202", Backend.BackendServer.Store.Users[email].Profile["zip"]?.ToString());
+            Assert.Contains("== EditSenderAddressPage ==", phone.Do("tap Dirección"));
+        }
 
-            Assert.Contains("== IDInformationPage ==", phone.Do("tap Nombre completo", "tap Datos de identificación – Usuario"));
-            phone.Do("back", "type NameEntry Anita", "tap Guardar cambios");
+        [Fact]
+        public void ProfileNameIsEditedWithItsIdInformationPage()
+        {
+            var phone = Phone.SignedIn(out var email);
+
+            Assert.Contains("== IDInformationPage ==", phone.Do("tap Más", "tap L2", "tap Nombre completo", "tap Datos de identificación – Usuario"));
+            Assert.Contains("== ManageProfilePage ==", phone.Do("back", "type NameEntry Anita", "tap Guardar cambios"));
             Assert.Equal("Anita", Backend.BackendServer.Store.Users[email].Profile["firstName"]?.ToString());
-            phone.Do("tap Enviar documentos", "pick IdTypePicker Passport", "type IdNumberEntry P7654321");
+        }
+
+        [Fact]
+        public void DocumentsAreSubmittedFromTheProfile()
+        {
+            var phone = Phone.SignedIn(out var email);
+
+            phone.Do("tap Más", "tap L2", "tap Enviar documentos", "pick IdTypePicker Passport", "type IdNumberEntry P7654321");
             Assert.Contains("== ManageProfilePage ==", phone.Do("tap NextBtn", "answer Aceptar"));
             Assert.Equal("P7654321", Assert.Single(Backend.BackendServer.Store.Users[email].Documents)["IdNumber"]?.ToString());
-            Assert.Contains("== EditSenderAddressPage ==", phone.Do("tap Dirección"));
         }
 
         [Fact]
@@ -218,11 +247,25 @@ namespace BeldaRo.Tests
         }
 
         [Fact]
-        public void HomeOpensTheNotificationsPage()
+        public void HomeOpensTheNotificationsPageWhichBackAndCloseLeave()
         {
             var phone = Phone.SignedIn(out _);
 
             Assert.Contains("== NotificationsPage ==", phone.Do("tap cancelButton"));
+            Assert.Contains("== Inicio ==", phone.Do("back"));
+            phone.Do("tap cancelButton");
+            Assert.Contains("== Inicio ==", phone.Do("tap cancelButtonLabel"));
+        }
+
+        [Fact]
+        public void HomeShowsTheLastTransfersAndATapOpensTheDetails()
+        {
+            var phone = Phone.SignedIn(out var email);
+            AddTransfer(email, "Maria", DateTime.Now.AddDays(-3));
+
+            Assert.Contains("Maria Perez |", phone.Do("tap Transferencias", "tap TELBEDOR"));
+            // The recipients strip above shows the name alone; the transfer's line goes on.
+            Assert.Contains("== TransferDetails ==", phone.Do("tap Maria Perez |"));
         }
 
         /// <summary>

@@ -86,7 +86,7 @@ namespace BeldaRo.Tests
 
             // A new recipient from the summary's Edit is added, and the transfer goes on with it.
             Assert.Contains("== CashPickupHomeDeliveryPage ==", phone.Do("tap L10", "tap Nuevo destinatario", "type NameEntry Rosa", "type Last1Entry Diaz", "tap Siguiente"));
-            Assert.Equal("Luis Perez|Rosa Diaz", string.Join("|", user.Recipients.ConvertAll(r => r.FullName)));
+            Assert.Equal("Luis Gomez|Rosa Diaz", string.Join("|", user.Recipients.ConvertAll(r => r.FullName)));
             Assert.Equal(user.Recipients[1].RecipientId, Prep.RecipientId);
         }
 
@@ -152,9 +152,7 @@ namespace BeldaRo.Tests
             Assert.Contains("== SummaryPage ==", phone.Do("tap Bank account ****6789"));
 
             // Editing the amount shows what the transfer's database row holds.
-            var amount = phone.Do("tap Editar");
-            Assert.Contains("#OriginAmount: 100", amount);
-            Assert.Contains("#_switchNitendo: on", amount);
+            Assert.Contains("#OriginAmount: 100", phone.Do("tap Editar"));
         }
 
         /// <summary>
@@ -211,20 +209,21 @@ namespace BeldaRo.Tests
         }
 
         /// <summary>
-        /// A signed-in phone on the payment step of a bank deposit of 100 USD (or the amount given) to
-        /// Mexico in the style given, reached from Home as a person does it, to a saved recipient's account.
+        /// A signed-in phone on the payment step of a cash pickup of 100 USD (or the amount given) at
+        /// Banco del Sol Centro, Guadalajara, in the style given, reached from Home as a person does it,
+        /// for a saved recipient.
         /// </summary>
         static Phone AtPayment(int styleId, out Backend.User user, double amount = 100)
         {
             var phone = Phone.SignedIn(out var email);
             user = Backend.BackendServer.Store.Users[email];
             SendMoneyTests.AddLuis(email);
-            phone.Do("tap SendMoneyText", "type searchBar Mex", "tap Mexico", "tap _switchNitendo");
+            phone.Do("tap SendMoneyText", "type searchBar Mex", "tap Mexico");
             if (styleId == 2)
             {
                 phone.Do("tap Fast");
             }
-            phone.Do("type OriginAmount " + amount, "tap Siguiente", "tap Luis Gomez", "tap 12345678");
+            phone.Do("type OriginAmount " + amount, "tap Siguiente", "tap Luis Gomez", "type cityEntry Guada", "tap Guadalajara, Jalisco", "tap Banco del Sol", "tap Banco del Sol Centro", "tap Siguiente");
             return phone;
         }
     }

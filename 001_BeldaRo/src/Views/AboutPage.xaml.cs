@@ -146,6 +146,8 @@ namespace BeldaRo.Views
                         GridSendMoneyBtn.TranslationY = 0;
                         LayoutTransfers.TranslationY = 0;
                     }
+                    // At rest the transfers list takes taps, as the scroll handler leaves it.
+                    LayoutTransfers.IsEnabled = true;
                 }
             };
         }
