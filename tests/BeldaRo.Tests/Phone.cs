@@ -40,7 +40,11 @@ namespace BeldaRo.Tests
             Xamarin.Essentials.FileSystem.AppDataDirectory = dataFolder ?? Directory.CreateTempSubdirectory("beldaro").FullName;
             // A launch is a new process on a phone: App's database of an earlier launch is dropped.
             typeof(BeldaRo.App).GetField("transactionFlowDatabase", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            BeldaRo.AppShell.IsLogged = false;
+            // So are the shell's flags (IsLogged, ShortCut, SummaryEdit ...), which start false.
+            foreach (var flag in typeof(BeldaRo.AppShell).GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.FieldType == typeof(bool)))
+            {
+                flag.SetValue(null, false);
+            }
             BeldaRo.AppShell.DataInProcess = null;
             return new Phone(Screen.Launch(typeof(BeldaRo.Droid.MainActivity)));
         }
