@@ -516,6 +516,9 @@ namespace AndroidHost
 				case ImageButton _:
 					text = "[image]" + (name == null ? "" : " #" + name);
 					break;
+				case Image image when name != null && Taps(image):
+					text = "[image] #" + name;
+					break;
 				case Image image when name == null && (Taps(image) || image.Parent is ContentView holder && Taps(holder)):
 					// A tappable image (or one a tappable view holds) without a name is found by its
 					// file's name, numbered from its second on the screen: ic_edit.png (2).
