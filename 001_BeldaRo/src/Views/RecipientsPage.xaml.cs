@@ -22,6 +22,7 @@ namespace BeldaRo.Views
             vm.FromTransferProcess = false;
             vm.Navigation = Navigation;
             BindingContext = vm;
+            this.SetMargins();
         }
         public RecipientsPage(bool fromTransferProcess = false, bool fromValidateInfo = false)
         {
