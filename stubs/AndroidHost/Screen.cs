@@ -505,7 +505,8 @@ namespace AndroidHost
 			{
 				case Label l:
 					label = l.FormattedText?.ToString() ?? l.Text;
-					text = string.IsNullOrEmpty(label) ? null : label;
+					// A tappable label shows its name too, so that one of several alike ("Editar") can be tapped.
+					text = string.IsNullOrEmpty(label) ? null : label + (name != null && Taps(l) ? " #" + name : "");
 					break;
 				case Button b:
 					label = b.Text;

@@ -173,7 +173,7 @@ namespace BeldaRo.Tests
             Assert.Contains("== ManageProfilePage ==", profile);
             Assert.Contains("Ana Lopez", profile);
             Assert.Contains("(Contraseña actual)", profile);
-            Assert.Contains("Dirección\n100 Main Street", profile.Replace("\r", ""));
+            Assert.Contains("Dirección #L3\n100 Main Street", profile.Replace("\r", ""));
             Assert.Contains("(o) Español", profile);
             phone.Do("type postal 75202", "tap Guardar");
             Assert.Equal("75202", Backend.BackendServer.Store.Users[email].Profile["zip"]?.ToString());

@@ -77,7 +77,7 @@ namespace BeldaRo.Tests
             Assert.Contains("Enviando a\n1711.82", summary);
             Assert.Contains("Tipo de cambio: 17.1182\nImpuesto sobre la comisión\n0\nComisión total\n3.99", summary);
             Assert.Contains("Efectivo\nPunto de retiro", summary);
-            Assert.Contains("Editar\nCuenta bancaria", summary);
+            Assert.Contains("Editar #L26\nCuenta bancaria", summary);
             var method = Assert.Single(user.PaymentMethods);
             Assert.Equal(1, method.SenderPaymentMethodId);
             Assert.Equal("111000025", method.Input["AbaCode"]?.ToString());
