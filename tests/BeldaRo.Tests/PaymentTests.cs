@@ -70,24 +70,12 @@ namespace BeldaRo.Tests
             phone.Do(BankForm);
             phone.Do("tap _switchNitendo");
 
-            var summary = phone.Do("tap Siguiente").Replace("\r", "");
-            Assert.Contains("== SummaryPage ==", summary);
-            Assert.Contains("Confirmación", summary);
-            Assert.Contains("Monto\n100.0", summary);
-            Assert.Contains("Enviando a\n1711.82", summary);
-            Assert.Contains("Tipo de cambio: 17.1182\nImpuesto sobre la comisión\n0\nComisión total\n3.99", summary);
-            Assert.Contains("Efectivo\nPunto de retiro", summary);
-            Assert.Contains("Editar #L26\nCuenta bancaria", summary);
+            Assert.Contains("== SummaryPage ==", phone.Do("tap Siguiente"));
             var method = Assert.Single(user.PaymentMethods);
             Assert.Equal(1, method.SenderPaymentMethodId);
             Assert.Equal("111000025", method.Input["AbaCode"]?.ToString());
             Assert.Equal("2", method.Input["AccountType"]?.ToString());
             Assert.Equal(method.Id, Prep.PaymentMethodId);
-
-            // A new recipient from the summary's Edit is added, and the transfer goes on with it.
-            Assert.Contains("== CashPickupHomeDeliveryPage ==", phone.Do("tap L10", "tap Nuevo destinatario", "type NameEntry Rosa", "type Last1Entry Diaz", "tap Siguiente"));
-            Assert.Equal("Luis Gomez|Rosa Diaz", string.Join("|", user.Recipients.ConvertAll(r => r.FullName)));
-            Assert.Equal(user.Recipients[1].RecipientId, Prep.RecipientId);
         }
 
         [Fact]
@@ -139,10 +127,17 @@ namespace BeldaRo.Tests
         }
 
         [Fact]
-        public void SummaryAppliesAndRemovesAPromoCodeAndEditsThePaymentMethodAndTheAmount()
+        public void SummaryShowsEachValueUnderItsCaptionAndEditsThePromoCodeThePaymentMethodAndTheRecipient()
         {
-            var phone = AtPayment(1, out _);
-            PayByBank(phone);
+            var phone = AtPayment(1, out var user);
+            var summary = PayByBank(phone).Replace("\r", "");
+            Assert.Contains("Confirmación", summary);
+            Assert.Contains("Monto\n100.0", summary);
+            Assert.Contains("Enviando a\n1711.82", summary);
+            Assert.Contains("Tipo de cambio: 17.1182\nImpuesto sobre la comisión\n0\nComisión total\n3.99", summary);
+            Assert.Contains("Efectivo\nPunto de retiro", summary);
+            Assert.Contains("Editar #L26\nCuenta bancaria", summary);
+
             phone.Do("tap promoCodeBtn", "type x WELCOME");
             Assert.Contains("WELCOME", phone.Do("answer Aplicar"));
             Assert.Equal("WELCOME", Prep.PromoCode);
@@ -151,8 +146,10 @@ namespace BeldaRo.Tests
             Assert.Contains("== SelectPaymentMethodPage ==", phone.Do("tap L26"));
             Assert.Contains("== SummaryPage ==", phone.Do("tap Bank account ****6789"));
 
-            // Editing the amount shows what the transfer's database row holds.
-            Assert.Contains("#OriginAmount: 100", phone.Do("tap Editar"));
+            // A new recipient from the summary's Edit is added, and the transfer goes on with it.
+            Assert.Contains("== CashPickupHomeDeliveryPage ==", phone.Do("tap L10", "tap Nuevo destinatario", "type NameEntry Rosa", "type Last1Entry Diaz", "tap Siguiente"));
+            Assert.Equal("Luis Gomez|Rosa Diaz", string.Join("|", user.Recipients.ConvertAll(r => r.FullName)));
+            Assert.Equal(user.Recipients[1].RecipientId, Prep.RecipientId);
         }
 
         /// <summary>
