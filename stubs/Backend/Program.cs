@@ -128,6 +128,8 @@ namespace Backend
 
         private static string BadZip(HttpContext c) => Say(c, "Enter a 5-digit ZIP code.", "Ingresa un código postal de 5 dígitos.");
 
+        private static string BadPassword(HttpContext c) => Say(c, "At least 8 characters, with upper case, lower case and a number.", "Al menos 8 caracteres, con mayúscula, minúscula y un número.");
+
         private static object Page<T>(IEnumerable<T> all, int size, int index)
         {
             var list = all.ToList();
@@ -247,11 +249,11 @@ namespace Backend
                 }
                 if (store.Users.ContainsKey(email))
                 {
-                    return Error("email", "EmailAlreadyRegistered");
+                    return Error("email", Say(c, "This e-mail is already registered.", "Este correo ya está registrado."));
                 }
                 if (!Regex.IsMatch(S(b, "Password") ?? "", S(store.Seed.PasswordRequirements, "passwordRegEx")))
                 {
-                    return Error("password", "PasswordRequirementsNotMet");
+                    return Error("password", BadPassword(c));
                 }
                 return J(new { transactionId = store.SendCode("register", email, b), sendCodeTo = email });
             });
@@ -330,7 +332,7 @@ namespace Backend
                 }
                 if (!Regex.IsMatch(S(b, "NewPassword") ?? "", S(store.Seed.PasswordRequirements, "passwordRegEx")))
                 {
-                    return Error("newPassword", "PasswordRequirementsNotMet");
+                    return Error("newPassword", BadPassword(c));
                 }
                 store.Codes.Remove(id);
                 u.Password = S(b, "NewPassword");
@@ -633,7 +635,7 @@ namespace Backend
                 }
                 if (code != "" && promo == null)
                 {
-                    return Error("promoCode", "InvalidPromoCode");
+                    return Error("promoCode", Say(c, "The promo code is not valid.", "El código promocional no es válido."));
                 }
                 prep.PromoCode = promo?.Code;
                 var q = prep.Quote = store.Price(prep.DestCountry, prep.DestCurrency, prep.StyleId, prep.PayerCode, prep.PaymentMethodId == null ? null : U(c).PaymentMethods.FirstOrDefault(m => m.Id == prep.PaymentMethodId)?.SenderPaymentMethodId, prep.Quote.OriAmount, null, prep.PromoCode);
@@ -660,7 +662,7 @@ namespace Backend
                 SetRecipient(r, await Body(c));
                 if (r.FullName == "")
                 {
-                    return Error("fullName", "NameRequired");
+                    return Error("fullName", Say(c, "Enter the recipient's name.", "Ingresa el nombre del destinatario."));
                 }
                 U(c).Recipients.Add(r);
                 return J(new { result = true, recipientId = r.RecipientId });
@@ -727,7 +729,7 @@ namespace Backend
                 }
                 if (!Regex.IsMatch(number, @"^\d{6,20}$"))
                 {
-                    return Error("bankAccount", "BankAccountInvalid");
+                    return Error("bankAccount", Say(c, "Enter an account number of 6 to 20 digits.", "Ingresa un número de cuenta de 6 a 20 dígitos."));
                 }
                 var a = new BankAccount
                 {
@@ -835,7 +837,7 @@ namespace Backend
                 }
                 if (!Regex.IsMatch(digits, @"^\d{4}$"))
                 {
-                    return Error(card ? "lastFourOfCard" : "accountNumber", "Invalid");
+                    return Error(card ? "lastFourOfCard" : "accountNumber", Say(c, "Enter the card or account number.", "Ingresa el número de la tarjeta o de la cuenta."));
                 }
                 if (!card && !Regex.IsMatch(S(b, "AbaCode") ?? "", @"^\d{9}$"))
                 {
@@ -863,7 +865,7 @@ namespace Backend
                 var form = await c.Request.ReadFormAsync();
                 if (form.Files.Count == 0 || form.Files[0].Length == 0)
                 {
-                    return Error("file", "FileRequired");
+                    return Error("file", Say(c, "Choose a photo.", "Elige una foto."));
                 }
                 var id = Guid.NewGuid().ToString();
                 U(c).Images.Add(id);
@@ -874,7 +876,7 @@ namespace Backend
                 var b = await Body(c);
                 if (Is(S(b, "IdIsAvailable"), "true") && string.IsNullOrWhiteSpace(S(b, "IdNumber")))
                 {
-                    return Error("idNumber", "IdNumberRequired");
+                    return Error("idNumber", Say(c, "Enter the ID number.", "Ingresa el número de identificación."));
                 }
                 U(c).Documents.Add(b);
                 return J(new { compSenderIdRecordId = Is(S(b, "IdIsAvailable"), "false") ? 0 : store.NextId() });

@@ -102,7 +102,9 @@ namespace BeldaRo.Tests
         {
             var phone = OnPasswordPage(out var email);
             phone.Do("tap forgotpassButton");
-            phone.Do("type codeEntry " + Phone.Code(email), "tap Siguiente");
+            // The new-password form comes without the code step's loading over it.
+            var printed = phone.Printed("type codeEntry " + Phone.Code(email), "tap Siguiente");
+            Assert.True(printed.LastIndexOf("[loading hidden]") > printed.LastIndexOf("[loading] "), printed);
             phone.Do("type passwordEntry NewPass123", "type confirmPasswordEntry NewPass123", "tap Siguiente");
             Assert.True(SignedInHome(phone), phone.Text);
             Assert.Equal("NewPass123", BackendServer.Store.Users[email].Password);

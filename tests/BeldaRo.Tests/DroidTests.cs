@@ -5,7 +5,7 @@ using Xunit;
 namespace BeldaRo.Tests
 {
     /// <summary>
-    /// The Android head's services as the shared code reaches them: GPS, database, status bar,
+    /// The Android head's services as the shared code reaches them: GPS, status bar,
     /// analytics and Branch.
     /// </summary>
     public class DroidTests

@@ -33,7 +33,9 @@ namespace BeldaRo.Tests
             Assert.DoesNotContain("Maria Perez", byName);
             Assert.Contains("Luis Perez", byName);
 
-            // An empty search is refused: the popup closes and the whole list comes back.
+            // After a name that matches nothing, an empty search is refused: the popup closes and
+            // the whole list comes back.
+            Assert.Contains("Aún no tienes transferencias", phone.Do("tap cancelButtonLabel", "type E1 nadie", "tap SEARCH_Label"));
             var empty = phone.Do("tap cancelButtonLabel", "tap SEARCH_Label");
             Assert.Contains("Maria Perez", empty);
 
@@ -47,7 +49,7 @@ namespace BeldaRo.Tests
         }
 
         [Fact]
-        public void TransferDetailsShowTheTransferAndBackReturnsToTheList()
+        public void TransferDetailsShowTheTransferItsReceiptCallAndInstructions()
         {
             var phone = Phone.SignedIn(out var email);
             var luis = AddTransfer(email, "Luis", DateTime.Now.AddDays(-1));
@@ -55,20 +57,12 @@ namespace BeldaRo.Tests
             var details = phone.Do("tap Transferencias", "tap Luis Perez");
             Assert.Contains("== TransferDetails ==", details);
             Assert.Contains(luis.Pin, details);
-            Assert.Contains("== TransfersPage ==", phone.Do("back"));
-        }
-
-        [Fact]
-        public void TransferDetailsShowTheReceiptCallAndSendTheInstructions()
-        {
-            var phone = Phone.SignedIn(out var email);
-            var luis = AddTransfer(email, "Luis", DateTime.Now.AddDays(-1));
-
-            Assert.Contains("[Enviar instrucciones a Luis Perez]", phone.Do("tap Transferencias", "tap Luis Perez"));
+            Assert.Contains("[Enviar instrucciones a Luis Perez]", details);
             Assert.Contains("Receipt PIN " + luis.Pin, phone.Do("tap ViewReceiptBtn"));
             var printed = phone.Printed("back", "tap Llámanos", "tap Enviar instrucciones", "answer En español");
             Assert.Contains("[opens] phone dialer", printed);
             Assert.Contains("PIN: " + luis.Pin, printed);
+            Assert.Contains("== TransfersPage ==", phone.Do("back"));
         }
 
         [Fact]
@@ -223,16 +217,22 @@ namespace BeldaRo.Tests
             var phone = Phone.SignedIn(out var email);
             AddTransfer(email, "Maria", DateTime.Now.AddDays(-1));
             var recipient = Backend.BackendServer.Store.Users[email].Recipients[0];
+            foreach (var (key, value) in new[] { ("Country", "Guatemala"), ("CountryAbbr", "GTM"), ("State", "Quetzaltenango"), ("City", "Quetzaltenango"), ("Phone", "55501234") })
+            {
+                recipient.Fields[key] = value;
+            }
 
             Assert.Contains("- Maria Perez", phone.Do("tap RecipientsLabel"));
             phone.Do("tap ic_edit.png", "tap ic_edit.png", "type Last1Entry Gomez", "tap Guardar cambios");
-            phone.Do("tap ic_edit.png (3)", "tap CheckPhone", "pick StatePicker Nuevo Leon", "type StreetAddressEntry Calle 9", "tap Guardar cambios");
+            // The phone is checked by the rule of the recipient's own country.
+            Assert.Contains("Ingresa un número de teléfono de Guatemala de 8 dígitos.", phone.Do("tap ic_edit.png (3)", "type PhoneEntry 5550123"));
+            phone.Do("type PhoneEntry 55501234", "pick StatePicker Guatemala", "type StreetAddressEntry Calle 9", "tap Guardar cambios");
             var list = phone.Do("tap Guardar cambios");
 
             Assert.Contains("- Maria Gomez", list);
             Assert.Equal("Gomez", recipient.Fields["Last1"]?.ToString());
-            Assert.Equal("", recipient.Fields["Phone"]?.ToString());
-            Assert.Equal("Monterrey", recipient.Fields["City"]?.ToString());
+            Assert.Equal("55501234", recipient.Fields["Phone"]?.ToString());
+            Assert.Equal("Ciudad de Guatemala", recipient.Fields["City"]?.ToString());
             Assert.DoesNotContain("Maria Gomez", phone.Do("tap ic_edit.png", "tap Eliminar", "answer Aceptar"));
             Assert.Empty(Backend.BackendServer.Store.Users[email].Recipients);
         }

@@ -1,8 +1,4 @@
 using System;
-using BeldaRo.Data.SQLite;
-using BeldaRo.Views;
-using Newtonsoft.Json;
-using Xamarin.Forms;
 using Xunit;
 
 namespace BeldaRo.Tests
@@ -51,7 +47,7 @@ namespace BeldaRo.Tests
         /// <summary>
         /// Pays by a new bank account (checking) and returns the screen after Next.
         /// </summary>
-        static string PayByBank(Phone phone)
+        internal static string PayByBank(Phone phone)
         {
             phone.Do("tap Bank account");
             phone.Do(BankForm);

@@ -86,6 +86,7 @@ namespace BeldaRo.Tests
             Assert.Contains("== EditSenderNamePage ==", AmountThenNext(phone, false));
             phone.Do("type NameEntry Ana", "type Last1Entry Lopez", "tap Siguiente", "type cityEntry 100 Main", "tap 100 Main Street, Dallas, TX, USA", "tap Siguiente");
             Assert.Contains("== EditSenderPhoneFirstStepPage ==", phone.Do("type phoneEntry 2145550199", "tap Siguiente"));
+            Assert.Contains("El código de verificación no es válido.", phone.Do("type codeEntry 000000", "tap Siguiente"));
             var screen = phone.Do("type codeEntry " + Phone.Code(email), "tap Siguiente");
 
             Assert.Contains("== RecipientsPage ==", screen);
@@ -126,10 +127,8 @@ namespace BeldaRo.Tests
             Assert.Equal(luis.RecipientId, prep.RecipientId);
             Assert.Equal(luis.BankAccounts[0].AccountId, prep.BankAccountId);
 
-            // For cash pickup the saved recipient goes on to the pickup city and then its branches.
-            phone.Do("tap cancelButtonLabel", "type OriginAmount 100", "tap Siguiente");
-            Assert.Contains("Retiro en efectivo", phone.Do("tap Luis Gomez"));
-            Assert.Contains("== PickupLocationPage ==", phone.Do("type cityEntry Guadal", "tap Guadalajara, Jalisco", "tap Banco del Sol"));
+            // The summary's delivery shows the recipient's bank.
+            Assert.Contains("Depósito bancario\nBanco del Sol\nEditar #L32", PaymentTests.PayByBank(phone).Replace("\r", ""));
         }
 
         [Fact]

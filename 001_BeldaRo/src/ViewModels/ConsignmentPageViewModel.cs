@@ -94,7 +94,10 @@ namespace BeldaRo.ViewModels
                     ApplyFilters(value);
                 else
                     if (TransfersBK != null && TransfersBK.Count > 0)
-                    Transfers = new ObservableCollection<TransferViewModel>(TransfersBK);
+                    {
+                        Transfers = new ObservableCollection<TransferViewModel>(TransfersBK);
+                        WithoutTransfers = false;
+                    }
             }
         }
 

@@ -94,7 +94,7 @@ namespace BeldaRo.ViewModels
         /// Sets AppShell.RegExForPhone and PhoneErrorMsg from the backend rule whose country
         /// matches the recipient's; without a match the current rule stays.
         /// </summary>
-        public async void GetPhoneRegex(RecipientUpdateInput recipient)
+        public async System.Threading.Tasks.Task GetPhoneRegex(RecipientUpdateInput recipient)
         {
             try
             {
@@ -115,8 +115,8 @@ namespace BeldaRo.ViewModels
         }
 
         /// <summary>
-        /// Takes the recipient and loads the states of its country, selecting its state; the
-        /// page's state picker then loads the cities.
+        /// Takes the recipient, once its country's phone rule is set, and loads the states of its
+        /// country, selecting its state; the page's state picker then loads the cities.
         /// </summary>
         public async void LoadReceiverDetails(RecipientUpdateInput recipient)
         {
@@ -129,6 +129,7 @@ namespace BeldaRo.ViewModels
                 UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
                 recipient.Phone = recipient.Phone ?? string.Empty;
                 recipient.Address = recipient.Address ?? string.Empty;
+                await GetPhoneRegex(recipient);
                 CurrentRecipient = recipient;
                 var loaded = await ConfigurationApiService.GetStates(recipient.CountryAbbr, ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
                 States = new ObservableCollection<StatesOutput>(loaded ?? new System.Collections.Generic.List<StatesOutput>());

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Acr.UserDialogs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BeldaRo.ViewModels;
@@ -34,13 +35,15 @@ namespace BeldaRo.Views
         private NewPasswordViewModel ViewModel => (NewPasswordViewModel)BindingContext;
 
         /// <summary>
-        /// FromMore tells the view model where to go once the password is changed.
+        /// FromMore tells the view model where to go once the password is changed. The previous
+        /// step's loading is hidden once the page is built.
         /// </summary>
         public NewPasswordPage(bool fromMore = false)
         {
             InitializeComponent();
             ViewModel.FromMore = fromMore;
             ViewModel.Navigation = Navigation;
+            UserDialogs.Instance.HideLoading();
         }
 
         async Task GoToErrorPage()
