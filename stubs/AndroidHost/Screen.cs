@@ -126,15 +126,25 @@ namespace AndroidHost
 			{
 				throw new InvalidOperationException("\"" + target + "\" can't be tapped");
 			}
-			// A disabled view or layout takes the touches on it and inside it: nothing happens.
-			for (var e = line.Element; e != null; e = e.Parent)
+			if (!Disabled(line.Element))
+			{
+				Run(action);
+			}
+		}
+
+		/// <summary>
+		/// A disabled view or layout takes the touches and the typing on it and inside it: nothing happens.
+		/// </summary>
+		private static bool Disabled(Element element)
+		{
+			for (var e = element; e != null; e = e.Parent)
 			{
 				if (e is VisualElement visual && !visual.IsEnabled)
 				{
-					return;
+					return true;
 				}
 			}
-			Run(action);
+			return false;
 		}
 
 		/// <summary>
@@ -149,6 +159,10 @@ namespace AndroidHost
 			}
 			NoDialog();
 			var element = Find(name).Element;
+			if (Disabled(element))
+			{
+				return;
+			}
 			Run(() =>
 			{
 				// A finger on the field focuses it; the keyboard's Done clears the focus.
