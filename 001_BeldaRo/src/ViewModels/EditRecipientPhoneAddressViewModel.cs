@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Acr.UserDialogs;
 using BeldaRo.Data;
 using BeldaRo.Data.Configuration;
@@ -94,7 +95,7 @@ namespace BeldaRo.ViewModels
         /// Sets AppShell.RegExForPhone and PhoneErrorMsg from the backend rule whose country
         /// matches the recipient's; without a match the current rule stays.
         /// </summary>
-        public async System.Threading.Tasks.Task GetPhoneRegex(RecipientUpdateInput recipient)
+        public async Task GetPhoneRegex(RecipientUpdateInput recipient)
         {
             try
             {
