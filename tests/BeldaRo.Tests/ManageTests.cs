@@ -185,6 +185,22 @@ namespace BeldaRo.Tests
         }
 
         [Fact]
+        public void ProfilePhoneIsSavedWithItsCodeAndAnotherTabLeavesThePages()
+        {
+            var phone = Phone.SignedIn(out var email);
+
+            // Three pages over More: a tap on Home drops them once, as with the other tabs.
+            phone.Do("tap Más", "tap L2", "tap L4");
+            phone.Do("type codeEntry " + Phone.Code(email), "tap Siguiente");
+            Assert.Contains("== Inicio ==", phone.Do("tap TELBEDOR"));
+
+            phone.Do("tap Más", "tap L2", "tap L4");
+            phone.Do("type codeEntry " + Phone.Code(email), "tap Siguiente", "type phoneEntry 2145550122");
+            Assert.Contains("== ManageProfilePage ==", phone.Do("tap Guardar cambios"));
+            Assert.Equal("2145550122", Backend.BackendServer.Store.Users[email].Profile["phone"]?.ToString());
+        }
+
+        [Fact]
         public void DocumentsAreSubmittedFromTheProfile()
         {
             var phone = Phone.SignedIn(out var email);
