@@ -40,7 +40,7 @@ namespace BeldaRo.Controls
                 var itemClickedCommand = rv.ItemSelectedCommand;
 
                 // With no items bound there is nothing to assign; the command is applied to items
-                // once the command or parameter changes again.
+                // when the item list is set.
                 if (rv.ItemsSource == null)
                     return;
 
@@ -53,6 +53,17 @@ namespace BeldaRo.Controls
                     bestRateViewModel.SelectedCommand ??= itemClickedCommand;
                 }
             }
+        }
+
+        protected override void OnPropertyChanged(string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+
+            if (propertyName != ItemsSourceProperty.PropertyName || ItemsSource == null)
+                return;
+
+            foreach (var bestRateViewModel in ItemsSource.Cast<BestRateViewModel>())
+                bestRateViewModel.SelectedCommand ??= ItemSelectedCommand;
         }
         #endregion
 
