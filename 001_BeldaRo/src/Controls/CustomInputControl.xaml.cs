@@ -68,11 +68,7 @@ namespace BeldaRo.Controls
             typeof(InputControl),
             null);
         
-        public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(
-            nameof(HeightRequest),
-            typeof(double),
-            typeof(InputControl),
-            0.0);
+        public static readonly BindableProperty HeightRequestProperty = VisualElement.HeightRequestProperty;
 
         public static readonly BindableProperty PlaceholderProperty =
                BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(InputControl), null);
