@@ -229,9 +229,12 @@ namespace BeldaRo.Controls
             set
             {
                 // Step n paints segments 1 to n white and segment n+1 FunGreen. For example, step
-                // 3 gives white, white, white, FunGreen, then segments 5 and 6 unchanged. Step 6
-                // has no next segment to highlight. Values outside 1 to 6 change no fill but are
-                // still stored below.
+                // 3 gives white, white, white, FunGreen, then segments 5 and 6 back to their style
+                // fill. Step 6 has no next segment to highlight. Values outside 1 to 6 change no
+                // fill but are still stored below.
+                if (value >= 1 && value <= 6)
+                    foreach (var step in new[] { step1, step2, step3, step4, step5, step6 })
+                        step.ClearValue(Xamarin.Forms.Shapes.Shape.FillProperty);
                 switch (value)
                 {
                     case 1:
