@@ -238,8 +238,8 @@ namespace BeldaRo.Effects
             effect.AccessibilityType = accessibilityType != AccessibilityType.None ? accessibilityType : effect.AccessibilityType;
             effect.AccessibilityLongPressActionCommandParameter = accessibilityLongPressActionCommandParameter != null ? accessibilityLongPressActionCommandParameter : effect.AccessibilityLongPressActionCommandParameter;
             effect.AccessibilityRegularActionCommandParameter = accessibilityRegularActionCommandParameter != null ? accessibilityRegularActionCommandParameter : effect.AccessibilityRegularActionCommandParameter;
-            // The command properties are never copied onto the effect here, so the command
-            // handlers only re-add the effect.
+            effect.AccessibilityLongPressActionCommand = accessibilityLongPressActionCommand != null ? accessibilityLongPressActionCommand as Command : effect.AccessibilityLongPressActionCommand;
+            effect.AccessibilityRegularActionCommand = accessibilityRegularActionCommand != null ? accessibilityRegularActionCommand as Command : effect.AccessibilityRegularActionCommand;
             effect.SkipTo = skipTo != null ? skipTo : effect.SkipTo as VisualElement;
             effect.SkipToWhen = skipToWhen != SkipToWhenOptions.Never ? skipToWhen : effect.SkipToWhen;
             effect.AccessibilityRegularActionName = !string.IsNullOrEmpty(accessibilityRegularActionName) ? accessibilityRegularActionName : effect.AccessibilityRegularActionName;
