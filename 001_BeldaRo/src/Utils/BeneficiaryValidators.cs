@@ -72,7 +72,7 @@ namespace BeldaRo.Utils
 
                 // Field names are matched after trimming and upper-casing, so " rcvPhone " still
                 // matches. Names not listed here are ignored and leave their flag false.
-                ValidateAdditionalInfo.MandatoryFields.ForEach(f =>
+                ValidateAdditionalInfo.MandatoryFields?.ForEach(f =>
                 {
                     switch (f.Name.Trim().ToUpper())
                     {
@@ -393,8 +393,10 @@ namespace BeldaRo.Utils
 
                             var responseRecipients = resultPrpTmp;
 
-                            // A null last wire also ends the method with no error shown, because
-                            // canContinue is still true.
+                            // A null last wire clears canContinue, so finally hides the loading
+                            // dialog and shows the error.
+                            if (responseRecipients == null)
+                                canContinue = false;
                             if (responseRecipients != null)
                             {
                                 var recipintssDetails = JsonConvert.SerializeObject(responseRecipients);
@@ -434,6 +436,8 @@ namespace BeldaRo.Utils
 
                                 var summaryResult = GetSummaryResponse;
 
+                                if (summaryResult == null)
+                                    canContinue = false;
                                 if (summaryResult != null)
                                 {
                                     _sqlData.AgPayerCode = !string.IsNullOrWhiteSpace(summaryResult.AgPayerCode) ? summaryResult.AgPayerCode.Trim() : null;
