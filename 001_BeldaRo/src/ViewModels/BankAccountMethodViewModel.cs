@@ -148,9 +148,10 @@ namespace BeldaRo.ViewModels
                     }
                     else
                     {
-                        // This branch returns before HideLoading, so the loading dialog is left
-                        // for the pages shown next.
+                        // This branch hides the loading dialog itself before it returns.
                         UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
+                        // Level 2 goes on to the summary and Level 1 to validation; any other
+                        // value goes back one step, as on the card screens.
                         if (Level == 2)
                         {
                             await Navigation.PushAsync(new SummaryPage());
@@ -159,10 +160,12 @@ namespace BeldaRo.ViewModels
                         {
                             await Navigation.PushAsync(new ValidateWireTransferPage());
                         }
+                        else
+                        {
+                            await Shell.Current.GoToAsync("..");
+                        }
 
-                        // After any page is pushed, the shell goes back one step. This happens
-                        // even when Level is neither 1 nor 2.
-                        await Shell.Current.GoToAsync("..");
+                        UserDialogs.Instance.HideLoading();
                         return;
                     }
                 }

@@ -296,7 +296,7 @@ namespace BeldaRo.ViewModels
 
                 if (!withError)
                 {
-                    // Unlike the bank account screen, pushing SummaryPage or
+                    // As on the bank account screen, pushing SummaryPage or
                     // ValidateWireTransferPage here is not followed by going back. Only other
                     // Level values go back.
                     if (!FromValidateInfo)
