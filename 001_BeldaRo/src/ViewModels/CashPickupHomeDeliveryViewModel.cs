@@ -544,7 +544,7 @@ namespace BeldaRo.ViewModels
                             BranchCountLabel = string.Format(AppResources.CashPickup_PayerBranchs, "8"),
                             FxRateLabel = string.Format(AppResources.CashPickup_PayerFxRate, "19.75")
                         });
-                        Payers = new ObservableCollection<PayerOutput>(payers);
+                        Payers = new ObservableCollection<PayerOutput>();
                         await UserDialogs.Instance.AlertAsync("Error", "There's an error sending the request, try again", "Ok");
                     }
                     finally
@@ -633,7 +633,7 @@ namespace BeldaRo.ViewModels
                     BranchId = Payer.defaultBranchId
                 };
                 // Only this path opens branch selection, and only when the patch reports success.
-                // Otherwise the loading dialog stays up and no navigation happens.
+                // Otherwise the loading dialog is hidden and an error is shown.
                 if (IsCashPickup && Payer.mustSelectBranch == 1)
                 {
                     try
@@ -647,6 +647,11 @@ namespace BeldaRo.ViewModels
                         {
                             //Si el Payer es Cash && mustSelectBranch = 1 -> PickupLocationPage
                             await Navigation.PushAsync(new PickupLocationPage(Payer, FromValidateInfo, Level));
+                        }
+                        else
+                        {
+                            UserDialogs.Instance.HideLoading();
+                            await HandleError.GetErrors(Navigation, AppResources.GenericUnhandledError_Label, false);
                         }
                     }
                     catch (Exception ex)
@@ -743,8 +748,8 @@ namespace BeldaRo.ViewModels
                             Preferences.Get("BearerToken", string.Empty),
                             wirePayerPatchInput,
                             Preferences.Get("Language", "en-MX") == "en-US" ? (int)CountryLanguage.English : (int)CountryLanguage.Spanish);
-                            // When the patch fails, nothing runs after it: no navigation, and the
-                            // loading dialog is not hidden on this path.
+                            // When the patch fails, the loading dialog is hidden and an error is
+                            // shown.
                             if (responsePayerPatch.Result)
                             {
                                 try
@@ -796,12 +801,18 @@ namespace BeldaRo.ViewModels
                                     UserDialogs.Instance.HideLoading();
                                 }
                             }
+                            else
+                            {
+                                UserDialogs.Instance.HideLoading();
+                                await HandleError.GetErrors(Navigation, AppResources.GenericUnhandledError_Label, false);
+                            }
                         }
                         catch (Exception ex)
                         {
-                            // The loading dialog is not hidden here, unlike the other catch
-                            // blocks.
+                            // The loading dialog is hidden here, as in the other catch blocks.
                             Crashes.TrackError(ex);
+                            UserDialogs.Instance.HideLoading();
+                            await UserDialogs.Instance.AlertAsync("Error", "There's an error sending the request, try again", "Ok");
                         }
                     }
                 }
