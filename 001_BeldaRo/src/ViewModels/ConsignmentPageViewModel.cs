@@ -410,6 +410,7 @@ namespace BeldaRo.ViewModels
                             UserDialogs.Instance.HideLoading();
                             IsBusy = false;
                             IsRefreshing = false;
+                            TransfersInProcess = false;
                         }
                     }
                 }
