@@ -17,15 +17,13 @@ namespace BeldaRo.Tests
             phone.Do("tap Credit card", "type cardnumber 4111111111111111");
             Assert.Contains("La tarjeta fue rechazada", phone.Do(CardForm));
             Assert.Empty(user.PaymentMethods);
-            Assert.Contains("Elige cómo pagas.", phone.Do("answer Aceptar"));
+            Assert.Contains("== CreditCardMethodPage ==", phone.Do("answer Aceptar"));
 
             Backend.BackendServer.ApproveCards = true;
             try
             {
-                phone.Do("tap Modificar", "tap Credit card", "type cardnumber 4111111111111111");
-                phone.Do(CardForm);
+                var summary = phone.Do(CardForm);
                 Assert.Equal("001", Assert.Single(user.PaymentMethods).CardTypeCode);
-                var summary = phone.Do("tap Credit card ****1111");
                 Assert.Contains("#acceptCheck: [ ]", summary);
 
                 var result = phone.Do("tap acceptCheck", "tap NextBtn2");

@@ -255,8 +255,9 @@ namespace BeldaRo.ViewModels
                     }
                     else
                     {
-                        // A declined card has nothing to reverse. withError stays false here, so
-                        // navigation below still proceeds.
+                        // A declined card has nothing to reverse. withError is set here, so
+                        // navigation below does not proceed.
+                        withError = true;
                         doReversal = false;
                         await UserDialogs.Instance.AlertAsync(AppResources.DECLINED_CARD, "Error", AppResources.OutsideUsOk);
                     }
