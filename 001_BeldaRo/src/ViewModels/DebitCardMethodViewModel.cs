@@ -141,8 +141,8 @@ namespace BeldaRo.ViewModels
                         UserDialogs.Instance.HideLoading();
                         await Utils.HandleError.GetErrors(Navigation, apiEx.Content);
                     }
-                    // Any status other than "AUTHORIZED" shows the declined alert and leaves
-                    // withError false, so the finally block still navigates forward.
+                    // Any status other than "AUTHORIZED" shows the declined alert and sets
+                    // withError, so the finally block does not navigate forward.
                     if (result.Status == "AUTHORIZED")
                     {
                         SaveMethodInput bankSaveMethod = new SaveMethodInput();
@@ -224,6 +224,7 @@ namespace BeldaRo.ViewModels
                     else
                     {
                         doReversal = false;
+                        withError = true;
                         await UserDialogs.Instance.AlertAsync(AppResources.DECLINED_CARD, "Error", AppResources.OutsideUsOk);
                     }
                 }
@@ -261,8 +262,8 @@ namespace BeldaRo.ViewModels
                 if (isMasterCard)
                     await CyberSourceProcess.DoReversal(doReversal, input, forReversePayment, Navigation);
 
-                // Navigation happens only when no step reported an error; a declined card still
-                // counts as no error.
+                // Navigation happens only when no step reported an error; a declined card
+                // counts as an error.
                 if (!withError)
                 {
                     if (!FromValidateInfo)
