@@ -337,14 +337,15 @@ namespace BeldaRo.ViewModels
                                 }
 
                                 // If no city was found, the city is taken as the third part from
-                                // the end of the secondary text. For "Austin, TX, USA", the split
+                                // the end of the secondary text, or the first part when there are
+                                // fewer than three. For "Austin, TX, USA", the split
                                 // gives 3 parts and index 0 yields "Austin". Here only
                                 // SelectedCity is set, not CurrentSender.City.
                                 if (string.IsNullOrEmpty(SelectedCity)
                                     || citiesResult == null
                                     || citiesResult.Count <= 0)
                                 {
-                                    SelectedCity = parameter.StructuredFormatting.SecondaryText.Split(',')[lenghtSecondary - 3].Trim();
+                                    SelectedCity = parameter.StructuredFormatting.SecondaryText.Split(',')[Math.Max(lenghtSecondary - 3, 0)].Trim();
                                 }
                             }
                             else
@@ -688,7 +689,7 @@ namespace BeldaRo.ViewModels
                                                 Last2 = !string.IsNullOrEmpty(profile.Last2) ? profile.Last2 : " ",
                                                 Address = SelectedAddressToSave,
                                                 Country = CurrentSender.Country,
-                                                State = !string.IsNullOrWhiteSpace(SelectedState.Name)
+                                                State = !string.IsNullOrWhiteSpace(SelectedState?.Name)
                                                                             ? SelectedState.Name
                                                                             : !string.IsNullOrWhiteSpace(CurrentSender.State)
                                                                                 ? CurrentSender.State
@@ -750,7 +751,7 @@ namespace BeldaRo.ViewModels
                                         Last2 = !string.IsNullOrEmpty(CurrentSender.Last2) ? CurrentSender.Last2 : " ",
                                         Address = SelectedAddressToSave,
                                         Country = CurrentSender.Country,
-                                        State = !string.IsNullOrWhiteSpace(SelectedState.Name)
+                                        State = !string.IsNullOrWhiteSpace(SelectedState?.Name)
                                                                             ? SelectedState.Name
                                                                             : !string.IsNullOrWhiteSpace(CurrentSender.State)
                                                                                 ? CurrentSender.State
@@ -842,9 +843,9 @@ namespace BeldaRo.ViewModels
                     CurrentSender.DeviceId = Plugin.DeviceInfo.CrossDeviceInfo.Current.Id;
                     CurrentSender.Address = SelectedAddressToSave;
                     CurrentSender.City = SelectedCity;
-                    // Uses the selected state's name. This needs SelectedState to be set, even
-                    // when CurrentSender.State already has a value.
-                    CurrentSender.State = SelectedState.Name;
+                    // Uses the selected state's name, or keeps CurrentSender.State when no state
+                    // is selected.
+                    CurrentSender.State = SelectedState?.Name ?? CurrentSender.State;
                     CurrentSender.SmsNotification = AppShell.AllowNotifications;
                     CurrentSender.Zip = SelectedZipcode;
 
