@@ -789,7 +789,7 @@ namespace BeldaRo.ViewModels
 
         /// <summary>
         /// Unlike the e-mail resend, any failure skips StartTimer entirely, and the loader shown in
-        /// some branches is only hidden on success or API error.
+        /// some branches is hidden on success or any error.
         /// </summary>
         public async void ResendSmsCommandExecute()
         {
@@ -969,6 +969,7 @@ namespace BeldaRo.ViewModels
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                UserDialogs.Instance.HideLoading();
             }
         }
 
