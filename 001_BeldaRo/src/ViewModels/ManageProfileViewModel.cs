@@ -377,7 +377,10 @@ namespace BeldaRo.ViewModels
                         isEnglish = true;
                     }
 
-                    IsEnglishLang = !isEnglish;
+                    bool wasInProcessChangeLang = InProcessChangeLang;
+                    InProcessChangeLang = true;
+                    IsEnglishLang = isEnglish;
+                    InProcessChangeLang = wasInProcessChangeLang;
 
                 }
                 finally
@@ -433,6 +436,7 @@ namespace BeldaRo.ViewModels
                             if (output != null)
                             {
                                 result.SenderId = output.SenderId;
+                                result.DefaultLanguageId = langTmp;
                                 // Writes the backing field so the IsEnglishLang setter does not
                                 // start another save.
                                 isEnglishLang = langTmp == 1;
