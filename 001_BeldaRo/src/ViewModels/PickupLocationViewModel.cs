@@ -415,7 +415,7 @@ namespace BeldaRo.ViewModels
                         // summary-edit mode it flags a change only when the newly tapped branch
                         // differs from the stored one.
                         if (AppShell.SummaryEdit)
-                            AppShell.ValidateByEditigInfo = !SqlData.BranchId.Equals(SelectedBranch.branchId.ToString());
+                            AppShell.ValidateByEditigInfo = !string.Equals(SqlData.BranchId, SelectedBranch.branchId.ToString());
 
                         // The choice is saved to the local transaction row first, then sent to the
                         // server in the patch call below.
