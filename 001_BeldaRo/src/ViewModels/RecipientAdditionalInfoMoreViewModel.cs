@@ -102,9 +102,8 @@ namespace BeldaRo.ViewModels
                     if (AppShell.SummaryEdit && SqlData != null)
                     {
                         // Flags the summary for revalidation only when the stored type or number
-                        // differs from what was entered; a null stored value throws here and skips
-                        // the save, but the finally block still navigates.
-                        AppShell.ValidateByEditigInfo = !(SqlData.RecipientAdditionalIdType.Equals(SelectedIdType.Description) && SqlData.RecipientAdditionalIdNumber.Equals(IDNumber));
+                        // differs from what was entered; a null stored value counts as different.
+                        AppShell.ValidateByEditigInfo = !(string.Equals(SqlData.RecipientAdditionalIdType, SelectedIdType.Description) && string.Equals(SqlData.RecipientAdditionalIdNumber, IDNumber));
                     }
                     SqlData.RecipientAdditionalIdType = SelectedIdType.Description;
                     SqlData.RecipientAdditionalIdNumber = IDNumber;
