@@ -176,12 +176,12 @@ namespace BeldaRo.ViewModels
                         }
 
                     }
-                    else if (AppShell.SummaryEdit && string.IsNullOrWhiteSpace(SqlData.RecipientInfo))
+                    else if (AppShell.SummaryEdit && !string.IsNullOrWhiteSpace(SqlData.RecipientInfo))
                     {
                         var initialValues = JsonConvert.DeserializeObject<RecipientsDetails>(SqlData.RecipientInfo);
                         // The flag is set when any of phone, address, state, city or postal code
                         // differs from the stored values.
-                        AppShell.ValidateByEditigInfo = !initialValues.Phone.Equals(CurrentRecipient.Phone) || !initialValues.Address.Equals(CurrentRecipient.Address) || !CurrentRecipient.State.Equals(initialValues.State) || !CurrentRecipient.City.Equals(initialValues.City) || !CurrentRecipient.Zip.Equals(initialValues.Zip);
+                        AppShell.ValidateByEditigInfo = !string.Equals(initialValues.Phone, CurrentRecipient.Phone) || !string.Equals(initialValues.Address, CurrentRecipient.Address) || !string.Equals(CurrentRecipient.State, initialValues.State) || !string.Equals(CurrentRecipient.City, initialValues.City) || !string.Equals(CurrentRecipient.Zip, initialValues.Zip);
                     }
 
                     #region <Add to DAO>
@@ -204,9 +204,9 @@ namespace BeldaRo.ViewModels
                     // also treats an empty address as not available.
                     detail.AddressNotAvailable = AddressBKChecked;
                     // These two lines overwrite the conditional assignments above, so a null
-                    // selected state or city always clears the stored value.
-                    detail.State = SelectedState != null ? SelectedState.Name : null;
-                    detail.City = SelectedCity != null ? SelectedCity.Name : null;
+                    // selected state or city stores the value that is sent to the server.
+                    detail.State = SelectedState != null ? SelectedState.Name : CurrentRecipient.State;
+                    detail.City = SelectedCity != null ? SelectedCity.Name : CurrentRecipient.City;
 
                     // The row is updated before the server call, so if the server update fails the
                     // local row already holds the new values.
