@@ -196,7 +196,8 @@ namespace BeldaRo.ViewModels
 
         /// <summary>
         /// Runs when the user taps Next. Every failure path hides the loading dialog except the
-        /// outer catch; only API errors and the failed guard checks show a message to the user.
+        /// outer catch; every failure path except the outer catch and an expired session shows a
+        /// message to the user.
         /// </summary>
         public async void NextCommandExecute()
         {
@@ -359,6 +360,10 @@ namespace BeldaRo.ViewModels
                     {
                         Crashes.TrackError(ex);
                         UserDialogs.Instance.HideLoading();
+                        // An expired session already opens the sign-in page; no error is shown
+                        // over it.
+                        if (!ex.Message.Equals("403 - Unauthorized"))
+                            await HandleError.GetErrors(Navigation, AppResources.GenericUnhandledError_Label);
                     }
                 }
                 else
