@@ -99,7 +99,7 @@ namespace BeldaRo.ViewModels
 
                 var eventAppCenter = new Dictionary<string, string>
             {
-                { "AgPayerCode", SelectedBank.PayerCode.ToString() },
+                { "AgPayerCode", SelectedBank.PayerCode?.ToString() ?? string.Empty },
                 { "AgPayerName", SelectedBank.Name }
             };
                 Analytics.TrackEvent("Payer_selected_cash_payer_or_bank", eventAppCenter);
@@ -191,9 +191,13 @@ namespace BeldaRo.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    // Exceptions are only tracked; the loading dialog shown elsewhere is not
-                    // hidden on this path.
+                    // Exceptions are tracked, the loading dialog is hidden and the user is shown
+                    // the generic error, except for an expired session, which already opens the
+                    // sign-in page.
                     Crashes.TrackError(ex);
+                    UserDialogs.Instance.HideLoading();
+                    if (!ex.Message.Equals("403 - Unauthorized"))
+                        await Utils.HandleError.GetErrors(Navigation, AppResources.GenericUnhandledError_Label);
                 }
             }
         }
