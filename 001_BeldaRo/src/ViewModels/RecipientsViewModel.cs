@@ -321,7 +321,7 @@ namespace BeldaRo.ViewModels
                                         Phone = output.Phone,
                                         Address = output.Address,
                                         Nickname = output.Nickname,
-                                        ImageUrl = output.ImageUrl.ToString(),
+                                        ImageUrl = output.ImageUrl?.ToString(),
                                         CashHomeState = stateTmp,
                                         CashHomeCity = cityTmp
 
