@@ -254,7 +254,7 @@ namespace BeldaRo.ViewModels
                             payment.IsBank = payment.FourDigits.Contains("anco") || payment.FourDigits.Contains("ount") ? true : false;
                             payment.IsCreditCard = payment.FourDigits.ToUpper().Contains("BITO") || payment.FourDigits.ToUpper().Contains("CARD") || payment.FourDigits.ToUpper().Contains("ARD.") ? true : false;
                             
-                            if (payment == payments.NewPaymentMethodOptions.First())
+                            if (payment == payments.NewPaymentMethodOptions.OrderBy(o => o.FeeAmount).First())
                             {
                                 payment.IsFirstOnList = true;
                                 payment.FeeLabel = string.Format(AppResources.TransferStylesAndAmount_BestFeeDetailsLabel, "USD", payment.FeeAmount);
@@ -276,8 +276,8 @@ namespace BeldaRo.ViewModels
                         // receives a single property change instead of one per item.
                         AvailablePayments = new ObservableCollection<NewPaymentMethodOption>(availablePaymentsAux.Distinct());
                     }
-                    // Saved methods are only built when the server returns some. Building them
-                    // needs AvailablePayments to have been filled above.
+                    // Saved methods are only built when the server returns some. Their fee
+                    // details come from AvailablePayments when it has been filled above.
                     if (payments?.SenderPaymentMethods?.Count > 0)
                     {
                         var languageRequest = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2;
@@ -287,9 +287,9 @@ namespace BeldaRo.ViewModels
                         var PaymentMethodsInDB = getPaymentMethods;
                         var MyPaymentOptionsAux = new ObservableCollection<PaymentOption>();
                         // Every saved method below copies its fee label, colour and delivery time
-                        // from this flagged new-method option. Saved methods show no fee of their
-                        // own.
-                        var firstOnList = AvailablePayments.FirstOrDefault(f => f.IsFirstOnList);
+                        // from this flagged new-method option, when there is one. Saved methods show
+                        // no fee of their own.
+                        var firstOnList = AvailablePayments?.FirstOrDefault(f => f.IsFirstOnList);
                         foreach (NewPaymentMethodOption payment in payments?.SenderPaymentMethods)
                         {
                             var paymentOption = new PaymentOption();
@@ -326,9 +326,12 @@ namespace BeldaRo.ViewModels
                                 paymentOption.DescriptionAux.ToUpper().Contains("BANK") ||
                                 paymentOption.DescriptionAux.ToUpper().Contains("BANCO") ? true : false;
                             paymentOption.IsCreditCard = paymentOption.DescriptionAux.ToUpper().Contains("CARD") ? true : false;
-                            paymentOption.FeeLabel = firstOnList.FeeLabel;
-                            paymentOption.FeeLabelColor = firstOnList.FeeLabelColor;
-                            paymentOption.Delivery = firstOnList.DeliveryTime;
+                            if (firstOnList != null)
+                            {
+                                paymentOption.FeeLabel = firstOnList.FeeLabel;
+                                paymentOption.FeeLabelColor = firstOnList.FeeLabelColor;
+                                paymentOption.Delivery = firstOnList.DeliveryTime;
+                            }
                             paymentOption.SenderPaymentMethodId = int.Parse(payment.SenderPaymentMethodId.ToString());
                             paymentOption.IsAvailable = payment.IsAvailable;
                             // Unavailable methods stay in the list but are drawn at half opacity,
