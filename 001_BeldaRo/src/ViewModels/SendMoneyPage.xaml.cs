@@ -940,13 +940,13 @@ namespace BeldaRo.ViewModels
             }
         }
         /// <summary>
-        /// InitialLoad runs on a thread-pool thread, and its property changes can fire from there.
+        /// InitialLoad is posted to the UI thread, so its property changes fire there.
         /// The loading dialog shown here is closed by whichever step finishes or fails later.
         /// </summary>
         internal async void OnAppearing()
         {
             UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
-            Task.Run(async () =>
+            Device.BeginInvokeOnMainThread(() =>
             {
                 InitialLoad();
             });
@@ -1720,15 +1720,16 @@ namespace BeldaRo.ViewModels
         }
 
         /// <summary>
-        /// The delivery reload is posted to the UI thread because the currency setter can run from
-        /// the background task started in OnAppearing. The reload waits for nothing and its result
+        /// The delivery reload is posted to the UI thread, with the refresh flag read when posted.
+        /// The reload waits for nothing and its result
         /// is not awaited.
         /// </summary>
         public void Call_OnMainUIThreadGetDelivery_Methods()
         {
+            var hasToRefresh = InitialLoadFinished;
             Device.BeginInvokeOnMainThread(async () =>
             {
-                await GetDelivery_Methods(InitialLoadFinished);
+                await GetDelivery_Methods(hasToRefresh);
             });
         }
 
@@ -1826,7 +1827,8 @@ namespace BeldaRo.ViewModels
                                 }
                                 else
                                 {
-                                    CashOption = deliveryMethodsOutput.DeliveryMethodsList.FirstOrDefault(f => f.TranTypeId == CashOption.TranTypeId && f.DeliveryMethod.ToUpper().Trim().Equals(CashOption.DeliveryMethod.ToUpper().Trim()));
+                                    CashOption = deliveryMethodsOutput.DeliveryMethodsList.FirstOrDefault(f => f.TranTypeId == CashOption.TranTypeId && f.DeliveryMethod.ToUpper().Trim().Equals(CashOption.DeliveryMethod.ToUpper().Trim()))
+                                        ?? deliveryMethodsOutput.DeliveryMethodsList.FirstOrDefault();
                                 }
 
                                 if (BankOption == null)
@@ -1835,7 +1837,8 @@ namespace BeldaRo.ViewModels
                                 }
                                 else
                                 {
-                                    BankOption = deliveryMethodsOutput.DeliveryMethodsList.FirstOrDefault(f => f.TranTypeId == BankOption.TranTypeId && f.DeliveryMethod.ToUpper().Trim().Equals(BankOption.DeliveryMethod.ToUpper().Trim()));
+                                    BankOption = deliveryMethodsOutput.DeliveryMethodsList.FirstOrDefault(f => f.TranTypeId == BankOption.TranTypeId && f.DeliveryMethod.ToUpper().Trim().Equals(BankOption.DeliveryMethod.ToUpper().Trim()))
+                                        ?? deliveryMethodsOutput.DeliveryMethodsList.LastOrDefault();
                                 }
 
                                 // Setting the toggle runs its setter, which may reassign
