@@ -906,8 +906,8 @@ namespace BeldaRo.ViewModels
         }
 
         /// <summary>
-        /// Removing a photo does not clear its upload identifier or the stored bytes. Only the
-        /// displayed image and the Next state change.
+        /// Removing a photo clears its upload identifier but not the stored bytes. The displayed
+        /// image, the identifier and the Next state change.
         /// </summary>
         public void DeletePhotoCommandExecute(string type)
         {
@@ -916,9 +916,11 @@ namespace BeldaRo.ViewModels
             {
                 case "Front":
                     FrontImage = null;
+                    FrontImageIdentifier = null;
                     break;
                 case "Back":
                     BackImage = null;
+                    BackImageIdentifier = null;
                     break;
                 default:
                     break;
