@@ -83,7 +83,8 @@ namespace BeldaRo.ViewModels
             set
             {
                 SetProperty(ref selectedIncomeType, value);
-                AdditionalInfoInput.IncomeTypeId = value.Id;
+                if (value != null)
+                    AdditionalInfoInput.IncomeTypeId = value.Id;
             }
         }
 
@@ -216,8 +217,8 @@ namespace BeldaRo.ViewModels
             set
             {
                 SetProperty(ref selectedIdType, value);
-                AdditionalInfoInput.IdType = value.IdType;
-                AdditionalInfoInput.IdTypeDescription = value.Description;
+                AdditionalInfoInput.IdType = value?.IdType;
+                AdditionalInfoInput.IdTypeDescription = value?.Description;
             }
         }
 
@@ -302,7 +303,7 @@ namespace BeldaRo.ViewModels
                 // type clears Ssn, so a value left from an earlier pick is not sent.
                 if (AdditionalInfoInput.IdType == "SS")
                 {
-                    AdditionalInfoInput.Ssn = AdditionalInfoInput.IdNumber.ToString();
+                    AdditionalInfoInput.Ssn = AdditionalInfoInput.IdNumber?.ToString();
                 }
                 else
                 {
@@ -399,7 +400,8 @@ namespace BeldaRo.ViewModels
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
-                await UserDialogs.Instance.AlertAsync(Localization.AppResources.SuccessBody, Localization.AppResources.SuccessTitle, Localization.AppResources.OutsideUsOk);
+                UserDialogs.Instance.HideLoading();
+                await UserDialogs.Instance.AlertAsync(ex.Message, null, Localization.AppResources.OutsideUsOk);
             }
             finally
             {
@@ -427,8 +429,8 @@ namespace BeldaRo.ViewModels
         #region FILE SECTION
         /// <summary>
         /// The type must be "Front", "Back" or "Id". Setting an image to null also clears its
-        /// filling flag and its filled flag through the setter. The upload identifier is not
-        /// cleared, so NextCommandExecute still sends it.
+        /// filling flag and its filled flag through the setter. The upload identifier is also
+        /// cleared, so NextCommandExecute does not send it.
         /// </summary>
         public void DeletePhotoCommandExecute(string type)
         {
@@ -436,12 +438,15 @@ namespace BeldaRo.ViewModels
             {
                 case "Front":
                     FrontImage = null;
+                    FrontImageIdentifier = null;
                     break;
                 case "Back":
                     BackImage = null;
+                    BackImageIdentifier = null;
                     break;
                 case "Id":
                     IdImage = null;
+                    IdImageIdentifier = null;
                     break;
                 default:
                     break;
@@ -1111,9 +1116,8 @@ namespace BeldaRo.ViewModels
                     FinishLoadAPIs = false;
                     try
                     {
-                        // Assigning null to SelectedIdType and SelectedIncomeTypes makes their
-                        // setters dereference the value and throw. The empty catch swallows that,
-                        // so any assignment after the first one that throws is skipped.
+                        // The empty catch swallows any exception from these setters, so any
+                        // assignment after the first one that throws is skipped.
                         SelectedIdType = null;
                         SelectedCountry = null;
                         SelectedIncomeTypes = null;
