@@ -1023,11 +1023,18 @@ namespace BeldaRo.ViewModels
                 PromoCode = string.Empty,
             };
 
-            PromoCodeOutput result = await RestApiClient.PricingApiService.ApplyPromoCode("YOUR_SUBSCRIPTION_KEY",
-                            Preferences.Get("BearerToken", ""), input, 1);
-            DestAmount = SummaryOutput.DestAmount;
-            SummaryOutput.OriAmount = result.OriAmount;
-            SummaryOutput.StateTax = result.StateTax;
+            try
+            {
+                PromoCodeOutput result = await RestApiClient.PricingApiService.ApplyPromoCode("YOUR_SUBSCRIPTION_KEY",
+                                Preferences.Get("BearerToken", ""), input, 1);
+                DestAmount = SummaryOutput.DestAmount;
+                SummaryOutput.OriAmount = result.OriAmount;
+                SummaryOutput.StateTax = result.StateTax;
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+            }
             TotalToPay = double.Parse(SummaryOutput.TotalAmmount.ToString());
             FeeAmount = double.Parse(SummaryOutput.FeeAmount.ToString());
             FxAmount = SummaryOutput.Fxamount;
@@ -1340,6 +1347,8 @@ namespace BeldaRo.ViewModels
                 string access_token = Preferences.Get("BearerToken", "");
                 string PreparationId = Preferences.Get("PreparationId", "");
 
+                try
+                {
                 WireValidateOutput validateDup = await RestApiClient.WireApiService.PostWireValidate("YOUR_SUBSCRIPTION_KEY",
                     access_token, new WireValidateInput { PreparationId = PreparationId }, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2, "2");
 
@@ -1359,6 +1368,15 @@ namespace BeldaRo.ViewModels
                 else
                 {
                     ExecuteWireTransaction(cvvResult);
+                }
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                    UserDialogs.Instance.HideLoading();
+                    // A 401/403 already sends the shell to sign-in, so no popup is shown for it.
+                    if (!ex.Message.Equals("403 - Unauthorized"))
+                        await HandleError.GetErrors(Navigation, ex is ApiException apiEx && !string.IsNullOrEmpty(apiEx.Content) ? apiEx.Content : ex.Message);
                 }
             }
         }
@@ -1395,12 +1413,13 @@ namespace BeldaRo.ViewModels
                         WireOutput wireOutput = JsonConvert.DeserializeObject<WireOutput>(ex.Content);
                         // A PIN in the body means the wire was created, so it is not treated as a
                         // validation failure. Control falls through to the success handling below
-                        // with the current result1.
+                        // with this body as result1.
                         if (wireOutput != null && wireOutput.PinNumber == null)
                         {
                             ValidateWireTransfer(wireOutput);
                             return;
                         }
+                        result1 = wireOutput;
                     }
                     catch (Exception e)
                     {
@@ -2103,6 +2122,7 @@ namespace BeldaRo.ViewModels
                             MessageBrokeRule = result.Compliance.UserErrorMessage;
                             IsErrorPage = true;
                             GoToPage = "AboutPage";
+                            UserDialogs.Instance.HideLoading();
                             break;
                     }
 
@@ -2123,6 +2143,7 @@ namespace BeldaRo.ViewModels
                 IsErrorPage = true;
                 ShowValidateScreen = true;
                 MessageBrokeRule = ex.Content;
+                UserDialogs.Instance.HideLoading();
                 return false;
             }
 
