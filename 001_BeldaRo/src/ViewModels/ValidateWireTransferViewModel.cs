@@ -143,6 +143,10 @@ namespace BeldaRo.ViewModels
             {
                 ValidateWireTransfer();
             }
+            else
+            {
+                UserDialogs.Instance.HideLoading();
+            }
         }
 
         public void OnDisappearing()
@@ -205,6 +209,11 @@ namespace BeldaRo.ViewModels
             }
             SqlData = null;
             UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
+            if (string.IsNullOrEmpty(GoToPage))
+            {
+                UserDialogs.Instance.HideLoading();
+                return;
+            }
             if (!string.IsNullOrEmpty(GoToPage))
             {
                 var updateDictionary = new Dictionary<string, string> {
