@@ -19,7 +19,7 @@ namespace BeldaRo.Views
     {
 
         #region Properties
-        private readonly RowDefinition _lastRowDefinition;
+        private RowDefinition _lastRowDefinition;
         private bool _isScrolled;
         #endregion
 
@@ -63,6 +63,11 @@ namespace BeldaRo.Views
             // change.
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
+            if (BindingContext is AboutViewModel viewModel)
+            {
+                viewModel.Navigation = Navigation;
+            }
+            _lastRowDefinition = GridPpal.RowDefinitions[2];
         }
 
         private void RedirectStartTransfer(object s = null)
