@@ -30,7 +30,7 @@ namespace BeldaRo.Views
                     this.UpdateControls();
                 }));
 
-                if (this.BindingContext is MoreViewModel vm)
+                if (this.BindingContext is BranchioViewModel vm)
                 {
                     try
                     {
@@ -48,7 +48,6 @@ namespace BeldaRo.Views
                         // the first value and the nonzero padding check skips the padding step.
                         this.On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(false);
 
-                        vm.OnAppearing();
                     }
                     catch (Exception ex)
                     {
