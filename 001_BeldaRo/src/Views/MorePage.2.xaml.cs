@@ -39,7 +39,7 @@ namespace BeldaRo.Views
 
             // Entry set white with the theme blue; leaving restores a 10% tint of 0,104,183 so
             // other pages get the default shell look again.
-            Shell.SetBackgroundColor(AppShell.Current, Color.FromRgba(0, 104, 183, 0.1));
+            Shell.SetBackgroundColor(AppShell.Current, Color.FromRgba(0, 104 / 255.0, 183 / 255.0, 0.1));
             Shell.SetForegroundColor(AppShell.Current, Color.FromRgba(0, 104, 183, 1));
         }
         #endregion
