@@ -162,12 +162,12 @@ namespace BeldaRo.Views
                     ((OnBoardingViewModel)BindingContext).CarouselItems.IndexOf(current) : AppShell.CarruselPosition;
             }
 
-            if (pos > 0)
+            if (pos >= 0)
             {
                 ((OnBoardingViewModel)BindingContext).CurrentCarouselItem = current;
-                // pos is only acted on when above 0, so (pos - 1) == 1 holds only at index 2;
+                // pos is only acted on when it is a valid index, so (pos - 1) == 1 holds only at index 2;
                 // reaching it marks the last step and turns the button into Close, and any other
-                // positive index restores Next.
+                // index restores Next.
                 if ((pos - 1) == 1)
                 {
                     ((OnBoardingViewModel)BindingContext).IsLastStep = true;
