@@ -134,9 +134,9 @@ namespace BeldaRo.Views.PopUps
         private void OriginAmount_Unfocused(object sender, FocusEventArgs e)
         {
             this.DirectionImg.Source = "ic_arrow";
-            if (!string.IsNullOrEmpty(this.OriginAmount.Text))
+            if (double.TryParse(this.OriginAmount.Text, out double originValue))
             {
-                (this.BindingContext as AmountsViewModel).GetFees_Rates(Convert.ToDouble(this.OriginAmount.Text), null);
+                (this.BindingContext as AmountsViewModel).GetFees_Rates(originValue, null);
             }
             else
             {
@@ -154,9 +154,9 @@ namespace BeldaRo.Views.PopUps
             // The arrow points left to show the converted amount is being worked out from the
             // destination amount.
             this.DirectionImg.Source = "ic_arrow_left";
-            if (!string.IsNullOrEmpty(this.DestinationAmount.Text))
+            if (double.TryParse(this.DestinationAmount.Text, out double destinationValue))
             {
-                (this.BindingContext as AmountsViewModel).GetFees_Rates(null, Convert.ToDouble(this.DestinationAmount.Text));
+                (this.BindingContext as AmountsViewModel).GetFees_Rates(null, destinationValue);
             }
             else
             {
