@@ -21,7 +21,7 @@ namespace BeldaRo.Views.PopUps
             Background = Brush.Transparent;
 
             Content.Background = Brush.Transparent;
-            browser.HeightRequest = windowHeight - 50;
+            browser.HeightRequest = windowHeight - 150;
             browser.WidthRequest = windowWidth - 40;
 
             // Any message from the chat page closes the overlay; the data it sends is ignored.
