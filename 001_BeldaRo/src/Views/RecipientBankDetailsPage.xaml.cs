@@ -175,9 +175,7 @@ namespace BeldaRo.Views
                 && ((RecipientBankDetailsViewModel)BindingContext).MyBank.AccountTypes is not null
                 && ((RecipientBankDetailsViewModel)BindingContext).MyBank.AccountTypes.Count > 1)
             {
-                // Only the on branch updates CheckText directly. Turning the switch off changes
-                // the view model text but leaves the label showing the previous option until
-                // UpdateControls runs again.
+                // Both branches update CheckText directly, so the label follows the switch state.
                 if (e.Value)
                 {
                     ((RecipientBankDetailsViewModel)BindingContext).SwitchLabelCheckedText = ((RecipientBankDetailsViewModel)BindingContext).SwitchLabelCheckedTextOp2;
@@ -187,7 +185,7 @@ namespace BeldaRo.Views
                 else
                 {
                     ((RecipientBankDetailsViewModel)BindingContext).SwitchLabelCheckedText = ((RecipientBankDetailsViewModel)BindingContext).SwitchLabelCheckedTextOp1;
-
+                    CheckText.Text = ((RecipientBankDetailsViewModel)BindingContext).SwitchLabelCheckedText;
                     ((RecipientBankDetailsViewModel)BindingContext).SwitchNitendoIsToggled = false;
                 }
             }
