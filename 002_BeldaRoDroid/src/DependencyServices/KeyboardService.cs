@@ -25,8 +25,8 @@ namespace BeldaRo.Droid.DependencyServices
         public event EventHandler KeyboardIsHidden;
 
         /// <summary>
-        /// Shown fires once on the hidden-to-shown transition; a later layout while flagged shown
-        /// raises Hidden.
+        /// Shown fires once on the hidden-to-shown transition; Hidden fires once on the
+        /// shown-to-hidden transition.
         /// </summary>
         public void OnGlobalLayout(object sender, EventArgs args)
         {
@@ -36,7 +36,7 @@ namespace BeldaRo.Droid.DependencyServices
                 KeyboardIsShown?.Invoke(this, EventArgs.Empty);
                 wasShown = true;
             }
-            else if ((wasShown && !IsCurrentlyShown()) || (wasShown && IsCurrentlyShown()))
+            else if (wasShown && !IsCurrentlyShown())
             {
                 KeyboardIsHidden?.Invoke(this, EventArgs.Empty);
                 wasShown = false;
