@@ -37,7 +37,7 @@ namespace BeldaRo.Droid.Platform
 				{
 					var window = GetCurrentWindow();
 
-					window.DecorView.SystemUiVisibility = isBlack ? (StatusBarVisibility)(SystemUiFlags.LightStatusBar | SystemUiFlags.LayoutFullscreen) : (StatusBarVisibility)(SystemUiFlags.LightStatusBar | SystemUiFlags.LayoutFullscreen);
+					window.DecorView.SystemUiVisibility = isBlack ? (StatusBarVisibility)(SystemUiFlags.LayoutFullscreen) : (StatusBarVisibility)(SystemUiFlags.LightStatusBar | SystemUiFlags.LayoutFullscreen);
 					window.SetStatusBarColor(global::Android.Graphics.Color.ParseColor(isBlack ? "#000000" : ("#ffffff")));
 
 				});
