@@ -106,7 +106,7 @@ namespace BeldaRo.Tests
             phone.Do("tap Cerrar sesión");
             var home = phone.Do("answer Sí");
             Assert.Contains("SignInOrSignUpButton", home);
-            Assert.Equal(Xamarin.Forms.Color.FromRgba(0, 104, 183, 0.1), Xamarin.Forms.Shell.GetBackgroundColor(Xamarin.Forms.Shell.Current));
+            Assert.Equal(Xamarin.Forms.Color.FromRgba(0, 104 / 255.0, 183 / 255.0, 0.1), Xamarin.Forms.Shell.GetBackgroundColor(Xamarin.Forms.Shell.Current));
         }
 
         [Fact]

@@ -141,7 +141,7 @@ namespace BeldaRo.Views
             // This pairs with the Subscribe in Appearing and keeps the page from refreshing labels
             // while it is off screen.
             MessagingCenter.Unsubscribe<string>("FromAllPages", "ChangeLanguage");
-            Shell.SetBackgroundColor(AppShell.Current, Color.FromRgba(0, 104, 183, 0.1));
+            Shell.SetBackgroundColor(AppShell.Current, Color.FromRgba(0, 104 / 255.0, 183 / 255.0, 0.1));
             Shell.SetForegroundColor(AppShell.Current, Color.FromRgba(0, 104, 183, 1));
         }
         private async void Switch_Toggled(object sender, ToggledEventArgs e)
