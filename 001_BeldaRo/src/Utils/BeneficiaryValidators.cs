@@ -539,7 +539,7 @@ namespace BeldaRo.Utils
                                                 Phone = resultDetalRecipint.Phone,
                                                 Address = resultDetalRecipint.Address,
                                                 Nickname = resultDetalRecipint.Nickname,
-                                                ImageUrl = resultDetalRecipint.ImageUrl.ToString()
+                                                ImageUrl = resultDetalRecipint.ImageUrl?.ToString()
                                             });
                                         }
                                     }
