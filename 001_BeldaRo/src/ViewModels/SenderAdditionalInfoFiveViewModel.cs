@@ -269,9 +269,13 @@ namespace BeldaRo.ViewModels
 
         public void DeletePhotoCommandExecute(string type)
         {
-            // Only the "Id" slot holds an image, so any other type does nothing.
+            // Only the "Id" slot holds an image, so any other type does nothing. Its upload
+            // identifier is cleared too, so Next does not send the removed photo.
             if (type == "Id")
+            {
                 IdImage = null;
+                IdImageIdentifier = null;
+            }
         }
 
 
