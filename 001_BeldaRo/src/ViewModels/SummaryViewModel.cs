@@ -760,6 +760,11 @@ namespace BeldaRo.ViewModels
             }
 
             UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
+            if (string.IsNullOrEmpty(GoToPage))
+            {
+                UserDialogs.Instance.HideLoading();
+                return;
+            }
 
             if (!string.IsNullOrEmpty(GoToPage))
             {
