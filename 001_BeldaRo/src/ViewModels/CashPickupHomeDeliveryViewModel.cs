@@ -601,7 +601,7 @@ namespace BeldaRo.ViewModels
                     // info for revalidation. If the code matches, the result depends only on the
                     // id.
                     if (AppShell.SummaryEdit)
-                        AppShell.ValidateByEditigInfo = SqlData.AgPayerCode.Equals(Payer.payerCode) ? SqlData.AgPayerId.Equals(Payer.payerId.ToString()) : true;
+                        AppShell.ValidateByEditigInfo = string.Equals(SqlData.AgPayerCode, Payer.payerCode) ? string.Equals(SqlData.AgPayerId, Payer.payerId.ToString()) : true;
 
                     SqlData.IsBetterRate = Payer.IsBetterRate;
                     SqlData.AgPayerCode = !string.IsNullOrWhiteSpace(Payer.payerCode) ? Payer.payerCode.Trim() : null;
