@@ -165,6 +165,13 @@ namespace BeldaRo.Tests
             Assert.Contains("tu sesión expiró", phone.Do("tap Siguiente"));
             phone.Do("type passwordEntry " + Phone.Password, "tap Siguiente");
             Assert.Contains("== RecipientsPage ==", phone.Do("type codeEntry " + Phone.Code(email), "tap Siguiente"));
+
+            // On the summary: sending asks to sign in again, and nothing is sent.
+            phone = PaymentTests.AtPayment(1, out var user);
+            PaymentTests.PayByBank(phone);
+            BackendServer.Store.Tokens.Clear();
+            Assert.Contains("tu sesión expiró", phone.Do("tap acceptCheck", "tap NextBtn2"));
+            Assert.Empty(user.Transfers);
         }
     }
 }

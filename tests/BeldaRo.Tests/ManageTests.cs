@@ -172,6 +172,15 @@ namespace BeldaRo.Tests
             phone.Do("type postal 75202", "tap Guardar");
             Assert.Equal("75202", Backend.BackendServer.Store.Users[email].Profile["zip"]?.ToString());
             Assert.Contains("== EditSenderAddressPage ==", phone.Do("tap Dirección"));
+            // The profile's state is stored as "TX", which the state list has only by name.
+            Assert.Contains("== ManageProfilePage ==", phone.Do("type ZipEntry 75209", "tap SaveBtn"));
+            Assert.Equal("75209", Backend.BackendServer.Store.Users[email].Profile["zip"]?.ToString());
+
+            // A profile with no city does not load: the language stays, on the screen and on the server.
+            phone = Phone.SignedIn(out email);
+            Backend.BackendServer.Store.Users[email].Profile["city"] = null;
+            Assert.Contains("(o) Español", phone.Do("tap Más", "tap L2"));
+            Assert.False(Backend.BackendServer.Store.Users[email].Profile.ContainsKey("defaultLanguageId"));
         }
 
         [Fact]
@@ -205,7 +214,9 @@ namespace BeldaRo.Tests
         {
             var phone = Phone.SignedIn(out var email);
 
-            phone.Do("tap Más", "tap L2", "tap Enviar documentos", "pick IdTypePicker Passport", "type IdNumberEntry P7654321");
+            // A social security number left out is asked for, not reported as sent.
+            Assert.Contains("Ingresa el número de identificación.", phone.Do("tap Más", "tap L2", "tap Enviar documentos", "pick IdTypePicker Social Security Number", "tap NextBtn"));
+            phone.Do("tap OK", "pick IdTypePicker Passport", "type IdNumberEntry P7654321");
             Assert.Contains("== ManageProfilePage ==", phone.Do("tap NextBtn", "answer Aceptar"));
             Assert.Equal("P7654321", Assert.Single(Backend.BackendServer.Store.Users[email].Documents)["IdNumber"]?.ToString());
         }

@@ -78,6 +78,8 @@ namespace BeldaRo.Tests
             var phone = AtPayment(1, out _, 3500);
             Assert.Contains("Puedes enviar hasta 2999.00 USD más en 30 días.", PayByBank(phone));
             phone.Do("tap Modificar", "answer Cambiar monto*");
+            // An amount that is not a number is read as none.
+            Assert.Contains("#OriginAmount: 0", phone.Do("type OriginAmount 1.2.3"));
             Assert.Contains("== SummaryPage ==", phone.Do("type OriginAmount 400", "tap Guardar"));
             var quote = Backend.BackendServer.Store.Price("MEX", "MXN", 1, "MX-0001", 1, 400, null, null);
             Assert.Equal((400, quote.Rate, quote.Fee), (Prep.Quote.OriAmount, Prep.Quote.Rate, Prep.Quote.Fee));
@@ -146,6 +148,25 @@ namespace BeldaRo.Tests
             Assert.Equal(user.Recipients[1].RecipientId, Prep.RecipientId);
         }
 
+        [Fact]
+        public void PaymentOptionsAreOfferedInWhateverOrderTheServerGivesThem()
+        {
+            var phone = AtPayment(1, out _);
+            var options = Backend.BackendServer.Store.Seed.PaymentMethods;
+            options.Reverse();
+            try
+            {
+                var screen = phone.Do("back", "tap Siguiente");
+                Assert.Contains("Bank account", screen);
+                Assert.Contains("Debit card", screen);
+                Assert.Contains("Credit card", screen);
+            }
+            finally
+            {
+                options.Reverse();
+            }
+        }
+
         /// <summary>
         /// Accepts the terms on the summary and sends; returns the screen after it.
         /// </summary>
@@ -204,7 +225,7 @@ namespace BeldaRo.Tests
         /// Banco del Sol Centro, Guadalajara, in the style given, reached from Home as a person does it,
         /// for a saved recipient.
         /// </summary>
-        static Phone AtPayment(int styleId, out Backend.User user, double amount = 100)
+        internal static Phone AtPayment(int styleId, out Backend.User user, double amount = 100)
         {
             var phone = Phone.SignedIn(out var email);
             user = Backend.BackendServer.Store.Users[email];

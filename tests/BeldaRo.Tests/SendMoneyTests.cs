@@ -120,7 +120,10 @@ namespace BeldaRo.Tests
             Assert.Contains("Luis Gomez", AmountThenNext(phone, true));
             Assert.Contains("== RecipientBankPage ==", phone.Do("tap Luis Gomez"));
             Assert.Contains("- BETTER RATE | Banco del Sol | Tipo de cambio: 17.1182", phone.Do("tap Nueva cuenta del destinatario"));
-            Assert.Contains("== SelectPaymentMethodPage ==", phone.Do("back", "tap 12345678"));
+            // A new account's type caption follows the switch both ways.
+            phone.Do("tap Banco del Sol", "tap off");
+            Assert.Contains("off\nAhorros\nCheques", phone.Do("tap on").Replace("\r", ""));
+            Assert.Contains("== SelectPaymentMethodPage ==", phone.Do("back", "back", "tap 12345678"));
 
             var prep = PrepOf(email);
             Assert.Equal(3, prep.TranTypeId);
@@ -174,6 +177,9 @@ namespace BeldaRo.Tests
 
             // Closing the recipients step starts the amount step again from the saved row.
             Assert.Contains("#searchBar: MEXICO", phone.Do("tap cancelButtonLabel"));
+            // So is the style chosen.
+            phone.Do("tap _switchNitendo", "tap Fast", "tap Siguiente");
+            Assert.Contains("(o) \nFast", phone.Do("back").Replace("\r", ""));
         }
     }
 }
