@@ -40,7 +40,7 @@ namespace BeldaRo
         private static SQLiteDataBase<TransactionFlow> transactionFlowDatabase;
         /// <summary>
         /// Created lazily on first access, so the platform database path is fetched only once
-        /// DependencyService can resolve ISqlLiteDependecyService. Not locked, so two first
+        /// DependencyService can resolve ISQLiteDependencyService. Not locked, so two first
         /// accesses at the same moment could each build an instance.
         /// </summary>
         public static SQLiteDataBase<TransactionFlow> TransactionFlowDatabase
@@ -49,7 +49,7 @@ namespace BeldaRo
             {
                 if (transactionFlowDatabase == null)
                 {
-                    transactionFlowDatabase = new SQLiteDataBase<TransactionFlow>(DependencyService.Get<ISqlLiteDependecyService>().GetDatabasePath());
+                    transactionFlowDatabase = new SQLiteDataBase<TransactionFlow>(DependencyService.Get<ISQLiteDependencyService>().GetDatabasePath());
                 }
 
                 return transactionFlowDatabase;

@@ -27,7 +27,7 @@ namespace BeldaRo.Droid
 			global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
 			// These services carry no [assembly: Dependency].
 			DependencyService.Register<IGpsDependencyService, GpsDependencyService>();
-			DependencyService.Register<ISqlLiteDependecyService, SqlLiteDependecyServiceAndroid>();
+			DependencyService.Register<ISQLiteDependencyService, SQLiteDependencyServiceAndroid>();
 			DependencyService.Register<BeldaRo.Platform.IDeviceStatusBarService, Platform.DeviceStatusBarService>();
 			DependencyService.Register<BeldaRo.Abstractions.IKeyboardService, KeyboardService>();
 			DependencyService.Register<BeldaRo.Abstractions.IDeviceInstallationService, DeviceInstallationService>();

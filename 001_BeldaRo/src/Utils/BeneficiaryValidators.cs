@@ -811,12 +811,12 @@ namespace BeldaRo.Utils
                                         // skipped case finally then shows the error.
                                         return;
                                     }
-                                    catch (Exception saveSqlLiteEx)
+                                    catch (Exception saveSQLiteEx)
                                     {
-                                        if (!saveSqlLiteEx.Message.Contains("403 - Unauthorized"))
+                                        if (!saveSQLiteEx.Message.Contains("403 - Unauthorized"))
                                             canContinue = false;
                                         methodsFail += $"Save SqlData; ";
-                                        Crashes.TrackError(saveSqlLiteEx);
+                                        Crashes.TrackError(saveSQLiteEx);
                                         return;
                                     }
                                 }

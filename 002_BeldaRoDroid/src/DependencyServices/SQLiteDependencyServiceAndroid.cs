@@ -4,7 +4,7 @@ using BeldaRo.DependencyServices;
 
 namespace BeldaRo.Droid.DependencyServices
 {
-    public class SqlLiteDependecyServiceAndroid : ISqlLiteDependecyService
+    public class SQLiteDependencyServiceAndroid : ISQLiteDependencyService
 	{
 		public string GetDatabasePath()
 		{

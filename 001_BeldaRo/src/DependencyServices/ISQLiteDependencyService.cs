@@ -5,7 +5,7 @@ namespace BeldaRo.DependencyServices
     /// <summary>
     /// Each platform supplies its own SQLite file path.
     /// </summary>
-    public interface ISqlLiteDependecyService
+    public interface ISQLiteDependencyService
     {
         String GetDatabasePath();
     }
