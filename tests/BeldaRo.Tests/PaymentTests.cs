@@ -62,7 +62,7 @@ namespace BeldaRo.Tests
             Assert.Contains("== BankAccountMethodPage ==", page);
             Assert.Contains("Continúa al siguiente paso", page);
             phone.Do(BankForm);
-            phone.Do("tap _switchNitendo");
+            phone.Do("tap _switchAccountType");
 
             Assert.Contains("== SummaryPage ==", phone.Do("tap Siguiente"));
             var method = Assert.Single(user.PaymentMethods);

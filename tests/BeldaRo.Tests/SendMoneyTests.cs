@@ -40,7 +40,7 @@ namespace BeldaRo.Tests
             screen = phone.Do("tap Fast");
             Assert.Contains("llegaMinutes", screen);
             Assert.Contains("Debit card\nUSD $7.49", screen.Replace("\r", ""));
-            screen = phone.Do("tap _switchNitendo");
+            screen = phone.Do("tap _switchDeliveryOption");
             Assert.Contains("Bank deposit", screen);
         }
 
@@ -63,7 +63,7 @@ namespace BeldaRo.Tests
             ToMexico(phone);
             if (bank)
             {
-                phone.Do("tap _switchNitendo");
+                phone.Do("tap _switchDeliveryOption");
             }
             return phone.Do("type OriginAmount 100", "tap Siguiente");
         }
@@ -178,7 +178,7 @@ namespace BeldaRo.Tests
             // Closing the recipients step starts the amount step again from the saved row.
             Assert.Contains("#searchBar: MEXICO", phone.Do("tap cancelButtonLabel"));
             // So is the style chosen.
-            phone.Do("tap _switchNitendo", "tap Fast", "tap Siguiente");
+            phone.Do("tap _switchDeliveryOption", "tap Fast", "tap Siguiente");
             Assert.Contains("(o) \nFast", phone.Do("back").Replace("\r", ""));
         }
     }

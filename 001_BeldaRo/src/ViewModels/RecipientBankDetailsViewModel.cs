@@ -94,11 +94,11 @@ namespace BeldaRo.ViewModels
             set { SetProperty(ref showAccountType, value); }
         }
 
-        private bool switchNitendoIsToggled;
-        public bool SwitchNitendoIsToggled
+        private bool switchAccountTypeIsToggled;
+        public bool SwitchAccountTypeIsToggled
         {
-            get { return switchNitendoIsToggled; }
-            set { SetProperty(ref switchNitendoIsToggled, value); }
+            get { return switchAccountTypeIsToggled; }
+            set { SetProperty(ref switchAccountTypeIsToggled, value); }
         }
 
         private bool moreThanOneOptions;
@@ -211,7 +211,7 @@ namespace BeldaRo.ViewModels
                     // labels; the match ignores case. If no type name matches, FirstOrDefault
                     // returns null and reading Id throws, which lands in the outer catch with the
                     // loading dialog still showing.
-                    if (SwitchNitendoIsToggled)
+                    if (SwitchAccountTypeIsToggled)
                         AccountTypeId = MyBank.AccountTypes.FirstOrDefault(f => f.Name.ToUpper().Equals(AccountTypeOp2.ToUpper())).Id;
                     else
                         AccountTypeId = MyBank.AccountTypes.FirstOrDefault(f => f.Name.ToUpper().Equals(AccountTypeOp1.ToUpper())).Id;

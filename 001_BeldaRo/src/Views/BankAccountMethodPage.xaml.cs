@@ -139,7 +139,7 @@ namespace BeldaRo.Views
         /// Switch on means savings (2) and off means checking (1), and the label follows the
         /// switch.
         /// </summary>
-        private void _switchNitendo_Toggled(object sender, ToggledEventArgs e)
+        private void _switchAccountType_Toggled(object sender, ToggledEventArgs e)
         {
             if (e.Value)
             {

@@ -167,7 +167,7 @@ namespace BeldaRo.Views
             NextBtn.Text = Localization.AppResources.Common_NextButton;
         }
 
-        private void _switchNitendo_Toggled(object sender, ToggledEventArgs e)
+        private void _switchAccountType_Toggled(object sender, ToggledEventArgs e)
         {
             // Toggling only has an effect when MyBank offers at least two account types; with zero
             // or one, the switch change is ignored.
@@ -180,13 +180,13 @@ namespace BeldaRo.Views
                 {
                     ((RecipientBankDetailsViewModel)BindingContext).SwitchLabelCheckedText = ((RecipientBankDetailsViewModel)BindingContext).SwitchLabelCheckedTextOp2;
                     CheckText.Text = ((RecipientBankDetailsViewModel)BindingContext).SwitchLabelCheckedText;
-                    ((RecipientBankDetailsViewModel)BindingContext).SwitchNitendoIsToggled = true;
+                    ((RecipientBankDetailsViewModel)BindingContext).SwitchAccountTypeIsToggled = true;
                 }
                 else
                 {
                     ((RecipientBankDetailsViewModel)BindingContext).SwitchLabelCheckedText = ((RecipientBankDetailsViewModel)BindingContext).SwitchLabelCheckedTextOp1;
                     CheckText.Text = ((RecipientBankDetailsViewModel)BindingContext).SwitchLabelCheckedText;
-                    ((RecipientBankDetailsViewModel)BindingContext).SwitchNitendoIsToggled = false;
+                    ((RecipientBankDetailsViewModel)BindingContext).SwitchAccountTypeIsToggled = false;
                 }
             }
         }

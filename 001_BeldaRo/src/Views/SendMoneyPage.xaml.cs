@@ -44,8 +44,8 @@ namespace BeldaRo.Views
                 InitializeComponent();
                 SetItemTemplates();
 
-                _switchNitendo.Toggled += _switchNitendo_Toggled;
-                _switchNitendo.SwitchPanUpdate += (object sender, Global.InputForms.SwitchPanUpdatedEventArgs e) =>
+                _switchDeliveryOption.Toggled += _switchDeliveryOption_Toggled;
+                _switchDeliveryOption.SwitchPanUpdate += (object sender, Global.InputForms.SwitchPanUpdatedEventArgs e) =>
                 {
                 };
 
@@ -71,8 +71,8 @@ namespace BeldaRo.Views
                 InitializeComponent();
                 SetItemTemplates();
 
-                _switchNitendo.Toggled += _switchNitendo_Toggled;
-                _switchNitendo.SwitchPanUpdate += (object sender, Global.InputForms.SwitchPanUpdatedEventArgs e) =>
+                _switchDeliveryOption.Toggled += _switchDeliveryOption_Toggled;
+                _switchDeliveryOption.SwitchPanUpdate += (object sender, Global.InputForms.SwitchPanUpdatedEventArgs e) =>
                 {
                 };
 
@@ -207,7 +207,7 @@ namespace BeldaRo.Views
 
 
 
-        void _switchNitendo_Toggled(System.Object sender, Xamarin.Forms.ToggledEventArgs e)
+        void _switchDeliveryOption_Toggled(System.Object sender, Xamarin.Forms.ToggledEventArgs e)
         {
 
         }

@@ -122,7 +122,7 @@ namespace BeldaRo.Views.PopUps
             this.ToDatePicker.Open();
         }
 
-        private void _switchNitendo_Toggled(object sender, ToggledEventArgs e)
+        private void _switchSearchMode_Toggled(object sender, ToggledEventArgs e)
         {
             this.L2.Text = ((SearchTransferViewModel)BindingContext).IsByTrackingToogled?
                 AppResources.SearchTransfer_Tracking:
