@@ -183,8 +183,8 @@ namespace BeldaRo.Tests
             Assert.Contains("== TransferConfirmationPage ==", Send(phone));
             var pin = Assert.Single(user.Transfers).Pin;
 
-            Assert.Contains("PIN " + pin, phone.Do("tap ViewRecseiptBtn"));
-            phone.Do("back", "tap ViewReceiptBtn");
+            Assert.Contains("PIN " + pin, phone.Do("tap ViewReceiptBtn"));
+            phone.Do("back", "tap NotifyRecipientBtn");
             Assert.Contains("te envio 1,711.82 MXN por medio de Banco del Sol. PIN: " + pin, phone.Printed("answer En español"));
         }
 
@@ -213,7 +213,7 @@ namespace BeldaRo.Tests
             var result = phone.Do("tap acceptCheck", "tap NextBtn2");
             Assert.Contains("== TransferOnHoldPage ==", result);
             Assert.Contains("Tu transferencia está retenida para revisión.", result);
-            var details = phone.Do("tap ViewReceipsstBtn");
+            var details = phone.Do("tap ViewTransferDetailsBtn");
             Assert.Contains("== TransferDetails ==", details);
             Assert.Contains("Fecha\n" + DateTime.Now.ToString("MMM dd", new System.Globalization.CultureInfo("es-MX")).ToUpper() + "\n", details.Replace("\r", ""));
             Assert.Contains("Cualquier sucursal", details);

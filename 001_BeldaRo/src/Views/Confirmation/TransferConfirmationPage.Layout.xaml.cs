@@ -15,7 +15,7 @@ namespace BeldaRo.Views.Confirmation
         private PancakeView gradient;
         private HeaderNavigationSignInUpPage header;
         private Label L1, L2, L3;
-        private Button ViewReceipsstBtn, ViewReceiptBtn, ViewRecseiptBtn;
+        private Button ViewTransferDetailsBtn, NotifyRecipientBtn, ViewReceiptBtn;
         private Grid WrappBtns;
 
         /// <summary>
@@ -239,22 +239,22 @@ namespace BeldaRo.Views.Confirmation
             };
             detailsContainer.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsAnalysingStatus", BindingMode.OneWay, booleanNegateConverter));
 
-            ViewReceipsstBtn = new Button
+            ViewTransferDetailsBtn = new Button
             {
                 BorderColor = Color.White,
                 BorderWidth = 1,
                 CornerRadius = 8,
                 BackgroundColor = Color.Transparent
             };
-            ViewReceipsstBtn.SetBinding(Button.CommandProperty, "ViewTransferDetailsCommand");
-            ViewReceipsstBtn.Text = Translate("OnHold_TransferDetails");
-            AutomationProperties.SetIsInAccessibleTree(ViewReceipsstBtn, true);
-            AutomationProperties.SetName(ViewReceipsstBtn, Translate("Transfer_View_Receipt"));
-            AutomationProperties.SetHelpText(ViewReceipsstBtn, Translate("Transfer_View_Receipt"));
-            ViewReceipsstBtn.FontFamily = "MontserratBold";
-            ViewReceipsstBtn.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Button));
-            ViewReceipsstBtn.TextColor = Color.White;
-            detailsContainer.Content = ViewReceipsstBtn;
+            ViewTransferDetailsBtn.SetBinding(Button.CommandProperty, "ViewTransferDetailsCommand");
+            ViewTransferDetailsBtn.Text = Translate("OnHold_TransferDetails");
+            AutomationProperties.SetIsInAccessibleTree(ViewTransferDetailsBtn, true);
+            AutomationProperties.SetName(ViewTransferDetailsBtn, Translate("Transfer_View_Receipt"));
+            AutomationProperties.SetHelpText(ViewTransferDetailsBtn, Translate("Transfer_View_Receipt"));
+            ViewTransferDetailsBtn.FontFamily = "MontserratBold";
+            ViewTransferDetailsBtn.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Button));
+            ViewTransferDetailsBtn.TextColor = Color.White;
+            detailsContainer.Content = ViewTransferDetailsBtn;
             summaryStack.Children.Add(detailsContainer);
 
             contentGrid.Children.Add(summaryStack);
@@ -275,22 +275,22 @@ namespace BeldaRo.Views.Confirmation
             Grid.SetColumn(notifyContainer, 0);
             notifyContainer.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsAnalysingStatus", BindingMode.OneWay, booleanNegateConverter));
 
-            ViewReceiptBtn = new Button
+            NotifyRecipientBtn = new Button
             {
                 BorderColor = Color.White,
                 BorderWidth = 1,
                 CornerRadius = 8,
                 BackgroundColor = Color.White
             };
-            ViewReceiptBtn.SetBinding(Button.CommandProperty, "NotifyRecipientCommand");
-            ViewReceiptBtn.Text = Translate("Transfer_Notify_Receipt");
-            AutomationProperties.SetIsInAccessibleTree(ViewReceiptBtn, true);
-            AutomationProperties.SetName(ViewReceiptBtn, Translate("Transfer_Notify_Receipt"));
-            AutomationProperties.SetHelpText(ViewReceiptBtn, Translate("Transfer_Notify_Receipt"));
-            ViewReceiptBtn.FontFamily = "MontserratBold";
-            ViewReceiptBtn.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Button));
-            ViewReceiptBtn.TextColor = (Color)Application.Current.Resources["FunGreen"];
-            notifyContainer.Content = ViewReceiptBtn;
+            NotifyRecipientBtn.SetBinding(Button.CommandProperty, "NotifyRecipientCommand");
+            NotifyRecipientBtn.Text = Translate("Transfer_Notify_Receipt");
+            AutomationProperties.SetIsInAccessibleTree(NotifyRecipientBtn, true);
+            AutomationProperties.SetName(NotifyRecipientBtn, Translate("Transfer_Notify_Receipt"));
+            AutomationProperties.SetHelpText(NotifyRecipientBtn, Translate("Transfer_Notify_Receipt"));
+            NotifyRecipientBtn.FontFamily = "MontserratBold";
+            NotifyRecipientBtn.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Button));
+            NotifyRecipientBtn.TextColor = (Color)Application.Current.Resources["FunGreen"];
+            notifyContainer.Content = NotifyRecipientBtn;
             WrappBtns.Children.Add(notifyContainer);
 
             var receiptContainer = new ContentView { Padding = new Thickness(0) };
@@ -298,22 +298,22 @@ namespace BeldaRo.Views.Confirmation
             Grid.SetColumn(receiptContainer, 0);
             receiptContainer.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsAnalysingStatus", BindingMode.OneWay, booleanNegateConverter));
 
-            ViewRecseiptBtn = new Button
+            ViewReceiptBtn = new Button
             {
                 BorderColor = Color.White,
                 BorderWidth = 1,
                 CornerRadius = 8,
                 BackgroundColor = Color.White
             };
-            ViewRecseiptBtn.SetBinding(Button.CommandProperty, "ViewReceiptCommand");
-            ViewRecseiptBtn.Text = Translate("Transfer_View_Receipt");
-            AutomationProperties.SetIsInAccessibleTree(ViewRecseiptBtn, true);
-            AutomationProperties.SetName(ViewRecseiptBtn, Translate("Transfer_View_Receipt"));
-            AutomationProperties.SetHelpText(ViewRecseiptBtn, Translate("Transfer_View_Receipt"));
-            ViewRecseiptBtn.FontFamily = "MontserratBold";
-            ViewRecseiptBtn.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Button));
-            ViewRecseiptBtn.TextColor = (Color)Application.Current.Resources["FunGreen"];
-            receiptContainer.Content = ViewRecseiptBtn;
+            ViewReceiptBtn.SetBinding(Button.CommandProperty, "ViewReceiptCommand");
+            ViewReceiptBtn.Text = Translate("Transfer_View_Receipt");
+            AutomationProperties.SetIsInAccessibleTree(ViewReceiptBtn, true);
+            AutomationProperties.SetName(ViewReceiptBtn, Translate("Transfer_View_Receipt"));
+            AutomationProperties.SetHelpText(ViewReceiptBtn, Translate("Transfer_View_Receipt"));
+            ViewReceiptBtn.FontFamily = "MontserratBold";
+            ViewReceiptBtn.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Button));
+            ViewReceiptBtn.TextColor = (Color)Application.Current.Resources["FunGreen"];
+            receiptContainer.Content = ViewReceiptBtn;
             WrappBtns.Children.Add(receiptContainer);
 
             contentGrid.Children.Add(WrappBtns);

@@ -85,9 +85,9 @@ namespace BeldaRo.Views.Confirmation
             this.header.Title = "";
             this.L1.Text = AppResources.TransferConfirmation_ExpectedDeliveryLabel;
             this.L3.Text = AppResources.OnHold_TrackingNumber;
-            this.ViewReceipsstBtn.Text = AppResources.OnHold_TransferDetails;
-            this.ViewReceiptBtn.SetBinding(Button.TextProperty, new Binding("ConvertedSqlData.RecipientInfo.FullName", stringFormat: AppResources.Transfer_Notify_Receipt));
-            this.ViewRecseiptBtn.Text = AppResources.Transfer_View_Receipt;
+            this.ViewTransferDetailsBtn.Text = AppResources.OnHold_TransferDetails;
+            this.NotifyRecipientBtn.SetBinding(Button.TextProperty, new Binding("ConvertedSqlData.RecipientInfo.FullName", stringFormat: AppResources.Transfer_Notify_Receipt));
+            this.ViewReceiptBtn.Text = AppResources.Transfer_View_Receipt;
         }
     }
 }

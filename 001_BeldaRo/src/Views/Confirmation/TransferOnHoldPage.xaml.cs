@@ -98,9 +98,9 @@ namespace BeldaRo.Views.Confirmation
             this.L2.Text = AppResources.OnHold_TrackingNumber;
             this.L3.Text = AppResources.OnHold_IfyouPrefer;
 
-            this.ViewTrnsfersBtn.Text = AppResources.OnHold_TransferDetails_NoPin;
-            this.ViewReceipsstBtn.Text = AppResources.OnHold_TransferDetails;
-            this.ViewReceiptBtn.Text = AppResources.OnHold_CallUs;
+            this.ViewTransfersBtn.Text = AppResources.OnHold_TransferDetails_NoPin;
+            this.ViewTransferDetailsBtn.Text = AppResources.OnHold_TransferDetails;
+            this.CallUsBtn.Text = AppResources.OnHold_CallUs;
         }
     }
 }
