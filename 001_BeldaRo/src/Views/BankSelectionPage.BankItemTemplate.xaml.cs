@@ -14,9 +14,9 @@ namespace BeldaRo.Views
         /// <summary>
         /// Fades the bank list in from the opacity 0 that BankSelectionPage.xaml gives it.
         /// </summary>
-        public async void testingMethod()
+        public async void FadeInBankList()
         {
-            await In.FadeTo(1, 503);
+            await BankList.FadeTo(1, 503);
         }
 
         /// <summary>

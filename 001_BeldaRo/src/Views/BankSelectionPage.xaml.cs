@@ -21,8 +21,8 @@ namespace BeldaRo.Views
             ((ViewModels.BankSelectionViewModel)BindingContext).Navigation = Navigation;
             ((ViewModels.BankSelectionViewModel)BindingContext).FromValidateInfo = fromValidateInfo;
             ((ViewModels.BankSelectionViewModel)BindingContext).Level = level;
-            In.ItemTemplate = new DataTemplate(LoadBankItemTemplate);
-            testingMethod();
+            BankList.ItemTemplate = new DataTemplate(LoadBankItemTemplate);
+            FadeInBankList();
             AttachEventhandlers();
         }
 
