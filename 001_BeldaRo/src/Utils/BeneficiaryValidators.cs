@@ -399,7 +399,7 @@ namespace BeldaRo.Utils
                                 canContinue = false;
                             if (responseRecipients != null)
                             {
-                                var recipintssDetails = JsonConvert.SerializeObject(responseRecipients);
+                                var recipientDetails = JsonConvert.SerializeObject(responseRecipients);
 
                                 GlobalValues.DestinyFlag = "";
                                 GlobalValues.OriginFlag = "ic_usa.png";
@@ -510,7 +510,7 @@ namespace BeldaRo.Utils
                                     
                                     try
                                     {
-                                        var resultDetalRecipint = await RestApiClient.RecipientsApiService.GetRecipientDetail(
+                                        var recipientDetail = await RestApiClient.RecipientsApiService.GetRecipientDetail(
                                                 "YOUR_SUBSCRIPTION_KEY",
                                                 Preferences.Get("BearerToken", ""),
                                                 long.Parse(recipientId.ToString()),
@@ -520,26 +520,26 @@ namespace BeldaRo.Utils
                                         // RecipientInfo keeps the cash destination city and state
                                         // apart from the recipient's own address, because payer
                                         // lookups use the wire's destination.
-                                        if (resultDetalRecipint != null)
+                                        if (recipientDetail != null)
                                         {
                                             _sqlData.RecipientInfo = JsonConvert.SerializeObject(new RecipientsDetails
                                             {
                                                 RecipientId = int.Parse(recipientId.ToString()),
-                                                FullName = resultDetalRecipint.FullName,
-                                                FirstName = resultDetalRecipint.FirstName,
-                                                Last1 = resultDetalRecipint.Last1,
-                                                Last2 = resultDetalRecipint.Last2,
-                                                Country = resultDetalRecipint.Country,
-                                                CountryAbbr = resultDetalRecipint.CountryAbbr,
-                                                State = resultDetalRecipint.State,
+                                                FullName = recipientDetail.FullName,
+                                                FirstName = recipientDetail.FirstName,
+                                                Last1 = recipientDetail.Last1,
+                                                Last2 = recipientDetail.Last2,
+                                                Country = recipientDetail.Country,
+                                                CountryAbbr = recipientDetail.CountryAbbr,
+                                                State = recipientDetail.State,
                                                 CashHomeCity = _sqlData.DestCity,
                                                 CashHomeState = _sqlData.DestState,
-                                                City = resultDetalRecipint.City,
-                                                Zip = resultDetalRecipint.Zip,
-                                                Phone = resultDetalRecipint.Phone,
-                                                Address = resultDetalRecipint.Address,
-                                                Nickname = resultDetalRecipint.Nickname,
-                                                ImageUrl = resultDetalRecipint.ImageUrl?.ToString()
+                                                City = recipientDetail.City,
+                                                Zip = recipientDetail.Zip,
+                                                Phone = recipientDetail.Phone,
+                                                Address = recipientDetail.Address,
+                                                Nickname = recipientDetail.Nickname,
+                                                ImageUrl = recipientDetail.ImageUrl?.ToString()
                                             });
                                         }
                                     }

@@ -307,8 +307,8 @@ namespace BeldaRo.ViewModels
                 // steps; Android opens the settings through the platform service.
                 if (Device.RuntimePlatform == "iOS")
                 {
-                    var votationMessage = string.Format(AppResources.Home_EnableLocation_Settings, Environment.NewLine, Environment.NewLine);
-                    await Application.Current.MainPage.DisplayAlert(AppResources.Common_ErrorAlert_Title, votationMessage, AppResources.Common_Alert_OkButton);
+                    var locationMessage = string.Format(AppResources.Home_EnableLocation_Settings, Environment.NewLine, Environment.NewLine);
+                    await Application.Current.MainPage.DisplayAlert(AppResources.Common_ErrorAlert_Title, locationMessage, AppResources.Common_Alert_OkButton);
                 }
                 else
                 {
@@ -339,7 +339,7 @@ namespace BeldaRo.ViewModels
             }
         }
 
-        private void MyImplementation(PermissionStatus status)
+        private void OnTrackingPermissionAnswered(PermissionStatus status)
         {
         }
 

@@ -137,14 +137,14 @@ namespace BeldaRo.ViewModels
                     {
                         service.RequestAsync(s =>
                         {
-                            MyImplementation(s);
+                            OnTrackingPermissionAnswered(s);
                         });
                     }
                 }
             }
         }
 
-        private void MyImplementation(PermissionStatus status)
+        private void OnTrackingPermissionAnswered(PermissionStatus status)
         {
         }
 

@@ -2141,7 +2141,7 @@ namespace BeldaRo.ViewModels
                             // are dropped so the server does not price a method that belongs to
                             // another style.
                             var senderPaymentMethodId = (SqlData == null || (SqlData.SenderPaymentMethodId != 0 && GlobalValues.BKStyleId == SqlData.StyleId)) ? (int?)SqlData.SenderPaymentMethodId : null;
-                            var selveCompResponse = (SqlData == null || (!string.IsNullOrEmpty(SqlData.AgPayerCode) && GlobalValues.BKStyleId == SqlData.StyleId)) ? SqlData.AgPayerCode : null;
+                            var agPayerCode = (SqlData == null || (!string.IsNullOrEmpty(SqlData.AgPayerCode) && GlobalValues.BKStyleId == SqlData.StyleId)) ? SqlData.AgPayerCode : null;
                             _fee = await RestApiClient.PricingApiService.GetFeeRates(SqlData.PreparationId.ToString()
                                 , SqlData.DestCountryAbbr
                                 , SqlData.DestCurrency
@@ -2156,7 +2156,7 @@ namespace BeldaRo.ViewModels
                                 , SqlData.OriAmount.ToString()
                                 , null
                                 , senderPaymentMethodId
-                                , selveCompResponse
+                                , agPayerCode
                                 , ln);
                         }
                     }

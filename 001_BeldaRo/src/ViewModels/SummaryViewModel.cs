@@ -166,12 +166,12 @@ namespace BeldaRo.ViewModels
             set => SetProperty(ref showBankDepositArea, value);
         }
 
-        private bool showBankDepositArear;
+        private bool isCashDelivery;
 
-        public bool ShowBankDepositAreaR
+        public bool IsCashDelivery
         {
-            get => showBankDepositArear;
-            set => SetProperty(ref showBankDepositArear, value);
+            get => isCashDelivery;
+            set => SetProperty(ref isCashDelivery, value);
         }
 
         private bool showCashPickupArea;
@@ -609,7 +609,7 @@ namespace BeldaRo.ViewModels
                 string concat = string.Empty;
 
                 ShowBankDepositArea = ConvertedSqlData.TranTypeId == 1 ? false : true;
-                ShowBankDepositAreaR = ConvertedSqlData.TranTypeId == 1 ? true : false;
+                IsCashDelivery = ConvertedSqlData.TranTypeId == 1 ? true : false;
                 ShowCashPickupArea = ConvertedSqlData.TranTypeId == 1 && ConvertedSqlData.DeliveryType.ToUpper().Equals("W");
 
                 PendingSections = new List<int>();
@@ -640,9 +640,9 @@ namespace BeldaRo.ViewModels
                     CardCashPHomeInfoBgColor = Color.White;
                 }
 
-                // ShowBankDepositAreaR is true only for type 1. So this applies only to bank
+                // IsCashDelivery is true only for type 1. So this applies only to bank
                 // transfers with no recipient bank, and both checks can add section 5.
-                if (string.IsNullOrEmpty(SqlData.RecipientSelectedBank ) && !ShowBankDepositAreaR)
+                if (string.IsNullOrEmpty(SqlData.RecipientSelectedBank ) && !IsCashDelivery)
                 {
                     IsBetterRate = false;
                     PendingSections.Add(5);
@@ -1367,8 +1367,8 @@ namespace BeldaRo.ViewModels
                     TransactionFlow sqlDataDup;
                     Guid prepId = Guid.Parse(PreparationId);
                     sqlDataDup = await App.TransactionFlowDatabase.Get(x => x.PreparationId == prepId);
-                    RecipientsDetails conver = JsonConvert.DeserializeObject<RecipientsDetails>(sqlDataDup.RecipientInfo);
-                    await PopupNavigation.Instance.PushAsync(new DuplicateWirePopup(conver.FirstName, InvokeExecuteWireTransaction), false);
+                    RecipientsDetails recipientInfo = JsonConvert.DeserializeObject<RecipientsDetails>(sqlDataDup.RecipientInfo);
+                    await PopupNavigation.Instance.PushAsync(new DuplicateWirePopup(recipientInfo.FirstName, InvokeExecuteWireTransaction), false);
                 }
                 else
                 {

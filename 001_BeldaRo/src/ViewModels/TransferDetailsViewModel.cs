@@ -231,7 +231,7 @@ namespace BeldaRo.ViewModels
                     try
                     {
 
-                        var bTken = Preferences.Get("BearerToken", "");
+                        var bearerToken = Preferences.Get("BearerToken", "");
                         // The fourth argument selects the notice language, 1 for English and 2 for
                         // Spanish, independent of the app's own language passed last.
                         result = await RestApiClient.RecipientsApiService.GetNotify("YOUR_APP_TOKEN", Preferences.Get("BearerToken", ""), CurrentTransfer.PinNumber, 1, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);

@@ -31,10 +31,10 @@ namespace BeldaRo.Views
             var lastView = stkMain.Children.LastOrDefault() as View;
             // Subtracting one pixel makes the end count as reached slightly early, so fractional
             // scroll offsets that never quite hit the exact maximum still show the slider.
-            var ssh = (int)Math.Floor(scrollableHeight - 1);
-            var siy = (int)Math.Floor(e.ScrollY);
+            var scrollEnd = (int)Math.Floor(scrollableHeight - 1);
+            var scrollY = (int)Math.Floor(e.ScrollY);
 
-            if (ssh <= siy)
+            if (scrollEnd <= scrollY)
             {
                 // Growing the last row to 71 shrinks the scroll area and raises its own Scrolled
                 // event; scrollIsResize marks that event so it is swallowed instead of hiding the
