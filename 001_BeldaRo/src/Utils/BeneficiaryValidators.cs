@@ -388,7 +388,7 @@ namespace BeldaRo.Utils
                             var resultPrpTmp = await RestApiClient.SendersApiService.GetSenderReceiverLastWire(new
                             {
                                 _SenderReceiverId = recipientId,
-                                _PreparationId = (Guid)_sqlData.PreparationId
+                                _PreparationId = _sqlData.PreparationId
                             }, "YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
 
                             var responseRecipients = resultPrpTmp;
@@ -422,8 +422,8 @@ namespace BeldaRo.Utils
                                 _sqlData.DestState = responseRecipients.destState;
                                 _sqlData.OriStateAbbr = responseRecipients.oriStateAbbr;
                                 _sqlData.DestCity = responseRecipients.destCity;
-                                _sqlData.TranTypeId = int.Parse(responseRecipients.tranTypeId.ToString());
-                                _sqlData.StyleId = int.Parse(responseRecipients.styleId.ToString());
+                                _sqlData.TranTypeId = responseRecipients.tranTypeId;
+                                _sqlData.StyleId = responseRecipients.styleId;
                                 _sqlData.DeliveryType = responseRecipients.deliveryType;
                                 _sqlData.OriAmount = responseRecipients.oriAmount;
 
@@ -456,7 +456,7 @@ namespace BeldaRo.Utils
                                            "YOUR_SUBSCRIPTION_KEY",
                                            Preferences.Get("BearerToken", ""),
                                            _sqlData.AgPayerCode.Trim(),
-                                           int.Parse(_sqlData.TranTypeId.ToString()),
+                                           _sqlData.TranTypeId,
                                            int.Parse(recipientId.ToString()),
                                            _sqlData.PreparationId.ToString(),
                                            Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
@@ -513,7 +513,7 @@ namespace BeldaRo.Utils
                                         var recipientDetail = await RestApiClient.RecipientsApiService.GetRecipientDetail(
                                                 "YOUR_SUBSCRIPTION_KEY",
                                                 Preferences.Get("BearerToken", ""),
-                                                long.Parse(recipientId.ToString()),
+                                                recipientId,
                                                 _sqlData.PreparationId.ToString(),
                                                 Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
 
@@ -591,7 +591,7 @@ namespace BeldaRo.Utils
                                                     responseRecipients.preparationId.ToString(),
                                                     _sqlData.DestCountryAbbr.Trim(),
                                                     _sqlData.DestCity,
-                                                    int.Parse(_sqlData.TranTypeId.ToString()),
+                                                    _sqlData.TranTypeId,
                                                     _sqlData.DeliveryType,
                                                     _sqlData.OriAmount,
                                                     _sqlData.OriCurrency,
@@ -622,7 +622,7 @@ namespace BeldaRo.Utils
                                                 // branch patch below completes the selection.
                                                 if (payerInfo.mustSelectBranch == 0)
                                                 {
-                                                    resultPayerPatch.RecipientId = long.Parse(recipientId.ToString());
+                                                    resultPayerPatch.RecipientId = recipientId;
                                                 }
 
                                                 methodsFail += $"PatchPayer; ";
@@ -642,7 +642,7 @@ namespace BeldaRo.Utils
                                                     // Requests up to 1000 branches on page 1, sorted by
                                                     // BranchId, so the previous branch can be found in a
                                                     // single page.
-                                                    var branchDetailList = await RestApiClient.PayersApiService.GetPayerBranches("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), ct, _sqlData.PreparationId.ToString(), _sqlData.DestCountryAbbr.Trim(), int.Parse(_sqlData.TranTypeId.ToString()), _sqlData.DeliveryType, double.Parse(_sqlData.OriAmount.ToString()), _sqlData.OriCurrency, double.Parse(_sqlData.DestAmount.ToString()), _sqlData.DestCurrency, _sqlData.DestState, _sqlData.DestCity, _sqlData.AgPayerCode.Trim(), 1000, 1, "BranchId", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                    var branchDetailList = await RestApiClient.PayersApiService.GetPayerBranches("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), ct, _sqlData.PreparationId.ToString(), _sqlData.DestCountryAbbr.Trim(), _sqlData.TranTypeId, _sqlData.DeliveryType, _sqlData.OriAmount, _sqlData.OriCurrency, _sqlData.DestAmount, _sqlData.DestCurrency, _sqlData.DestState, _sqlData.DestCity, _sqlData.AgPayerCode.Trim(), 1000, 1, "BranchId", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
 
                                                     if (branchDetailList != null && branchDetailList.records != null)
                                                     {

@@ -806,7 +806,7 @@ namespace BeldaRo.ViewModels
                     {
                         data.Add(new RecipientViewModel
                         {
-                            Id = long.Parse(rate.RecipientId.ToString()),
+                            Id = rate.RecipientId,
                             Name = string.IsNullOrEmpty(rate.Nickname) ? rate.FullName : rate.Nickname,
                             ImageUrl = string.IsNullOrEmpty(rate.ImageUrl) ? "ic_recipient_default_profile" : rate.ImageUrl
 

@@ -242,7 +242,7 @@ namespace BeldaRo.ViewModels
 
                 sqlData.RecipientInfo = JsonConvert.SerializeObject(new RecipientsDetails
                 {
-                    RecipientId = Convert.ToInt64(added.RecipientId),
+                    RecipientId = added.RecipientId,
                     FirstName = CurrentRecipient.FirstName,
                     Last1 = CurrentRecipient.Last1,
                     Last2 = CurrentRecipient.Last2,
@@ -254,7 +254,7 @@ namespace BeldaRo.ViewModels
                 await WireApiService.UpdateRecipient(ApiKey, Preferences.Get("BearerToken", ""), new RecipientPatchInput
                 {
                     PreparationId = sqlData.PreparationId.ToString(),
-                    RecipientId = Convert.ToInt64(added.RecipientId)
+                    RecipientId = added.RecipientId
                 });
                 MessagingCenter.Send(this, "reload");
                 // One added from the summary's Edit goes through the next steps as in a new transfer.

@@ -145,7 +145,7 @@ namespace BeldaRo.ViewModels
                         {
                             collectionItems.Add(new RecipientViewModel
                             {
-                                Id = long.Parse(item.RecipientId.ToString()),
+                                Id = item.RecipientId,
                                 Name = string.IsNullOrEmpty(item.Nickname) ? item.FullName : item.Nickname,
                                 ImageUrl = string.IsNullOrEmpty(item.ImageUrl) ? "Frame" : item.ImageUrl
                             });
@@ -280,7 +280,7 @@ namespace BeldaRo.ViewModels
                         {
                             try
                             {
-                                var output = await RecipientsApiService.GetRecipientDetail("YOUR_API_SUBSCRIPTION_KEY", Xamarin.Essentials.Preferences.Get("BearerToken", ""), long.Parse(parameter.Id.ToString()), SqlData.PreparationId.ToString(), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                var output = await RecipientsApiService.GetRecipientDetail("YOUR_API_SUBSCRIPTION_KEY", Xamarin.Essentials.Preferences.Get("BearerToken", ""), parameter.Id, SqlData.PreparationId.ToString(), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
                                 
 
                                 if (output != null)

@@ -25,7 +25,7 @@ namespace BeldaRo.Views
             {
                 // This runs on every appearance and is paired with the Unsubscribe in
                 // OnDisappearing, so at most one language handler is active.
-                MessagingCenter.Subscribe<string>((object)"FromAllPages", "ChangeLanguage", new Action<string>((s) =>
+                MessagingCenter.Subscribe<string>("FromAllPages", "ChangeLanguage", new Action<string>((s) =>
                 {
                     this.UpdateControls();
                 }));
@@ -62,7 +62,7 @@ namespace BeldaRo.Views
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            MessagingCenter.Unsubscribe<string>((object)"FromAllPages", "ChangeLanguage");
+            MessagingCenter.Unsubscribe<string>("FromAllPages", "ChangeLanguage");
         }
         private void UpdateControls(object s = null)
         {

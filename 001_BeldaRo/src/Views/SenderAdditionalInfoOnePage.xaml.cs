@@ -90,7 +90,7 @@ namespace BeldaRo.Views
             {
                 // Subscribes on every appearance and unsubscribes in OnDisappearing, so only the
                 // visible page retranslates itself when the language changes.
-                MessagingCenter.Subscribe<string>((string)"FromAllPages", (string)"ChangeLanguage", new Action<string>((s) =>
+                MessagingCenter.Subscribe<string>("FromAllPages", "ChangeLanguage", new Action<string>((s) =>
                 {
                     UpdateControls(null);
                 }));
@@ -102,7 +102,7 @@ namespace BeldaRo.Views
                 // appearances the padding is already set, so it is not added twice.
                 if (Padding.Bottom == 0 && Device.RuntimePlatform == "iOS")
                 {
-                    Padding = new Thickness(0, 0, 0, Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UsingSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>()) ? (int)AppShell.PaddingBottomFooter : 0);
+                    Padding = new Thickness(0, 0, 0, Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UsingSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>()) ? AppShell.PaddingBottomFooter : 0);
                 }
                 // The safe-area flag was read just above into header.UseSafeArea and the padding.
                 // It is then turned off so the page's own padding, not the platform inset, keeps
@@ -183,7 +183,7 @@ namespace BeldaRo.Views
         {
             base.OnDisappearing();
 
-            MessagingCenter.Unsubscribe<string>((string)"FromAllPages", (string)"ChangeLanguage");
+            MessagingCenter.Unsubscribe<string>("FromAllPages", "ChangeLanguage");
         }
 
         /// <summary>
