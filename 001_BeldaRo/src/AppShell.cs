@@ -240,7 +240,7 @@ namespace BeldaRo
                         string agentId = "YOUR_AGENT_ID";
                         string fromDate = DateTime.Now.AddDays(-90).ToString("yyyy-MM-dd");
                         string toDate = DateTime.Now.ToString("yyyy-MM-dd");
-                        var response = await RestApiClient.SendersApiService.GetTransfers(agentId, Preferences.Get("BearerToken", ""), fromDate, toDate, null, 100000, null, "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        var response = await RestApiClient.SendersApiService.GetTransfers(agentId, Preferences.Get("BearerToken", ""), fromDate, toDate, null, 100000, null, "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                         var transferTmp = response?.Records.FirstOrDefault(f => f.pinNumber.ToUpper().Trim().Equals(incoming.PinNumber.ToUpper().Trim()));
                         if (transferTmp != null)
                         {

@@ -226,7 +226,7 @@ namespace BeldaRo.Biometrics
                             TermsConditions = true
                         },
                             Constants.IM_ApiSubcriptionKey,
-                            Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2,
+                            Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish,
                             token);
 
                         if (result != null)
@@ -243,7 +243,7 @@ namespace BeldaRo.Biometrics
                                 Preferences.Set("IsLogged", true);
                                 var PreparationId = Preferences.Get("PreparationId", "");
 
-                                var profileResult = await RestApiClient.SendersApiService.GetProfile(Constants.IM_ApiSubcriptionKey, Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                var profileResult = await RestApiClient.SendersApiService.GetProfile(Constants.IM_ApiSubcriptionKey, Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 AppShell.AllowNotifications = profileResult.AllowNotifications; ;
 
                                 FinishCommand.Execute(PageName);

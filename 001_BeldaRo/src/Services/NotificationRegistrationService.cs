@@ -20,7 +20,7 @@ namespace BeldaRo.Services
             var typeId = DeviceInfo.Platform == DevicePlatform.iOS ? DevicePlatformId.Ios : DevicePlatformId.Android;
 
             var response = await RestApiClient.NotificationApiService.registerDevice("YOUR_PUSH_APP_KEY", Preferences.Get("WebAgentUserId", ""),
-                (int)typeId, installation.InstallationId, installation.PushChannel, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                (int)typeId, installation.InstallationId, installation.PushChannel, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
             if (response == null || !response.success)
             {
                 throw new Exception("Device registration failed");

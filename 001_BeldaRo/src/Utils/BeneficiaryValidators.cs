@@ -265,7 +265,7 @@ namespace BeldaRo.Utils
                         // The summary page is still pushed afterwards.
                         try
                         {
-                            await RestApiClient.RecipientsApiService.UpdateRecipientNickName("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), resultRecipients, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            await RestApiClient.RecipientsApiService.UpdateRecipientNickName("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), resultRecipients, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                         }
                         catch (ApiException ex)
                         {
@@ -317,7 +317,7 @@ namespace BeldaRo.Utils
                 try
                 {
                     var BearerTokenLocal = Preferences.Get("BearerToken", "");
-                    var resultTransfer = await RestApiClient.SendersApiService.GetTransfers("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), null, DateTime.Now.ToString("yyyy-MM-dd"), int.Parse(recipientId.ToString()), null, null, null, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    var resultTransfer = await RestApiClient.SendersApiService.GetTransfers("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), null, DateTime.Now.ToString("yyyy-MM-dd"), int.Parse(recipientId.ToString()), null, null, null, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                     // With no previous transfer there is nothing to copy, so the user is
                     // redirected to start a normal transfer.
@@ -329,7 +329,7 @@ namespace BeldaRo.Utils
 
                         try
                         {
-                            resultPrp = await RestApiClient.PricingApiService.GetTerritoryValidation("YOUR_SUBSCRIPTION_KEY", null, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            resultPrp = await RestApiClient.PricingApiService.GetTerritoryValidation("YOUR_SUBSCRIPTION_KEY", null, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             Preferences.Set("UseMockService", false);
                         }
                         catch (Exception ex)
@@ -341,7 +341,7 @@ namespace BeldaRo.Utils
                                 // continues.
                                 if (useGetPreparationWithIP)
                                 {
-                                    resultPrp = await RestApiClient.PricingApiService.GetTerritoryValidationTmp("YOUR_SUBSCRIPTION_KEY", "203.0.113.10", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                    resultPrp = await RestApiClient.PricingApiService.GetTerritoryValidationTmp("YOUR_SUBSCRIPTION_KEY", "203.0.113.10", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                     resultPrp.origStateAbbr = !string.IsNullOrEmpty(resultPrp.origStateAbbr) ? resultPrp.origStateAbbr.Trim() : "GA";
                                     Preferences.Set("UseMockService", true);
                                     Preferences.Set("PreparationId", resultPrp.preparationId);
@@ -389,7 +389,7 @@ namespace BeldaRo.Utils
                             {
                                 _SenderReceiverId = recipientId,
                                 _PreparationId = _sqlData.PreparationId
-                            }, "YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            }, "YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                             var responseRecipients = resultPrpTmp;
 
@@ -432,7 +432,7 @@ namespace BeldaRo.Utils
                                 branchService.TrackEventExtraData("Receive_option", responseRecipients.tranTypeId == 1 && responseRecipients.deliveryType.Equals("W") ? "receive_Cash Pickup" : responseRecipients.tranTypeId == 1 && responseRecipients.deliveryType.Equals("D") ? "receive_Home Delivery" : "receive_Bank Deposit");
                                 branchService.TrackEventExtraData("Send_Option", responseRecipients.styleId == 3 ? $"soption_BEST FX RATES" : responseRecipients.styleId == 2 ? $"soption_FAST DELIVER" : $"soption_LOWEST FEES");
 
-                                var GetSummaryResponse = await RestApiClient.WireApiService.GetSummary("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), responseRecipients.preparationId.ToString(), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                var GetSummaryResponse = await RestApiClient.WireApiService.GetSummary("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), responseRecipients.preparationId.ToString(), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                                 var summaryResult = GetSummaryResponse;
 
@@ -459,7 +459,7 @@ namespace BeldaRo.Utils
                                            _sqlData.TranTypeId,
                                            int.Parse(recipientId.ToString()),
                                            _sqlData.PreparationId.ToString(),
-                                           Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                           Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
 
                                             _sqlData.RecipientAdditionalIdType = validateAdditionalInfo.IdentificationTypes.FirstOrDefault(f => f.IdType == validateAdditionalInfo.RecipientDetails.IdType)?.Description;
@@ -489,7 +489,7 @@ namespace BeldaRo.Utils
                                     
                                     try
                                     {
-                                        var resultCountry = await RestApiClient.PricingApiService.GetCountries(responseRecipients.oriCountryAbbr, "YOUR_SUBSCRIPTION_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                        var resultCountry = await RestApiClient.PricingApiService.GetCountries(responseRecipients.oriCountryAbbr, "YOUR_SUBSCRIPTION_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                         if (resultCountry != null && resultCountry.Count > 0)
                                         {
                                             // Picks the flag URL of the currency of the previous
@@ -515,7 +515,7 @@ namespace BeldaRo.Utils
                                                 Preferences.Get("BearerToken", ""),
                                                 recipientId,
                                                 _sqlData.PreparationId.ToString(),
-                                                Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                                         // RecipientInfo keeps the cash destination city and state
                                         // apart from the recipient's own address, because payer
@@ -566,7 +566,7 @@ namespace BeldaRo.Utils
                                                 // This first fee query supplies DestAmount, which
                                                 // the payer and branch lookups need. An amount of 0
                                                 // is sent as "1" so pricing can still return rates.
-                                                GetFeesResponse = await RestApiClient.PricingApiService.GetFeeRates(_sqlData.PreparationId.ToString(), responseRecipients.destCountryAbbr.Trim(), responseRecipients.destCurrency.Trim(), responseRecipients.oriCountryAbbr, responseRecipients.oriStateAbbr.Trim(), _sqlData.StyleId.ToString(), _sqlData.TranTypeId.ToString(), _sqlData.DeliveryType, _sqlData.OriCurrency, responseRecipients.channelId.ToString(), "YOUR_SUBSCRIPTION_KEY", responseRecipients.oriAmount != 0 ? responseRecipients.oriAmount.ToString() : "1", null, null, null, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                GetFeesResponse = await RestApiClient.PricingApiService.GetFeeRates(_sqlData.PreparationId.ToString(), responseRecipients.destCountryAbbr.Trim(), responseRecipients.destCurrency.Trim(), responseRecipients.oriCountryAbbr, responseRecipients.oriStateAbbr.Trim(), _sqlData.StyleId.ToString(), _sqlData.TranTypeId.ToString(), _sqlData.DeliveryType, _sqlData.OriCurrency, responseRecipients.channelId.ToString(), "YOUR_SUBSCRIPTION_KEY", responseRecipients.oriAmount != 0 ? responseRecipients.oriAmount.ToString() : "1", null, null, null, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                                 _sqlData.DestAmount = (double)GetFeesResponse.DestAmount;
                                             }
                                             catch (Exception GetFeeRatesEx)
@@ -598,7 +598,7 @@ namespace BeldaRo.Utils
                                                     _sqlData.DestAmount,
                                                     _sqlData.DestCurrency,
                                                     _sqlData.DestState,
-                                                    Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                    Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                                             // The payer is matched by code, ignoring case and
                                             // surrounding spaces. If the payer no longer serves
@@ -626,7 +626,7 @@ namespace BeldaRo.Utils
                                                 }
 
                                                 methodsFail += $"PatchPayer; ";
-                                                await RestApiClient.WireApiService.PatchPayer("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), resultPayerPatch, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                await RestApiClient.WireApiService.PatchPayer("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), resultPayerPatch, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                                                 if (payerInfo.mustSelectBranch == 0)
                                                 {
@@ -642,7 +642,7 @@ namespace BeldaRo.Utils
                                                     // Requests up to 1000 branches on page 1, sorted by
                                                     // BranchId, so the previous branch can be found in a
                                                     // single page.
-                                                    var branchDetailList = await RestApiClient.PayersApiService.GetPayerBranches("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), ct, _sqlData.PreparationId.ToString(), _sqlData.DestCountryAbbr.Trim(), _sqlData.TranTypeId, _sqlData.DeliveryType, _sqlData.OriAmount, _sqlData.OriCurrency, _sqlData.DestAmount, _sqlData.DestCurrency, _sqlData.DestState, _sqlData.DestCity, _sqlData.AgPayerCode.Trim(), 1000, 1, "BranchId", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                    var branchDetailList = await RestApiClient.PayersApiService.GetPayerBranches("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), ct, _sqlData.PreparationId.ToString(), _sqlData.DestCountryAbbr.Trim(), _sqlData.TranTypeId, _sqlData.DeliveryType, _sqlData.OriAmount, _sqlData.OriCurrency, _sqlData.DestAmount, _sqlData.DestCurrency, _sqlData.DestState, _sqlData.DestCity, _sqlData.AgPayerCode.Trim(), 1000, 1, "BranchId", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                                                     if (branchDetailList != null && branchDetailList.records != null)
                                                     {
@@ -664,7 +664,7 @@ namespace BeldaRo.Utils
                                                                 BranchId = branchDetailInfo.branchId
                                                             };
                                                             methodsFail += $"PatchBranch; ";
-                                                            await RestApiClient.WireApiService.PatchBranch("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), resultPayerBranch, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                            await RestApiClient.WireApiService.PatchBranch("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), resultPayerBranch, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                                         }
                                                         else
                                                         {
@@ -683,7 +683,7 @@ namespace BeldaRo.Utils
                                         else
                                         {
                                             methodsFail += $"GetSavedBankAccounts; ";
-                                            var savedBanks = await RestApiClient.RecipientsApiService.GetSavedBankAccounts("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), Convert.ToInt32(recipientId), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                            var savedBanks = await RestApiClient.RecipientsApiService.GetSavedBankAccounts("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), Convert.ToInt32(recipientId), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                             var selectedSavedBank = savedBanks.FirstOrDefault(f => f.PayerCode.Trim().ToUpper().Equals(_sqlData.AgPayerCode.Trim().ToUpper()));
                                             if (selectedSavedBank != null)
                                             {
@@ -705,7 +705,7 @@ namespace BeldaRo.Utils
                                                     PayerCode = _sqlData.AgPayerCode
                                                 };
                                                 methodsFail += $"UpdateRecipientBankAccount; ";
-                                                await RestApiClient.WireApiService.UpdateRecipientBankAccount("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), recipientBankAccountDto, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                await RestApiClient.WireApiService.UpdateRecipientBankAccount("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), recipientBankAccountDto, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                             }
                                         }
                                     }
@@ -720,7 +720,7 @@ namespace BeldaRo.Utils
                                     //Busqueda de metodos de pago
                                     try
                                     {
-                                        var paymentOptions = (await RestApiClient.SendersApiService.GetPaymentMethods("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2));
+                                        var paymentOptions = (await RestApiClient.SendersApiService.GetPaymentMethods("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish));
                                         // The payment method is reused only when it is still
                                         // available. Otherwise SenderSelectedBank is cleared and
                                         // the user has to choose one again.
@@ -737,7 +737,7 @@ namespace BeldaRo.Utils
                                             resultPaymentMethod.PreparationId = _sqlData.PreparationId.ToString();
                                             resultPaymentMethod.UserPaymentMethodInfoId = long.Parse(summaryResult.UserPaymentMethodId.ToString());
 
-                                            await RestApiClient.WireApiService.PatchPaymentMethod("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), resultPaymentMethod, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                            await RestApiClient.WireApiService.PatchPaymentMethod("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), resultPaymentMethod, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                         }
                                         else
                                             _sqlData.SenderSelectedBank = "";
@@ -756,7 +756,7 @@ namespace BeldaRo.Utils
                                         // The final fee query includes the payment method and
                                         // payer, so the amounts saved reflect the restored
                                         // selections. It overwrites the amounts set earlier.
-                                        resultPFR = await RestApiClient.PricingApiService.GetFeeRates(_sqlData.PreparationId.ToString(), responseRecipients.destCountryAbbr.Trim(), responseRecipients.destCurrency.Trim(), responseRecipients.oriCountryAbbr, responseRecipients.oriStateAbbr.Trim(), _sqlData.StyleId.ToString(), _sqlData.TranTypeId.ToString(), _sqlData.DeliveryType, _sqlData.OriCurrency, responseRecipients.channelId.ToString(), "YOUR_SUBSCRIPTION_KEY", responseRecipients.oriAmount != 0 ? responseRecipients.oriAmount.ToString() : "1", null, _sqlData.SenderPaymentMethodId, _sqlData.AgPayerCode, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                        resultPFR = await RestApiClient.PricingApiService.GetFeeRates(_sqlData.PreparationId.ToString(), responseRecipients.destCountryAbbr.Trim(), responseRecipients.destCurrency.Trim(), responseRecipients.oriCountryAbbr, responseRecipients.oriStateAbbr.Trim(), _sqlData.StyleId.ToString(), _sqlData.TranTypeId.ToString(), _sqlData.DeliveryType, _sqlData.OriCurrency, responseRecipients.channelId.ToString(), "YOUR_SUBSCRIPTION_KEY", responseRecipients.oriAmount != 0 ? responseRecipients.oriAmount.ToString() : "1", null, _sqlData.SenderPaymentMethodId, _sqlData.AgPayerCode, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                         _sqlData.OriAmount = (double)resultPFR.OrigAmount;
                                         _sqlData.DestAmount = (double)resultPFR.DestAmount;
                                         _sqlData.TotalAmount = (double)resultPFR.TotalAmount;

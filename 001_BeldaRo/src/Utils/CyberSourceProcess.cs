@@ -40,7 +40,7 @@ namespace BeldaRo.Utils
                         "YOUR_API_KEY",
                         Preferences.Get("BearerToken", string.Empty),
                         forReversePayment,
-                        Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 }
                 return false;
             }

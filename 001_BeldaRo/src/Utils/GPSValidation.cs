@@ -53,12 +53,12 @@ namespace BeldaRo.Utils
                 if (whitCoordinates && location != null)
                 {
                     locationResult = await RestApiClient.PricingApiService.ValidateLocation(
-                    "YOUR_API_KEY", null, location.Latitude, location.Longitude, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    "YOUR_API_KEY", null, location.Latitude, location.Longitude, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 }
                 else
                 {
                     locationResult = await RestApiClient.PricingApiService.ValidateLocation(
-                    "YOUR_API_KEY", null, null, null, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    "YOUR_API_KEY", null, null, null, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 }
             }
             catch (System.Exception ex)
@@ -142,7 +142,7 @@ namespace BeldaRo.Utils
                     var result = await RestApiClient.PricingApiService.GetTerritoryValidation(
                     "YOUR_API_KEY",
                     locationResult != null && !string.IsNullOrWhiteSpace(locationResult.hash) ? locationResult.hash : null,
-                    Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                     if (result != null && !string.IsNullOrWhiteSpace(result.preparationId) && !string.IsNullOrWhiteSpace(result.transactionId) && !string.IsNullOrWhiteSpace(result.origStateAbbr))
                     {
@@ -217,7 +217,7 @@ namespace BeldaRo.Utils
                 var result = await RestApiClient.PricingApiService.GetTerritoryValidationTmp(
                     "YOUR_API_KEY",
                     "203.0.113.10",
-                    Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 if (result != null && !string.IsNullOrWhiteSpace(result.preparationId) && !string.IsNullOrWhiteSpace(result.transactionId) && !string.IsNullOrWhiteSpace(result.origStateAbbr))
                 {

@@ -586,7 +586,7 @@ namespace BeldaRo.ViewModels
             {
                 // Language code 1 means en-US; any other language, including the en-MX default,
                 // sends 2.
-                var response = await MediaApiService.GetPromotionBanner(1, "EST", "YOUR_SUBSCRIPTION_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var response = await MediaApiService.GetPromotionBanner(1, "EST", "YOUR_SUBSCRIPTION_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
 
                 if (response != null)
@@ -650,7 +650,7 @@ namespace BeldaRo.ViewModels
             Analytics.TrackEvent(TAG + "-GetBestRates", null);
             try
             {
-                var response = await PricingApiService.GetBestRates("YOUR_SUBSCRIPTION_KEY", "", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var response = await PricingApiService.GetBestRates("YOUR_SUBSCRIPTION_KEY", "", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 if (response != null && response.Count > 0)
                 {
@@ -723,7 +723,7 @@ namespace BeldaRo.ViewModels
                 // The request asks for page 1 of up to 3 transfers from the last 90 days, sorted
                 // by WireDateTime. The dates are in yyyy-MM-dd form.
                 var transfers = await Data.RestApiClient.SendersApiService.GetTransfers("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""),
-                    DateTime.Now.AddDays(-90).ToString("yyyy-MM-dd"), DateTime.Now.ToString("yyyy-MM-dd"), null, 3, 1, "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    DateTime.Now.AddDays(-90).ToString("yyyy-MM-dd"), DateTime.Now.ToString("yyyy-MM-dd"), null, 3, 1, "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 var data = new ObservableCollection<TransferViewModel>();
 
 
@@ -796,7 +796,7 @@ namespace BeldaRo.ViewModels
                 // The request asks for page 1 with 3 recipients. A nickname takes the place of the
                 // full name when present, and a missing image falls back to the default profile
                 // icon.
-                var recipientsResult = await Data.RestApiClient.RecipientsApiService.GetRecipients("YOUR_SUBSCRIPTION_KEY", bearerToken, 3, 1, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var recipientsResult = await Data.RestApiClient.RecipientsApiService.GetRecipients("YOUR_SUBSCRIPTION_KEY", bearerToken, 3, 1, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 var data = new ObservableCollection<RecipientViewModel>();
 

@@ -154,7 +154,7 @@ namespace BeldaRo.ViewModels
                 {
                     if (!string.IsNullOrEmpty(SqlData.PreparationId.ToString()))
                     {
-                        int languageId = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2;
+                        int languageId = Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish;
                         string city = Preferences.Get("tempActualState", "");
 
                         FeeRatesOutput FeeRates_Output = null;

@@ -95,7 +95,7 @@ namespace BeldaRo.ViewModels
                 string token = Preferences.Get("BearerToken", "");
                 // The language argument is 1 for "en-US" and 2 for anything else. The same rule is
                 // used on every API call in this class.
-                SaveMethodOutput pms = await SendersApiService.SavePaymentMethod(obj, CompanyId, token, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                SaveMethodOutput pms = await SendersApiService.SavePaymentMethod(obj, CompanyId, token, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 // A null result skips every step below, and the method only hides the loading
                 // dialog.
@@ -140,7 +140,7 @@ namespace BeldaRo.ViewModels
                     paymentMethod.PreparationId = PreparationId;
                     paymentMethod.UserPaymentMethodInfoId = pms.UserPaymentMethodInfoId;
 
-                    await WireApiService.PatchPaymentMethod(CompanyId, token, paymentMethod, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    await WireApiService.PatchPaymentMethod(CompanyId, token, paymentMethod, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                     if (!FromValidateInfo)
                     {
@@ -263,7 +263,7 @@ namespace BeldaRo.ViewModels
                 // leaves it empty, so the next Load asks again.
                 if (States.Count == 0)
                 {
-                    List<StatesOutput> prefix = await ConfigurationApiService.GetStates(abbr.Trim(), CompanyId, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    List<StatesOutput> prefix = await ConfigurationApiService.GetStates(abbr.Trim(), CompanyId, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                     if (prefix.Count > 0)
                     {

@@ -165,7 +165,7 @@ namespace BeldaRo.ViewModels
                 var request = await RestApiClient.PayersApiService.GetBanks("YOUR_APP_ACCOUNT_NO",
                     Preferences.Get("BearerToken", ""), SqlData.PreparationId.ToString(),
                       SqlData.DestCountryAbbr, SqlData.OriAmount, SqlData.OriCurrency, SqlData.DestAmount
-                      , SqlData.DestCurrency, 100, 1, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2
+                      , SqlData.DestCurrency, 100, 1, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish
                    );
 
                 // An empty or missing result leaves the previous lists in place.

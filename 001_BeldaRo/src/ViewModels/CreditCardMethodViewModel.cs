@@ -166,7 +166,7 @@ namespace BeldaRo.ViewModels
                             // The reverse-authorization endpoint receives the +1.00 process
                             // record. An ApiException here sets withError and shows the error, but
                             // the status check below still runs.
-                            await PaymentsApiService.PaymentReverseAuthorization(CompanyId, Preferences.Get("BearerToken", ""), paymentProcess, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            await PaymentsApiService.PaymentReverseAuthorization(CompanyId, Preferences.Get("BearerToken", ""), paymentProcess, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                         }
                     }
                     catch (ApiException e)
@@ -191,7 +191,7 @@ namespace BeldaRo.ViewModels
                         obj.GatewayId = 1;
                         obj.GatewayToken = response.TokenInformation?.Customer?.Id;
 
-                        var profile = await SendersApiService.GetProfile(CompanyId, Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        var profile = await SendersApiService.GetProfile(CompanyId, Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         // If the profile is null, the name becomes a single space.
                         obj.NameOnTheCard = profile?.FirstName + " " + profile?.Last1;
@@ -210,7 +210,7 @@ namespace BeldaRo.ViewModels
                         obj.StatementZipCode = input?.OrderInformation?.BillTo?.PostalCode;
 
                         string token = Preferences.Get("BearerToken", "");
-                        SaveMethodOutput pms = await SendersApiService.SavePaymentMethod(obj, CompanyId, token, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        SaveMethodOutput pms = await SendersApiService.SavePaymentMethod(obj, CompanyId, token, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         if (pms != null)
                         {
@@ -243,7 +243,7 @@ namespace BeldaRo.ViewModels
                             paymentMethod.PreparationId = PreparationId;
                             paymentMethod.UserPaymentMethodInfoId = pms.UserPaymentMethodInfoId;
 
-                            await WireApiService.PatchPaymentMethod(CompanyId, token, paymentMethod, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            await WireApiService.PatchPaymentMethod(CompanyId, token, paymentMethod, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         }
                         else
@@ -347,7 +347,7 @@ namespace BeldaRo.ViewModels
                 // empty, so the next Load retries.
                 if (States.Count == 0)
                 {
-                    List<StatesOutput> prefix = await ConfigurationApiService.GetStates(abbr.Trim(), CompanyId, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    List<StatesOutput> prefix = await ConfigurationApiService.GetStates(abbr.Trim(), CompanyId, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                     if (prefix.Count > 0)
                     {

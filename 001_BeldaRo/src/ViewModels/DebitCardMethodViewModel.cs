@@ -132,7 +132,7 @@ namespace BeldaRo.ViewModels
                     try
                     {                        
                         if (isMasterCard)
-                            await PaymentsApiService.PaymentReverseAuthorization(ApiKey, Preferences.Get("BearerToken", ""), forProcessPayment, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            await PaymentsApiService.PaymentReverseAuthorization(ApiKey, Preferences.Get("BearerToken", ""), forProcessPayment, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     }
                     catch (ApiException apiEx)
                     {
@@ -156,7 +156,7 @@ namespace BeldaRo.ViewModels
 
                         // The name on the card is built from the sender profile, not from card
                         // input; a null profile gives a single space.
-                        var profileName = await SendersApiService.GetProfile(ApiKey, Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        var profileName = await SendersApiService.GetProfile(ApiKey, Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         bankSaveMethod.NameOnTheCard = profileName?.FirstName + " " + profileName?.Last1;
 
@@ -176,7 +176,7 @@ namespace BeldaRo.ViewModels
                         bankSaveMethod.StatementZipCode = input?.OrderInformation?.BillTo?.PostalCode;
 
                         var token = Preferences.Get("BearerToken", "");
-                        var resultB = await SendersApiService.SavePaymentMethod(bankSaveMethod, ApiKey, token, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        var resultB = await SendersApiService.SavePaymentMethod(bankSaveMethod, ApiKey, token, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         // A null save result is treated as an error so no navigation happens,
                         // while the reversal in finally still runs.
@@ -214,7 +214,7 @@ namespace BeldaRo.ViewModels
 
                             input2.PreparationId = PreparationId;
                             input2.UserPaymentMethodInfoId = resultB.UserPaymentMethodInfoId;
-                            await WireApiService.PatchPaymentMethod(ApiKey, token, input2, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            await WireApiService.PatchPaymentMethod(ApiKey, token, input2, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                         }
                         else
                         {
@@ -324,7 +324,7 @@ namespace BeldaRo.ViewModels
                 // list empty so the next load retries.
                 if (States.Count == 0)
                 {
-                    var states = await ConfigurationApiService.GetStates(abbr.Trim(), ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    var states = await ConfigurationApiService.GetStates(abbr.Trim(), ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                     if (states.Count > 0)
                     {

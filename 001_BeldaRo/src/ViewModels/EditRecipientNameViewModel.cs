@@ -238,7 +238,7 @@ namespace BeldaRo.ViewModels
                     FullName = FullNameOf(CurrentRecipient),
                     Country = sqlData.DestCountry,
                     CountryAbbr = sqlData.DestCountryAbbr
-                }, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                }, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 sqlData.RecipientInfo = JsonConvert.SerializeObject(new RecipientsDetails
                 {
@@ -299,7 +299,7 @@ namespace BeldaRo.ViewModels
             CurrentRecipient.Last1 = StringUtils.WhitoutAccents(CurrentRecipient.Last1.Trim());
             CurrentRecipient.Last2 = StringUtils.WhitoutAccents((CurrentRecipient.Last2 ?? string.Empty).Trim());
             CurrentRecipient.FullName = FullNameOf(CurrentRecipient);
-            await RecipientsApiService.UpdateRecipientName(ApiKey, Preferences.Get("BearerToken", ""), CurrentRecipient.RecipientId, CurrentRecipient, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+            await RecipientsApiService.UpdateRecipientName(ApiKey, Preferences.Get("BearerToken", ""), CurrentRecipient.RecipientId, CurrentRecipient, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
             GlobalValues.RecipientUpdateInput = CurrentRecipient;
         }
 

@@ -99,7 +99,7 @@ namespace BeldaRo.ViewModels
         {
             try
             {
-                var rules = await UserApiService.GetPhoneRequirements(ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var rules = await UserApiService.GetPhoneRequirements(ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 var country = (recipient?.Country ?? string.Empty).Trim().ToLower();
                 var countryAbbr = (recipient?.CountryAbbr ?? string.Empty).Trim().ToLower();
                 var rule = rules?.FirstOrDefault(f => f.CountryName != null && (f.CountryName.Trim().ToLower() == country || f.CountryName.Trim().ToLower() == countryAbbr));
@@ -132,7 +132,7 @@ namespace BeldaRo.ViewModels
                 recipient.Address = recipient.Address ?? string.Empty;
                 await GetPhoneRegex(recipient);
                 CurrentRecipient = recipient;
-                var loaded = await ConfigurationApiService.GetStates(recipient.CountryAbbr, ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var loaded = await ConfigurationApiService.GetStates(recipient.CountryAbbr, ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 States = new ObservableCollection<StatesOutput>(loaded ?? new System.Collections.Generic.List<StatesOutput>());
                 var state = (recipient.State ?? string.Empty).Trim().ToUpper();
                 SelectedState = States.FirstOrDefault(f => (f.Name ?? string.Empty).Trim().ToUpper() == state || (f.Abbr ?? string.Empty).Trim().ToUpper() == state);
@@ -155,7 +155,7 @@ namespace BeldaRo.ViewModels
             }
             try
             {
-                var loaded = await ConfigurationApiService.GetCities(CurrentRecipient.CountryAbbr, SelectedState.Name, ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var loaded = await ConfigurationApiService.GetCities(CurrentRecipient.CountryAbbr, SelectedState.Name, ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 Cities = new ObservableCollection<CitiesOutput>(loaded ?? new System.Collections.Generic.List<CitiesOutput>());
                 var city = (CurrentRecipient.City ?? string.Empty).Trim().ToUpper();
                 SelectedCity = Cities.FirstOrDefault(f => (f.Name ?? string.Empty).Trim().ToUpper() == city) ?? Cities.FirstOrDefault();
@@ -209,7 +209,7 @@ namespace BeldaRo.ViewModels
                 CurrentRecipient.Address = CurrentRecipient.AddressNotAvailable ? string.Empty : CurrentRecipient.Address.Trim();
                 CurrentRecipient.State = SelectedState?.Name ?? CurrentRecipient.State;
                 CurrentRecipient.City = SelectedCity?.Name ?? CurrentRecipient.City;
-                await RecipientsApiService.UpdateRecipientNickName(ApiKey, Preferences.Get("BearerToken", ""), CurrentRecipient, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                await RecipientsApiService.UpdateRecipientNickName(ApiKey, Preferences.Get("BearerToken", ""), CurrentRecipient, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 GlobalValues.RecipientUpdateInput = CurrentRecipient;
                 UserDialogs.Instance.HideLoading();
                 await Navigation.PopAsync();

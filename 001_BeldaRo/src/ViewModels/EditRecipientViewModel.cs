@@ -81,7 +81,7 @@ namespace BeldaRo.ViewModels
             {
                 UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
                 long id = Convert.ToInt64(receiverId);
-                var output = await RecipientsApiService.GetRecipientDetail(ApiKey, Preferences.Get("BearerToken", ""), id, Preferences.Get("PreparationId", ""), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var output = await RecipientsApiService.GetRecipientDetail(ApiKey, Preferences.Get("BearerToken", ""), id, Preferences.Get("PreparationId", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 if (output != null)
                 {
                     CurrentRecipient = new RecipientUpdateInput
@@ -161,7 +161,7 @@ namespace BeldaRo.ViewModels
             {
                 UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
                 CurrentRecipient.Nickname = NickName?.Trim();
-                await RecipientsApiService.UpdateRecipientNickName(ApiKey, Preferences.Get("BearerToken", ""), CurrentRecipient, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                await RecipientsApiService.UpdateRecipientNickName(ApiKey, Preferences.Get("BearerToken", ""), CurrentRecipient, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 MessagingCenter.Send(this, "reload");
                 UserDialogs.Instance.HideLoading();
                 await Navigation.PopAsync();
@@ -197,7 +197,7 @@ namespace BeldaRo.ViewModels
                     return;
                 }
                 UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
-                await RecipientsApiService.DeleteRecipient(ApiKey, Preferences.Get("BearerToken", ""), new RecipientDeleteInput { RecipientId = CurrentRecipient.RecipientId }, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                await RecipientsApiService.DeleteRecipient(ApiKey, Preferences.Get("BearerToken", ""), new RecipientDeleteInput { RecipientId = CurrentRecipient.RecipientId }, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 GlobalValues.RecipientUpdateInput = null;
                 MessagingCenter.Send(this, "reload");
                 UserDialogs.Instance.HideLoading();

@@ -839,7 +839,7 @@ namespace BeldaRo.ViewModels
                 {
                     // The language id is 1 for "en-US" and 2 for any other value. The default is
                     // "en-MX", which gives 2.
-                    CurrentSender.DefaultLanguageId = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2;
+                    CurrentSender.DefaultLanguageId = Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish;
                     CurrentSender.DeviceId = Plugin.DeviceInfo.CrossDeviceInfo.Current.Id;
                     CurrentSender.Address = SelectedAddressToSave;
                     CurrentSender.City = SelectedCity;
@@ -874,7 +874,7 @@ namespace BeldaRo.ViewModels
                         return;
                     }
 
-                    var response = await SendersApiService.SetProfile("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), CurrentSender, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    var response = await SendersApiService.SetProfile("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), CurrentSender, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                     if (response != null)
                     {
@@ -936,7 +936,7 @@ namespace BeldaRo.ViewModels
             UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
             try
             {
-                var statesResult = await ConfigurationApiService.GetStates("USA", "YOUR_SUBSCRIPTION_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2); ;
+                var statesResult = await ConfigurationApiService.GetStates("USA", "YOUR_SUBSCRIPTION_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish); ;
 
                 if (statesResult != null)
                 {
@@ -1062,7 +1062,7 @@ namespace BeldaRo.ViewModels
                 registrationInput.Zip = currentSender.Zip;
 
                 var validation = await UserApiService.PostValidateRegistration(registrationInput,
-                    "YOUR_SUBSCRIPTION_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    "YOUR_SUBSCRIPTION_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 return validation.ValidationsOk;
             }

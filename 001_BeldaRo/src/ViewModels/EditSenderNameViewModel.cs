@@ -163,7 +163,7 @@ namespace BeldaRo.ViewModels
                         CurrentSender.Last2 = CurrentSender.Last2.WhitoutAccents();
                         // Only "en-US" maps to 1. Every other stored language, and a missing
                         // preference through the "en-MX" default, maps to 2.
-                        CurrentSender.DefaultLanguageId = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2;
+                        CurrentSender.DefaultLanguageId = Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish;
                         CurrentSender.DeviceId = CrossDeviceInfo.Current.Id;
                         CurrentSender.SmsNotification = AppShell.AllowNotifications;
 
@@ -176,7 +176,7 @@ namespace BeldaRo.ViewModels
                             return;
                         }
 
-                        var responseSetProfile = await SendersApiService.SetProfile("<subscription-key>", Preferences.Get("BearerToken", ""), CurrentSender, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        var responseSetProfile = await SendersApiService.SetProfile("<subscription-key>", Preferences.Get("BearerToken", ""), CurrentSender, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         // A null response still navigates back, so SenderId is set only when the
                         // server returned a profile.
@@ -436,7 +436,7 @@ namespace BeldaRo.ViewModels
                 validators.FirstName = CurrentSender.FirstName;
                 validators.LastName = CurrentSender.Last1;
                 validators.SecondLastName = CurrentSender.Last2;
-                var validResult = await UserApiService.PostValidateRegistration(validators, "<subscription-key>", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var validResult = await UserApiService.PostValidateRegistration(validators, "<subscription-key>", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 return validResult.ValidationsOk;
             }
             catch (ApiException ex)

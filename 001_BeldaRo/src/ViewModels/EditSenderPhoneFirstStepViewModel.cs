@@ -257,7 +257,7 @@ namespace BeldaRo.ViewModels
                                 DeviceId = CrossDeviceInfo.Current.Id,
                                 AgreedTermsAndConditions = true,
                                 Password = Preferences.Get("tempPassword","")
-                            }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             // This branch stores the server's SendCodeTo as tempPhone, while the
                             // new-account branch below stores the sender's own phone.
                             if (initRegistrationOutput != null)
@@ -307,7 +307,7 @@ namespace BeldaRo.ViewModels
                                         DeviceId = CrossDeviceInfo.Current.Id,
                                         AgreedTermsAndConditions = true,
                                         Password = Preferences.Get("tempPassword","")
-                                    }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                    }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                     if (initRegistrationOutput != null)
                                     {
                                         // An empty transaction id is treated as no registration
@@ -336,7 +336,7 @@ namespace BeldaRo.ViewModels
                             else
                             {
 
-                                var resendVerifyCodeEditPhoneOutput = await UserApiService.PostSendVerificationCode(new ResendVerifyCodeInput("EMAIL", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                var resendVerifyCodeEditPhoneOutput = await UserApiService.PostSendVerificationCode(new ResendVerifyCodeInput("EMAIL", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 // A null response throws here and falls to the inner catch, which
                                 // hides the loader and returns without storing a transaction id.
                                 if (!string.IsNullOrWhiteSpace(resendVerifyCodeEditPhoneOutput.SendCodeTo))
@@ -376,7 +376,7 @@ namespace BeldaRo.ViewModels
                     // With no saved transaction flow the code is requested for the logged-in
                     // account, never by starting a registration.
                     UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
-                    var resendVerifyCodeEditPhoneOutput = await UserApiService.PostSendVerificationCode(new ResendVerifyCodeInput("EMAIL", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    var resendVerifyCodeEditPhoneOutput = await UserApiService.PostSendVerificationCode(new ResendVerifyCodeInput("EMAIL", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     if (!string.IsNullOrWhiteSpace(resendVerifyCodeEditPhoneOutput.SendCodeTo))
                     {
                         TransactionId = resendVerifyCodeEditPhoneOutput.TransactionId;
@@ -509,7 +509,7 @@ namespace BeldaRo.ViewModels
                                     DefaultLanguageId = 1,
                                     DOB = ConvertedSqlData.SenderInfo.DOB,
                                     SmsNotification = AppShell.AllowNotifications
-                                }, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                }, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 if (response != null)
                                 {
                                     Analytics.TrackEvent("Personal_data_added");
@@ -532,7 +532,7 @@ namespace BeldaRo.ViewModels
                                     DeviceId = CrossDeviceInfo.Current.Id,
                                     VerificationCode = long.Parse(Code),
                                     IsTrustedDevice = true
-                                }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 if (verifyCodeOutput != null)
                                 {
                                     Analytics.TrackEvent("Personal_data_added");
@@ -688,7 +688,7 @@ namespace BeldaRo.ViewModels
                                     DeviceId = CrossDeviceInfo.Current.Id,
                                     AgreedTermsAndConditions = true,
                                     Password = Preferences.Get("tempPassword","")
-                                }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 if (initRegistrationOutput != null)
                                 {
                                     Preferences.Set("tempTransactionId", initRegistrationOutput.TransactionId.ToString());
@@ -711,7 +711,7 @@ namespace BeldaRo.ViewModels
                                 UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
                                 // Resending with the current TransactionId returns a new one,
                                 // which replaces the old so the next verify uses the newest code.
-                                var resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new ResendVerifyCodeInput(TransactionId, "EMAIL", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                var resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new ResendVerifyCodeInput(TransactionId, "EMAIL", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 if (!string.IsNullOrEmpty(resendVerifyCodeOutput.SentCodeTo))
                                 {
                                     TransactionId = resendVerifyCodeOutput.NewTransactionId;
@@ -739,7 +739,7 @@ namespace BeldaRo.ViewModels
                     else
                     {
                         UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
-                        var resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new ResendVerifyCodeInput(TransactionId, "EMAIL", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        var resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new ResendVerifyCodeInput(TransactionId, "EMAIL", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                         if (!string.IsNullOrEmpty(resendVerifyCodeOutput.SentCodeTo))
                         {
 
@@ -830,7 +830,7 @@ namespace BeldaRo.ViewModels
                                 DeviceId = CrossDeviceInfo.Current.Id,
                                 AgreedTermsAndConditions = true,
                                 Password = Preferences.Get("tempPassword","")
-                            }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             if (initRegistrationOutput != null)
                             {
                                 // sendcode feeds the masked number in RecipientString when
@@ -852,7 +852,7 @@ namespace BeldaRo.ViewModels
                         {
                             UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
 
-                            var resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new ResendVerifyCodeInput(TransactionId, "SMS", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            var resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new ResendVerifyCodeInput(TransactionId, "SMS", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             if (!string.IsNullOrEmpty(resendVerifyCodeOutput.SentCodeTo))
                             {
                                 sendcode = resendVerifyCodeOutput.SentCodeTo;
@@ -911,7 +911,7 @@ namespace BeldaRo.ViewModels
                                     DeviceId = CrossDeviceInfo.Current.Id,
                                     AgreedTermsAndConditions = true,
                                     Password = Preferences.Get("tempPassword","")
-                                }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 if (initRegistrationOutput != null)
                                 {
                                     sendcode = initRegistrationOutput.SendCodeTo;
@@ -937,7 +937,7 @@ namespace BeldaRo.ViewModels
                         {
                             UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
 
-                            var resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new ResendVerifyCodeInput(TransactionId, "SMS", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            var resendVerifyCodeOutput = await UserApiService.PostReSendVerificationCode(new ResendVerifyCodeInput(TransactionId, "SMS", CrossDeviceInfo.Current.Id), AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             if (!string.IsNullOrEmpty(resendVerifyCodeOutput.SentCodeTo))
                             {
                                 sendcode = resendVerifyCodeOutput.SentCodeTo;

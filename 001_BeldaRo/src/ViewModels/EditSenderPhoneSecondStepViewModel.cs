@@ -159,7 +159,7 @@ namespace BeldaRo.ViewModels
             {
                 // Language id is 1 only for "en-US"; every other setting, including the default
                 // "en-MX", sends 2.
-                var countries = await BeldaRo.Data.RestApiClient.UserApiService.GetPhoneRequirements(AppId, (Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2));
+                var countries = await BeldaRo.Data.RestApiClient.UserApiService.GetPhoneRequirements(AppId, (Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish));
                 if (countries != null)
                 {
                     // Only the entry whose country name is "usa" in any letter case is used; if
@@ -343,7 +343,7 @@ namespace BeldaRo.ViewModels
                                             DeviceId = TmpCurrentSender.DeviceId,
                                             AgreedTermsAndConditions = (bool)TmpCurrentSender.AgreedTermsAndConditions,
                                             Password = TmpCurrentSender.Password
-                                        }, AppId, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                        }, AppId, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                                         if (result != null)
                                         {
@@ -447,7 +447,7 @@ namespace BeldaRo.ViewModels
                         Citizenship = !string.IsNullOrEmpty(CurrentSender.Citizenship) ? CurrentSender.Citizenship : "Mexican",
                         DeviceId = CrossDeviceInfo.Current.Id,
                         Email = CurrentSender.Email,
-                        DefaultLanguageId = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2,
+                        DefaultLanguageId = Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish,
                         SmsNotification = AppShell.AllowNotifications,
                         VerificationCode = (int?)(Convert.ToInt32(CurrentSender.VerificationCode)),
                         TransactionId = transactionId,
@@ -455,7 +455,7 @@ namespace BeldaRo.ViewModels
                     };
 
 
-                    var tmpResponse = await BeldaRo.Data.RestApiClient.SendersApiService.SetProfile(AppId, Preferences.Get("BearerToken", ""), tmpReceiver, (Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2));
+                    var tmpResponse = await BeldaRo.Data.RestApiClient.SendersApiService.SetProfile(AppId, Preferences.Get("BearerToken", ""), tmpReceiver, (Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish));
                     if (tmpResponse != null)
                     {
                         Microsoft.AppCenter.Analytics.Analytics.TrackEvent("Personal_data_added");

@@ -75,7 +75,7 @@ namespace BeldaRo.ViewModels
                 UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
                 if (userPaymentMethodInfoId.HasValue)
                 {
-                    var deletionResult = await SendersApiService.DeletePaymentMethod(AppToken, Preferences.Get("BearerToken", ""), userPaymentMethodInfoId.Value, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    var deletionResult = await SendersApiService.DeletePaymentMethod(AppToken, Preferences.Get("BearerToken", ""), userPaymentMethodInfoId.Value, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     if (deletionResult)
                     {
                         GetPaymentsMethods();
@@ -102,7 +102,7 @@ namespace BeldaRo.ViewModels
             try
             {
                 UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
-                List<PaymentOption> paymentOptions = await SendersApiService.GetPaymentMethods(AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                List<PaymentOption> paymentOptions = await SendersApiService.GetPaymentMethods(AppToken, Preferences.Get("BearerToken", ""), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 if (paymentOptions != null && paymentOptions.Count > 0)
                 {
                     foreach (var item in paymentOptions)

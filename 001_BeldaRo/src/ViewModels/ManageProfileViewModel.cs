@@ -405,7 +405,7 @@ namespace BeldaRo.ViewModels
                     if (!InProcessChangeLang)
                     {
                         InProcessChangeLang = true;
-                        int langTmp = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2;
+                        int langTmp = Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish;
                         if (langTmp != result.DefaultLanguageId)
                         {
                             // Sends every editable field again because the save replaces the whole
@@ -431,7 +431,7 @@ namespace BeldaRo.ViewModels
                                 DOBShow = result.DOB.HasValue ? result.DOB.Value.ToString("yyyy-MM-dd") : null
                             };
 
-                            var output = await SendersApiService.SetProfile(App.LOCAL_GUID, Preferences.Get("BearerToken", ""), input, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            var output = await SendersApiService.SetProfile(App.LOCAL_GUID, Preferences.Get("BearerToken", ""), input, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                             if (output != null)
                             {
@@ -474,7 +474,7 @@ namespace BeldaRo.ViewModels
             {
                 try
                 {
-                    int langTmp = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2;
+                    int langTmp = Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish;
                     var input = new BeldaRo.Data.Senders.SaveProfileInput.SaveProfileInput()
                     {
                         FirstName = Profile.FirstName,

@@ -201,7 +201,7 @@ namespace BeldaRo.ViewModels
 
                         string _requestObject = JsonConvert.SerializeObject(requestObject);
 
-                        CompleteResetPasswordOutput response = await UserApiService.PostCompleteResetPassword(requestObject, "YOUR_SUBSCRIPTION_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        CompleteResetPasswordOutput response = await UserApiService.PostCompleteResetPassword(requestObject, "YOUR_SUBSCRIPTION_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         if (response != null)
                         {

@@ -316,7 +316,7 @@ namespace BeldaRo.ViewModels
                         // other value, including the "en-MX" default, sends 2. Sort key "BranchId"
                         // and page 1 are fixed.
                         var getPayers = await RestApiClient.PayersApiService.GetPayerBranches("YOUR_API_KEY", Preferences.Get("BearerToken", ""), _cancellationToken_, SqlData.PreparationId.ToString(), SqlData.DestCountryAbbr.Trim(), SqlData.TranTypeId, SqlData.DeliveryType, SqlData.OriAmount, SqlData.OriCurrency,
-                            SqlData.DestAmount, SqlData.DestCurrency, SqlData.DestState, SqlData.DestCity, SqlData.AgPayerCode, PageSize, 1, "BranchId", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            SqlData.DestAmount, SqlData.DestCurrency, SqlData.DestState, SqlData.DestCity, SqlData.AgPayerCode, PageSize, 1, "BranchId", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         if (getPayers != null)
                         {

@@ -237,7 +237,7 @@ namespace BeldaRo.ViewModels
                     };
                     // Language code 1 is sent only for "en-US"; every other stored language,
                     // including the "en-MX" default, sends 2.
-                    await RecipientsApiService.UpdateRecipientNickName(ApiKey, Preferences.Get("BearerToken", ""), recipientUpdate, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    await RecipientsApiService.UpdateRecipientNickName(ApiKey, Preferences.Get("BearerToken", ""), recipientUpdate, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     #endregion
                 }
                 #region<Condcion check on how to get there>
@@ -307,7 +307,7 @@ namespace BeldaRo.ViewModels
             UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
             try
             {
-                var loadCities = await ConfigurationApiService.GetCities(SqlData?.DestCountryAbbr, SelectedState.Name, ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var loadCities = await ConfigurationApiService.GetCities(SqlData?.DestCountryAbbr, SelectedState.Name, ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 if (loadCities != null)
                 {
                     Cities = new ObservableCollection<CitiesOutput>(loadCities);
@@ -358,7 +358,7 @@ namespace BeldaRo.ViewModels
                 {
                     CurrentRecipient = new RecipientUpdateInput();
                 }
-                var loadState = await ConfigurationApiService.GetStates(SqlData.DestCountryAbbr.Trim(), ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var loadState = await ConfigurationApiService.GetStates(SqlData.DestCountryAbbr.Trim(), ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 if (loadState != null)
                 {
                     if (States == null)
@@ -369,7 +369,7 @@ namespace BeldaRo.ViewModels
                     {
                         // The state name is taken from the loaded list by abbreviation. If that
                         // abbreviation is missing from the list, the name passed is null.
-                        var loadCities = await ConfigurationApiService.GetCities(SqlData.DestCountryAbbr.Trim(), States.Where(x => x.Abbr == SelectedState.Abbr).FirstOrDefault()?.Name, ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        var loadCities = await ConfigurationApiService.GetCities(SqlData.DestCountryAbbr.Trim(), States.Where(x => x.Abbr == SelectedState.Abbr).FirstOrDefault()?.Name, ApiKey, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                         if (loadCities != null && Cities == null)
                         {
                             Cities = new ObservableCollection<CitiesOutput>(loadCities);

@@ -134,7 +134,7 @@ namespace BeldaRo.ViewModels
 
                 // At most 100 recipients are requested from page 1; language code 1 is sent only
                 // for "en-US" and 2 for every other setting.
-                var output = await RecipientsApiService.GetRecipients("YOUR_API_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), 100, 1, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var output = await RecipientsApiService.GetRecipients("YOUR_API_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), 100, 1, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 if (output != null)
                 {
@@ -280,7 +280,7 @@ namespace BeldaRo.ViewModels
                         {
                             try
                             {
-                                var output = await RecipientsApiService.GetRecipientDetail("YOUR_API_SUBSCRIPTION_KEY", Xamarin.Essentials.Preferences.Get("BearerToken", ""), parameter.Id, SqlData.PreparationId.ToString(), Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                var output = await RecipientsApiService.GetRecipientDetail("YOUR_API_SUBSCRIPTION_KEY", Xamarin.Essentials.Preferences.Get("BearerToken", ""), parameter.Id, SqlData.PreparationId.ToString(), Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 
 
                                 if (output != null)

@@ -149,7 +149,7 @@ namespace BeldaRo.ViewModels
                         PreparationId = prepId,
                         UserPaymentMethodInfoId = long.Parse(userPaymentMethodInfoId.ToString())
                     },
-                    Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     if (!FromValidateInfo)
                     {
                         await Navigation.PushAsync(new ValidateWireTransferPage());
@@ -241,7 +241,7 @@ namespace BeldaRo.ViewModels
                         "YOUR_API_KEY",
                         Preferences.Get("BearerToken", ""),
                         Preferences.Get("PreparationId", "").ToString(),
-                        Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     if (payments != null && payments?.NewPaymentMethodOptions?.Count > 0)
                     {
                         var availablePaymentsAux = new ObservableCollection<NewPaymentMethodOption>();
@@ -280,7 +280,7 @@ namespace BeldaRo.ViewModels
                     // details come from AvailablePayments when it has been filled above.
                     if (payments?.SenderPaymentMethods?.Count > 0)
                     {
-                        var languageRequest = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2;
+                        var languageRequest = Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish;
                         var token = Preferences.Get("BearerToken", "");
                         var getPaymentMethods = await SendersApiService.GetPaymentMethods("YOUR_API_KEY", Preferences.Get("BearerToken", ""),
                   languageRequest);

@@ -710,7 +710,7 @@ namespace BeldaRo.ViewModels
                 // The language code sent is 1 for "en-US" and 2 for anything else, including the
                 // "en-MX" default.
                 var submitDocumentsResult = await RestApiClient.SendersApiService.PostSumbitDocuments(GlobalValues.AdditionalInfoInput, ApiKey, BearerToken,
-                   Xamarin.Essentials.Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                   Xamarin.Essentials.Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 // A positive record id means the documents were accepted, so the flow moves to the
                 // summary. A zero id is also accepted when no ID was available. In any other case
@@ -844,7 +844,7 @@ namespace BeldaRo.ViewModels
                 UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
 
                 var occupations = await RestApiClient.SendersApiService.GetOccupations(ApiKey,
-                    Xamarin.Essentials.Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    Xamarin.Essentials.Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 if (occupations != null && occupations.Count > 0)
                 {
@@ -883,7 +883,7 @@ namespace BeldaRo.ViewModels
                 }
 
                 var incomes = await RestApiClient.SendersApiService.GetIncomeTypes(ApiKey,
-                  Xamarin.Essentials.Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                  Xamarin.Essentials.Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 if (incomes != null && incomes.Count > 0)
                 {

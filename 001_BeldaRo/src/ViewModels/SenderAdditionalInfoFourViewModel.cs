@@ -151,7 +151,7 @@ namespace BeldaRo.ViewModels
 
                 var Query = await SendersApiService.GetRelations("YOUR_API_KEY",
                     Preferences.Get("BearerToken", ""),
-                    Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 if (Query != null && Query.Count > 0)
                 {

@@ -487,7 +487,7 @@ namespace BeldaRo.ViewModels
                             // The language code is 1 when the stored language is "en-US" and 2 for
                             // any other value, including the "en-MX" default. The same mapping is
                             // used for every API call here.
-                            await RestApiClient.SendersApiService.SetProfile("<API_KEY>", Preferences.Get("BearerToken", ""), CurrentSender, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            await RestApiClient.SendersApiService.SetProfile("<API_KEY>", Preferences.Get("BearerToken", ""), CurrentSender, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                         }
                     }
                     catch (Exception ex)
@@ -574,7 +574,7 @@ namespace BeldaRo.ViewModels
                     // These two values are set the same way on every submission from this screen.
                     GlobalValues.AdditionalInfoInput.FieldId = null;
                     GlobalValues.AdditionalInfoInput.RecordId = 1;
-                    AdditionalInfoOutput resp = await RestApiClient.SendersApiService.PostSumbitDocuments(GlobalValues.AdditionalInfoInput, "<API_KEY>", bearerToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    AdditionalInfoOutput resp = await RestApiClient.SendersApiService.PostSumbitDocuments(GlobalValues.AdditionalInfoInput, "<API_KEY>", bearerToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     // A positive record id means the documents were recorded. The id is kept for
                     // later steps, and the summary opens.
                     if (resp.CompSenderIdRecordId > 0)
@@ -664,7 +664,7 @@ namespace BeldaRo.ViewModels
                             Phone = oSenderDetails.Phone,
                             Citizenship = oSenderDetails.Citizenship,
                             Email = oSenderDetails.Email,
-                            DefaultLanguageId = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2
+                            DefaultLanguageId = Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish
                         };
                         NewSender.SmsNotification = AppShell.AllowNotifications;
                         NewSender.DOB = DOB;
@@ -795,7 +795,7 @@ namespace BeldaRo.ViewModels
         {
             try
             {
-                var resp = await RestApiClient.ConfigurationApiService.GetCountriesConfig("<API_KEY>", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var resp = await RestApiClient.ConfigurationApiService.GetCountriesConfig("<API_KEY>", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 if (resp != null)
                 {
                     // An empty country list leaves the previous Countries collection and selection
@@ -833,7 +833,7 @@ namespace BeldaRo.ViewModels
         {
             try
             {
-                List<StatesOutput> resp = await RestApiClient.ConfigurationApiService.GetStates(abbr.Trim(), "<API_KEY>", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                List<StatesOutput> resp = await RestApiClient.ConfigurationApiService.GetStates(abbr.Trim(), "<API_KEY>", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 if (resp.Count > 0)
                 {
                     States = new ObservableCollection<StatesOutput>(resp);
@@ -877,7 +877,7 @@ namespace BeldaRo.ViewModels
         {
             try
             {
-                IdTypesOutput resp = await RestApiClient.SendersApiService.GetIdTypes("<API_KEY>", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                IdTypesOutput resp = await RestApiClient.SendersApiService.GetIdTypes("<API_KEY>", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 if (resp != null)
                 {
                     IdTypesList = new ObservableCollection<IdTypex>(resp.IdTypes);

@@ -154,7 +154,7 @@ namespace BeldaRo.ViewModels
                 // Language id is 1 only for "en-US" and 2 for every other value, including the
                 // "en-MX" default.
                 List<SourceFound> sourcefounds = await SendersApiService.GetSourceFounds("YOUR_API_KEY",
-                                                                                                                  Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                                                                                  Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 if (sourcefounds != null)
                    if (sourcefounds.Count > 0)

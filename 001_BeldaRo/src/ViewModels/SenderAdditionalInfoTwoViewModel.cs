@@ -180,7 +180,7 @@ namespace BeldaRo.ViewModels
                 UserDialogs.Instance.ShowLoading(Localization.AppResources.Loading_Label);
 
                 List<TransferPurpose> transfers = await SendersApiService
-                    .GetTransfersPurpose("YOUR_API_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    .GetTransfersPurpose("YOUR_API_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 if (transfers != null)
                     if (transfers.Count > 0)

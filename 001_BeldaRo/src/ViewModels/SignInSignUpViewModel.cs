@@ -128,7 +128,7 @@ namespace BeldaRo.ViewModels
             {
                 UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
                 Preferences.Set("tempEmail", email);
-                var result = await UserApiService.GetValidateEmail(email, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var result = await UserApiService.GetValidateEmail(email, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 bool userExists = result != null && result.Exists;
                 Preferences.Set("tempTC", !userExists);
 

@@ -126,7 +126,7 @@ namespace BeldaRo.ViewModels
         {
             try
             {
-                PasswordRequirementsOutput requirements = await UserApiService.GetPasswordRequirements(AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                PasswordRequirementsOutput requirements = await UserApiService.GetPasswordRequirements(AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 if (requirements != null && !string.IsNullOrWhiteSpace(requirements.PasswordRegEx))
                 {
                     AppShell.RegExForPassword = requirements.PasswordRegEx;
@@ -262,7 +262,7 @@ namespace BeldaRo.ViewModels
                     Password = password,
                     DeviceId = CrossDeviceInfo.Current.Id,
                     AgreedTermsAndConditions = HasAcceptedTermns,
-                    DefaultLanguageId = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2
+                    DefaultLanguageId = Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish
                 };
                 await SaveSender(sender);
 
@@ -299,7 +299,7 @@ namespace BeldaRo.ViewModels
                     Zip = string.Empty,
                     Phone = string.Empty
                 };
-                var validResult = await UserApiService.PostValidateRegistration(validators, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var validResult = await UserApiService.PostValidateRegistration(validators, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 return validResult != null && validResult.ValidationsOk;
             }
             catch (ApiException ex)

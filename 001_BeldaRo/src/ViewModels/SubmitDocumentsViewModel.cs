@@ -1162,7 +1162,7 @@ namespace BeldaRo.ViewModels
         {
             try
             {  
-                IdTypesOutput idTypesOutput = await SendersApiService.GetIdTypes("YOUR_API_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                IdTypesOutput idTypesOutput = await SendersApiService.GetIdTypes("YOUR_API_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 if (idTypesOutput != null)
                 {
                     IdTypesList = new ObservableCollection<IdTypex>(idTypesOutput.IdTypes);
@@ -1201,7 +1201,7 @@ namespace BeldaRo.ViewModels
         {
             try
             {
-                List<StatesOutput> statesList = await ConfigurationApiService.GetStates(abbr.Trim(), "YOUR_API_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                List<StatesOutput> statesList = await ConfigurationApiService.GetStates(abbr.Trim(), "YOUR_API_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 if (statesList.Count > 0)
                 {
                     States = new ObservableCollection<StatesOutput>(statesList);
@@ -1225,7 +1225,7 @@ namespace BeldaRo.ViewModels
         {
             try
             {
-                var result = await SendersApiService.GetIncomeTypes("YOUR_API_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var result = await SendersApiService.GetIncomeTypes("YOUR_API_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 // On the first load the collection is replaced. Later loads take the else branch,
                 // and so does a null result on the first load, which makes the foreach throw and

@@ -586,7 +586,7 @@ namespace BeldaRo.ViewModels
                     UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
                     // Language 1 is en-US and 2 is everything else. The payment method 0 and an
                     // empty payer code are sent as null.
-                    await RestApiClient.PricingApiService.GetFeeRates($"{SqlData.PreparationId}", SqlData.DestCountryAbbr.Trim(), SqlData.DestCurrency, "USA", SqlData.OriStateAbbr, $"{SqlData.StyleId}", $"{SqlData.TranTypeId}", SqlData.DeliveryType, "USD", "17", "YOUR_SUBSCRIPTION_KEY", $"{SqlData.OriAmount}", null, SqlData.SenderPaymentMethodId == 0 ? (int?)null : SqlData.SenderPaymentMethodId, string.IsNullOrEmpty(SqlData.AgPayerCode) ? null : SqlData.AgPayerCode, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    await RestApiClient.PricingApiService.GetFeeRates($"{SqlData.PreparationId}", SqlData.DestCountryAbbr.Trim(), SqlData.DestCurrency, "USA", SqlData.OriStateAbbr, $"{SqlData.StyleId}", $"{SqlData.TranTypeId}", SqlData.DeliveryType, "USD", "17", "YOUR_SUBSCRIPTION_KEY", $"{SqlData.OriAmount}", null, SqlData.SenderPaymentMethodId == 0 ? (int?)null : SqlData.SenderPaymentMethodId, string.IsNullOrEmpty(SqlData.AgPayerCode) ? null : SqlData.AgPayerCode, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 }
             }
             catch (Exception e)
@@ -825,7 +825,7 @@ namespace BeldaRo.ViewModels
                                 if (!string.IsNullOrWhiteSpace(SqlData.AgPayerCode) && convertedData != null && convertedData.RecipientInfo != null && convertedData.RecipientInfo.RecipientId != null)
                                 {
                                     validateAdditionalInfo = await RestApiClient.RecipientsApiService.GetValidateAdditionalRecipientInfo("YOUR_SUBSCRIPTION_KEY",
-                                                Preferences.Get("BearerToken", ""), SqlData.AgPayerCode.Trim(), SqlData.TranTypeId, Convert.ToInt32(convertedData.RecipientInfo.RecipientId), $"{SqlData.PreparationId}", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                Preferences.Get("BearerToken", ""), SqlData.AgPayerCode.Trim(), SqlData.TranTypeId, Convert.ToInt32(convertedData.RecipientInfo.RecipientId), $"{SqlData.PreparationId}", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 }
                                 else
                                 {
@@ -881,7 +881,7 @@ namespace BeldaRo.ViewModels
                                 if (!string.IsNullOrWhiteSpace(SqlData.AgPayerCode) && convertedData2 != null && convertedData2.RecipientInfo != null && convertedData2.RecipientInfo.RecipientId != null)
                                 {
                                     validateAdditionalInfo = await RestApiClient.RecipientsApiService.GetValidateAdditionalRecipientInfo("YOUR_SUBSCRIPTION_KEY",
-                                                Preferences.Get("BearerToken", ""), SqlData.AgPayerCode.Trim(), SqlData.TranTypeId, Convert.ToInt32(convertedData2.RecipientInfo.RecipientId), $"{SqlData.PreparationId}", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                Preferences.Get("BearerToken", ""), SqlData.AgPayerCode.Trim(), SqlData.TranTypeId, Convert.ToInt32(convertedData2.RecipientInfo.RecipientId), $"{SqlData.PreparationId}", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 }
                                 else
                                 {
@@ -1355,7 +1355,7 @@ namespace BeldaRo.ViewModels
                 try
                 {
                 WireValidateOutput validateDup = await RestApiClient.WireApiService.PostWireValidate("YOUR_SUBSCRIPTION_KEY",
-                    access_token, new WireValidateInput { PreparationId = PreparationId }, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2, "2");
+                    access_token, new WireValidateInput { PreparationId = PreparationId }, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish, "2");
 
 
                 // A likely duplicate does not block the send: the popup gets
@@ -1401,7 +1401,7 @@ namespace BeldaRo.ViewModels
                 cts.CancelAfter(TimeSpan.FromSeconds(120));
               CancellationToken ctsToken = cts.Token;
                 WireOutput result = await RestApiClient.WireApiService.PostWire("YOUR_SUBSCRIPTION_KEY",
-                    Preferences.Get("BearerToken", ""), GlobalValues.OptionalInfo, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2,ctsToken);
+                    Preferences.Get("BearerToken", ""), GlobalValues.OptionalInfo, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish,ctsToken);
                 result1 = result;
             }
 
@@ -1437,7 +1437,7 @@ namespace BeldaRo.ViewModels
                 else if (ex.Content.Contains("TransactionId already exists") || ex.Content.Contains("Ya existe el TransactionId"))
                 {
                     var result = await RestApiClient.SendersApiService.GetTransferDetails("YOUR_SUBSCRIPTION_KEY",
-                        Preferences.Get("BearerToken", ""), "", true, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        Preferences.Get("BearerToken", ""), "", true, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     result1 = new WireOutput()
                     {
                         PinNumber = result.PinNumber,
@@ -1550,7 +1550,7 @@ namespace BeldaRo.ViewModels
                     try
                     {
                         await RestApiClient.WireApiService.PostPayment("YOUR_SUBSCRIPTION_KEY",
-                        Preferences.Get("BearerToken", ""), postPayment, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        Preferences.Get("BearerToken", ""), postPayment, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     }
                     catch (ApiException ex)
                     {
@@ -1612,7 +1612,7 @@ namespace BeldaRo.ViewModels
                 try
                 {
                     TransactionDetailOutput result = await RestApiClient.SendersApiService.GetTransferDetails("YOUR_SUBSCRIPTION_KEY",
-                        Preferences.Get("BearerToken", ""), resultPostWire.PinNumber.ToString().Trim(), null, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        Preferences.Get("BearerToken", ""), resultPostWire.PinNumber.ToString().Trim(), null, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                     // The status style list maps the server's web-agent status to display rules.
                     // When no entry matches, the flow backs out through BackCommand, which deletes
@@ -1635,7 +1635,7 @@ namespace BeldaRo.ViewModels
                                 TransactionId = Preferences.Get("TransactionId", "")
                             };
                             await RestApiClient.WireApiService.PostPayment("YOUR_SUBSCRIPTION_KEY",
-                                Preferences.Get("BearerToken", ""), postPayment, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                Preferences.Get("BearerToken", ""), postPayment, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
 
                             if (!statusConfiguration.IsCancellable && statusConfiguration.IsOnHold)
@@ -1902,7 +1902,7 @@ namespace BeldaRo.ViewModels
                 var lang = Preferences.Get("Language", "en-MX") == "en-US";
 
                 WireValidateOutput result = await RestApiClient.WireApiService.PostWireValidate("YOUR_SUBSCRIPTION_KEY",
-                    access_token, new WireValidateInput { PreparationId = PreparationId }, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2, "2");
+                    access_token, new WireValidateInput { PreparationId = PreparationId }, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish, "2");
 
 
                 if (result != null)

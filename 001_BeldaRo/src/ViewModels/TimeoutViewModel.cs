@@ -97,7 +97,7 @@ namespace BeldaRo.ViewModels
             try
             {
                 TitleMessage = string.Format(AppResources.SignUp_SetPassword, Preferences.Get("tempEmail", ""));
-                PasswordRequirementsOutput Input = await UserApiService.GetPasswordRequirements(AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                PasswordRequirementsOutput Input = await UserApiService.GetPasswordRequirements(AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 if (Input != null)
                 {
@@ -282,7 +282,7 @@ namespace BeldaRo.ViewModels
                         CancellationTokenSource cts = new CancellationTokenSource();
                         cts.CancelAfter(TimeSpan.FromSeconds(90));
                         var token = cts.Token;
-                        LoginOutput loginOutput = await UserApiService.PostLogin(loginInput, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2, token);
+                        LoginOutput loginOutput = await UserApiService.PostLogin(loginInput, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish, token);
 
                         if (loginOutput != null)
                         {
@@ -315,7 +315,7 @@ namespace BeldaRo.ViewModels
                                 }
 
 
-                                ProfileOutput profileOutput = await SendersApiService.GetProfile(AppToken, Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                ProfileOutput profileOutput = await SendersApiService.GetProfile(AppToken, Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 AppShell.AllowNotifications = profileOutput.AllowNotifications;
                                 if (FromTransferProcess)
                                 {

@@ -146,7 +146,7 @@ namespace BeldaRo.ViewModels
                 // The last argument picks the response language: 1 only when the stored language
                 // is exactly "en-US", 2 for any other value, including the "en-MX" default when
                 // nothing is stored.
-                var detail = await RestApiClient.SendersApiService.GetTransferDetails("YOUR_APP_TOKEN", Preferences.Get("BearerToken", ""), CurrentTransfer.PinNumber, null, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                var detail = await RestApiClient.SendersApiService.GetTransferDetails("YOUR_APP_TOKEN", Preferences.Get("BearerToken", ""), CurrentTransfer.PinNumber, null, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                 // A null result leaves the previous RecipientDetail in place rather than clearing
                 // it.
                 if (detail != null)
@@ -174,7 +174,7 @@ namespace BeldaRo.ViewModels
                 // from the service is stored as null, so the next tap fetches again.
                 if (ReceiptOutput is null)
                 {
-                    string result = await RestApiClient.WireApiService.GetReceipt("YOUR_APP_TOKEN", Preferences.Get("BearerToken", ""), CurrentTransfer.PinNumber, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    string result = await RestApiClient.WireApiService.GetReceipt("YOUR_APP_TOKEN", Preferences.Get("BearerToken", ""), CurrentTransfer.PinNumber, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     ReceiptOutput = result;
                 }
                 // A popup failure is logged here so it does not skip straight to the outer
@@ -234,7 +234,7 @@ namespace BeldaRo.ViewModels
                         var bearerToken = Preferences.Get("BearerToken", "");
                         // The fourth argument selects the notice language, 1 for English and 2 for
                         // Spanish, independent of the app's own language passed last.
-                        result = await RestApiClient.RecipientsApiService.GetNotify("YOUR_APP_TOKEN", Preferences.Get("BearerToken", ""), CurrentTransfer.PinNumber, 1, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        result = await RestApiClient.RecipientsApiService.GetNotify("YOUR_APP_TOKEN", Preferences.Get("BearerToken", ""), CurrentTransfer.PinNumber, 1, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                         if (result != null)
                         {
                             var request = new ShareTextRequest { Text = result.Notice.ToString(), Title = AppResources.TransferConfirmation_NotifyRecipientButton };
@@ -254,7 +254,7 @@ namespace BeldaRo.ViewModels
                 {
                     try
                     {
-                        result = await RestApiClient.RecipientsApiService.GetNotify("YOUR_APP_TOKEN", Preferences.Get("BearerToken", ""), CurrentTransfer.PinNumber, 2, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        result = await RestApiClient.RecipientsApiService.GetNotify("YOUR_APP_TOKEN", Preferences.Get("BearerToken", ""), CurrentTransfer.PinNumber, 2, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                         if (result != null)
                         {
                             var request = new ShareTextRequest { Text = result.Notice.ToString(), Title = AppResources.TransferConfirmation_NotifyRecipientButton };

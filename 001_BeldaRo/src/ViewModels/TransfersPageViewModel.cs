@@ -294,7 +294,7 @@ namespace BeldaRo.ViewModels
                                 // "en-US"; any other value, including the "en-MX" default, sends
                                 // 2.
                                 results = await RestApiClient.SendersApiService.GetTransfers("YOUR_PARTNER_ID", Preferences.Get("BearerToken", ""), _fromDate, _toDate, null, 100, null,
-                                                                                             "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                                                             "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             }
                             else
                             if (ParametersSearch != null && ParametersSearch.FromDate.HasValue && !ParametersSearch.ToDate.HasValue)
@@ -305,7 +305,7 @@ namespace BeldaRo.ViewModels
                                 }
 
                                 results = await RestApiClient.SendersApiService.GetTransfers("YOUR_PARTNER_ID", Preferences.Get("BearerToken", ""), _fromDate, null, null, 100, null,
-                                                                                             "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                                                             "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             }
                             else
                             if (ParametersSearch != null && !ParametersSearch.FromDate.HasValue && ParametersSearch.ToDate.HasValue)
@@ -315,7 +315,7 @@ namespace BeldaRo.ViewModels
                                     _toDate = ParametersSearch.ToDate.Value.ToString("yyyy-MM-dd'T'HH:mm:ss.fffzzz", DateTimeFormatInfo.InvariantInfo);
                                 }
                                 results = await RestApiClient.SendersApiService.GetTransfers("YOUR_PARTNER_ID", Preferences.Get("BearerToken", ""), null, _toDate, null, 100, null,
-                                                                                             "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                                                             "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             }
                             else
                             {
@@ -328,7 +328,7 @@ namespace BeldaRo.ViewModels
                                 // local time, e.g. on 2024-05-31 it asks for 2024-03-02 to
                                 // 2024-05-31, with a page size of 100000 instead of 100.
                                 results = await RestApiClient.SendersApiService.GetTransfers("YOUR_PARTNER_ID", Preferences.Get("BearerToken", ""), (DateTime.Now.AddDays(-90)).ToString("yyyy-MM-dd"),
-                                                                                         (DateTime.Now).ToString("yyyy-MM-dd"), null, 100000, null, "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                                                         (DateTime.Now).ToString("yyyy-MM-dd"), null, 100000, null, "WireDateTime", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             }
 
                             var tempTransfers = new ObservableCollection<TransferViewModel>();

@@ -219,7 +219,7 @@ namespace BeldaRo.ViewModels
                             // including the "en-MX" default, sends 2.
                             var result = await UserApiService.PostCompleteRegistration(request,
                                                                                        "YOUR_API_KEY",
-                                                                                       Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                                                       Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
 
                             if (result != null)
@@ -281,7 +281,7 @@ namespace BeldaRo.ViewModels
                                 Crashes.TrackError(new Exception("JsonRequest", ex));
                             }
 
-                            var result = await UserApiService.PostValidateTwoFactor(request, "YOUR_API_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                            var result = await UserApiService.PostValidateTwoFactor(request, "YOUR_API_KEY", Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                             if (result != null)
                             {
@@ -375,7 +375,7 @@ namespace BeldaRo.ViewModels
                         var result = await UserApiService.PostSendVerificationCode(d,
                                                                                   "YOUR_API_KEY",
                                                                                   Preferences.Get("BearerToken", ""),
-                                                                                  Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                                                  Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         if (result != null)
                             Preferences.Set("tempTransactionId", result.TransactionId.ToString());
@@ -392,7 +392,7 @@ namespace BeldaRo.ViewModels
                         var result = await UserApiService.PostReSendVerificationCode(d,
                                                                                    "YOUR_API_KEY",
                                                                                    Preferences.Get("BearerToken", ""),
-                                                                                   Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                                                   Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         if (result != null)
                             Preferences.Set("tempTransactionId", result.NewTransactionId.ToString());
@@ -442,7 +442,7 @@ namespace BeldaRo.ViewModels
                         var result = await UserApiService.PostSendVerificationCode(d,
                                                             "YOUR_API_KEY",
                                                                   Preferences.Get("BearerToken", ""),
-                                                                  Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                                  Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         if (result != null)
                             Preferences.Set("tempTransactionId", result.TransactionId.ToString());
@@ -460,7 +460,7 @@ namespace BeldaRo.ViewModels
                         var result = await UserApiService.PostReSendVerificationCode(d,
                                                             "YOUR_API_KEY",
                                                                   Preferences.Get("BearerToken", ""),
-                                                                  Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                                  Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         if (result != null)
                             Preferences.Set("tempTransactionId", result.NewTransactionId.ToString());

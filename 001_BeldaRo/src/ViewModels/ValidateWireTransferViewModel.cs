@@ -281,7 +281,7 @@ namespace BeldaRo.ViewModels
                                                                                            SqlData.TranTypeId,
                                                                                            Convert.ToInt32(convertedData.RecipientInfo.RecipientId),
                                                                                            SqlData.PreparationId.ToString(),
-                                                                                           Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                                                                                           Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             }
                             else
                             {
@@ -350,7 +350,7 @@ namespace BeldaRo.ViewModels
                SqlData = dataInDB;
                string BearerToken = Preferences.Get("BearerToken", "");
                var PreparationId = Preferences.Get("PreparationId", "");
-               int lang = Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2;
+               int lang = Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish;
                WireValidateOutput TransferResult = await RestApiClient.WireApiService.PostWireValidate("YOUR_API_KEY", BearerToken, new WireValidateInput { PreparationId = PreparationId }, lang, "2");
                if (TransferResult != null)
                {

@@ -338,7 +338,7 @@ namespace BeldaRo.Views
                     // The last argument is 1 only when the stored language is exactly "en-US". Any
                     // other value gives 2, including the "en-MX" default used when nothing is
                     // stored.
-                    var response = await SendersApiService.GetProfile("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    var response = await SendersApiService.GetProfile("YOUR_SUBSCRIPTION_KEY", Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     this.profile = response;
 
                     // With no profile returned, the fields stay editable and keep whatever they

@@ -424,7 +424,7 @@ namespace BeldaRo.Views
                     var responseProfile = await SendersApiService.GetProfile("YOUR_API_SUBSCRIPTION_KEY",
                          Preferences.Get("BearerToken", ""),
                          Plugin.DeviceInfo.CrossDeviceInfo.Current.Id,
-                         Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                         Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                     // The profile field is overwritten on every check, so a failed call leaves it
                     // null and the email fallback is used on submit.

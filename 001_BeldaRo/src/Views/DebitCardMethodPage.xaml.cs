@@ -401,7 +401,7 @@ namespace BeldaRo.Views
                     UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
                     // The language argument is 1 only for "en-US"; every other value, including
                     // the "en-MX" default, sends 2.
-                    ProfileOutput profile1 = await SendersApiService.GetProfile("YOUR_API_KEY", Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    ProfileOutput profile1 = await SendersApiService.GetProfile("YOUR_API_KEY", Preferences.Get("BearerToken", ""), CrossDeviceInfo.Current.Id, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     profile = profile1;
                     // When the profile lookup returns null, the address fields keep whatever text
                     // they had and stay editable.

@@ -123,7 +123,7 @@ namespace BeldaRo.ViewModels.Confirmation
                         // The fourth argument picks the language of the notice text (1 English, 2
                         // Spanish), independent of the app language. The last argument is 1 only
                         // when the app language is exactly "en-US", otherwise 2.
-                        result = await RestApiClient.RecipientsApiService.GetNotify(SendTokenApps, Preferences.Get("BearerToken", ""), PinNumber, 1, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        result = await RestApiClient.RecipientsApiService.GetNotify(SendTokenApps, Preferences.Get("BearerToken", ""), PinNumber, 1, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         if (result != null)
                         {
@@ -145,7 +145,7 @@ namespace BeldaRo.ViewModels.Confirmation
                 {
                     try
                     {
-                        result = await RestApiClient.RecipientsApiService.GetNotify(SendTokenApps, Preferences.Get("BearerToken", ""), PinNumber, 2, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                        result = await RestApiClient.RecipientsApiService.GetNotify(SendTokenApps, Preferences.Get("BearerToken", ""), PinNumber, 2, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                         if (result != null)
                         {
@@ -180,7 +180,7 @@ namespace BeldaRo.ViewModels.Confirmation
                 // failed fetch leaves it null, so the next tap tries again.
                 if (ReceiptOutput == null)
                 {
-                    string receiptOutput = await RestApiClient.WireApiService.GetReceipt(SendTokenApps, Preferences.Get("BearerToken", ""), PinNumber, Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    string receiptOutput = await RestApiClient.WireApiService.GetReceipt(SendTokenApps, Preferences.Get("BearerToken", ""), PinNumber, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                     ReceiptOutput = receiptOutput;
                 }
 
@@ -215,7 +215,7 @@ namespace BeldaRo.ViewModels.Confirmation
                 // Asks only for transfers from today (local date, "yyyy-MM-dd") onward. A transfer
                 // whose PIN is not in that list opens no details page and shows no message.
                 var result = await RestApiClient.SendersApiService.GetTransfers(
-                    SendTokenApps, Preferences.Get("BearerToken", ""), PageSize: null, From: DateTime.Now.ToString("yyyy-MM-dd"), To: null, PageIndex: null, OrderBy: "WireDateTime", languageid: Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    SendTokenApps, Preferences.Get("BearerToken", ""), PageSize: null, From: DateTime.Now.ToString("yyyy-MM-dd"), To: null, PageIndex: null, OrderBy: "WireDateTime", languageid: Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 var listado = new ObservableCollection<TransferViewModel>();
 

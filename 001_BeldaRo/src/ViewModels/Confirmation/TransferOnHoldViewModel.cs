@@ -114,7 +114,7 @@ namespace BeldaRo.ViewModels.Confirmation
                 // Unlike the confirmation screen, this asks for one page of up to 100000 and tracks only the
                 // error. It shows no alert on failure and handles no ApiException on its own.
                 var result = await RestApiClient.SendersApiService.GetTransfers(
-                    SendTokenApps, Preferences.Get("BearerToken", ""), PageSize: 100000, From: DateTime.Now.ToString("yyyy-MM-dd"), To: null, PageIndex: null, OrderBy: "WireDateTime", languageid: Preferences.Get("Language", "en-MX") == "en-US" ? 1 : 2);
+                    SendTokenApps, Preferences.Get("BearerToken", ""), PageSize: 100000, From: DateTime.Now.ToString("yyyy-MM-dd"), To: null, PageIndex: null, OrderBy: "WireDateTime", languageid: Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
 
                 var listado = new ObservableCollection<TransferViewModel>();
 
