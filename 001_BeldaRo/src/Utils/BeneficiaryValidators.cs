@@ -83,7 +83,7 @@ namespace BeldaRo.Utils
                             // For cash transfers (TranTypeId 1) with delivery type "D", the
                             // address is always asked for, even if one is already on file. Other
                             // types ask only when the address is empty.
-                            AppShell.fieldsToShow.ShowAddress = (SqlData.TranTypeId == 1 && SqlData.DeliveryType.Equals("D")) ||
+                            AppShell.fieldsToShow.ShowAddress = (SqlData.TranTypeId == (int)PaymentWayEnum.CashPickup && SqlData.DeliveryType.Equals("D")) ||
                                                                 string.IsNullOrEmpty(ValidateAdditionalInfo.RecipientDetails.Address);
                             break;
                         case "RCVSTATE":
@@ -558,7 +558,7 @@ namespace BeldaRo.Utils
                                         // Cash transfers (TranTypeId 1) find the previous payer
                                         // among those serving the destination city. All other
                                         // types reuse a saved bank account instead.
-                                        if (_sqlData.TranTypeId == 1)
+                                        if (_sqlData.TranTypeId == (int)PaymentWayEnum.CashPickup)
                                         {
                                             FeeRatesOutput GetFeesResponse = new FeeRatesOutput();
                                             try

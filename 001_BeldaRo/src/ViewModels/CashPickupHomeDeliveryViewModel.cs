@@ -584,7 +584,7 @@ namespace BeldaRo.ViewModels
                 firebaseAnalytics.LogEvent("Payer_selected_cash_payer_or_bank", keyValues);
                 BranchService.TrackEventExtraData(
                     "Payer_selected_cash_payer_or_bank",
-                    SqlData.TranTypeId == 1 && SqlData.DeliveryType.Equals("W") ? "payer_Cash Payer" : SqlData.TranTypeId == 1 && SqlData.DeliveryType.Equals("D") ? "payer_Home Payer" : "payer_Bank Payer",
+                    SqlData.TranTypeId == (int)PaymentWayEnum.CashPickup && SqlData.DeliveryType.Equals("W") ? "payer_Cash Payer" : SqlData.TranTypeId == (int)PaymentWayEnum.CashPickup && SqlData.DeliveryType.Equals("D") ? "payer_Home Payer" : "payer_Bank Payer",
                     Payer.payerName,
                     null,
                     null,

@@ -143,7 +143,7 @@ namespace BeldaRo.ViewModels
                             AddressBKChecked = true;
                             CurrentRecipient.AddressNotAvailable = true;
                         }
-                        else if (SqlData.TranTypeId != 1 || !SqlData.DeliveryType.Equals("D"))
+                        else if (SqlData.TranTypeId != (int)PaymentWayEnum.CashPickup || !SqlData.DeliveryType.Equals("D"))
                         {
                             AddressBKChecked = string.IsNullOrEmpty(ValidateAdditionalRecipientInfoOutput.RecipientDetails.Address) == true && string.IsNullOrWhiteSpace(currentRecipient.Address) == true;
                             CurrentRecipient.AddressNotAvailable = string.IsNullOrEmpty(ValidateAdditionalRecipientInfoOutput.RecipientDetails.Address);
@@ -433,7 +433,7 @@ namespace BeldaRo.ViewModels
                             SelectedState = States.FirstOrDefault(f => f.Name.ToUpper() == RecipientInfo.State.ToUpper());
                         }
                     }
-                    else if (SqlData.TranTypeId == 1 && SqlData.DeliveryType.Equals("D") && CurrentRecipient != null)
+                    else if (SqlData.TranTypeId == (int)PaymentWayEnum.CashPickup && SqlData.DeliveryType.Equals("D") && CurrentRecipient != null)
                     {
                         var info = JsonConvert.DeserializeObject<RecipientsDetails>(SqlData.RecipientInfo);
                         var modelC = CurrentRecipient;
@@ -502,7 +502,7 @@ namespace BeldaRo.ViewModels
                 {
                     // For transfer type 1 with delivery type "D" the address checkbox is replaced
                     // by a faded one, because an address cannot be marked not available there.
-                    if (SqlData.TranTypeId == 1 && SqlData.DeliveryType.Equals("D"))
+                    if (SqlData.TranTypeId == (int)PaymentWayEnum.CashPickup && SqlData.DeliveryType.Equals("D"))
                     {
                         ShowCheckAddress = false;
                         ShowCheckAddressWithOpacity = true;

@@ -1401,9 +1401,9 @@ namespace BeldaRo.ViewModels
                                     GlobalValues.BKTranTypeId = SqlData.TranTypeId;
                                     GlobalValues.BKDeliveryMethod = SqlData.DeliveryType;
 
-                                    if (SqlData.TranTypeId == 1)
+                                    if (SqlData.TranTypeId == (int)PaymentWayEnum.CashPickup)
                                     {
-                                        bool IsCPPage = ((SqlData.TranTypeId == 1 && SqlData.DeliveryType.Equals("W")));
+                                        bool IsCPPage = ((SqlData.TranTypeId == (int)PaymentWayEnum.CashPickup && SqlData.DeliveryType.Equals("W")));
                                         await Navigation.PushAsync(new CashPickupHomeDeliveryPage(IsCPPage, true, false, Level));
                                     }
                                     else

@@ -412,7 +412,7 @@ namespace BeldaRo.ViewModels
         /// SummarySection numbers match the pending numbers in OnAppearing: 5 is the payer or bank,
         /// 6 is the payment method.
         /// </summary>
-        private EditSummaryModel wireAmounts = new EditSummaryModel { GoTo = "SendMoneyPage", SummarySection = 1 };
+        private EditSummaryModel wireAmounts = new EditSummaryModel { GoTo = "SendMoneyPage", SummarySection = (int)Enums.SummarySectionEnum.WireAmounts };
 
         public EditSummaryModel WireAmounts
         {
@@ -420,7 +420,7 @@ namespace BeldaRo.ViewModels
             set => SetProperty(ref wireAmounts, value);
         }
 
-        private EditSummaryModel beneficiary = new EditSummaryModel { GoTo = "RecipientsPage", SummarySection = 2 };
+        private EditSummaryModel beneficiary = new EditSummaryModel { GoTo = "RecipientsPage", SummarySection = (int)Enums.SummarySectionEnum.Beneficiary };
 
         public EditSummaryModel Beneficiary
         {
@@ -428,7 +428,7 @@ namespace BeldaRo.ViewModels
             set => SetProperty(ref beneficiary, value);
         }
 
-        private EditSummaryModel beneficiaryAdditionalInfo = new EditSummaryModel { GoTo = "RecipientAdditionalInfoPage", SummarySection = 3 };
+        private EditSummaryModel beneficiaryAdditionalInfo = new EditSummaryModel { GoTo = "RecipientAdditionalInfoPage", SummarySection = (int)Enums.SummarySectionEnum.BeneficiaryAdditionalInfo };
 
         public EditSummaryModel BeneficiaryAdditionalInfo
         {
@@ -436,7 +436,7 @@ namespace BeldaRo.ViewModels
             set => SetProperty(ref beneficiaryAdditionalInfo, value);
         }
 
-        private EditSummaryModel beneficiaryIDInfo = new EditSummaryModel { GoTo = "RecipientAdditionalInfoMorePage", SummarySection = 4 };
+        private EditSummaryModel beneficiaryIDInfo = new EditSummaryModel { GoTo = "RecipientAdditionalInfoMorePage", SummarySection = (int)Enums.SummarySectionEnum.BeneficiaryIDInfo };
 
         public EditSummaryModel BeneficiaryIDInfo
         {
@@ -444,7 +444,7 @@ namespace BeldaRo.ViewModels
             set => SetProperty(ref beneficiaryIDInfo, value);
         }
 
-        private EditSummaryModel payerInfo = new EditSummaryModel { GoTo = "RecipientBankPage_CashPickupHomeDeliveryPage", SummarySection = 5 };
+        private EditSummaryModel payerInfo = new EditSummaryModel { GoTo = "RecipientBankPage_CashPickupHomeDeliveryPage", SummarySection = (int)Enums.SummarySectionEnum.PayerInfo };
 
         public EditSummaryModel PayerInfo
         {
@@ -452,7 +452,7 @@ namespace BeldaRo.ViewModels
             set => SetProperty(ref payerInfo, value);
         }
 
-        private EditSummaryModel paymentMethodInfo = new EditSummaryModel { GoTo = "SelectPaymentMethod", SummarySection = 6 };
+        private EditSummaryModel paymentMethodInfo = new EditSummaryModel { GoTo = "SelectPaymentMethod", SummarySection = (int)Enums.SummarySectionEnum.PaymentMethodInfo };
         public EditSummaryModel PaymentMethodInfo
         {
             get => paymentMethodInfo;
@@ -604,13 +604,13 @@ namespace BeldaRo.ViewModels
 
                 Destination = $"{ConvertedSqlData.RecipientInfo.CashHomeCity}, {ConvertedSqlData.RecipientInfo.CashHomeState}";
 
-                DeliveryLabel = (sqlData.TranTypeId == 1 ? (sqlData.DeliveryType.Equals("W") ? AppResources.TransferSummary_PickupLocationLabel : AppResources.TransferSummary_HomeDeliveryLabel) : AppResources.TransferSummary_BankDeliveryLabel);
+                DeliveryLabel = (sqlData.TranTypeId == (int)PaymentWayEnum.CashPickup ? (sqlData.DeliveryType.Equals("W") ? AppResources.TransferSummary_PickupLocationLabel : AppResources.TransferSummary_HomeDeliveryLabel) : AppResources.TransferSummary_BankDeliveryLabel);
 
                 string concat = string.Empty;
 
-                ShowBankDepositArea = ConvertedSqlData.TranTypeId == 1 ? false : true;
-                IsCashDelivery = ConvertedSqlData.TranTypeId == 1 ? true : false;
-                ShowCashPickupArea = ConvertedSqlData.TranTypeId == 1 && ConvertedSqlData.DeliveryType.ToUpper().Equals("W");
+                ShowBankDepositArea = ConvertedSqlData.TranTypeId == (int)PaymentWayEnum.CashPickup ? false : true;
+                IsCashDelivery = ConvertedSqlData.TranTypeId == (int)PaymentWayEnum.CashPickup ? true : false;
+                ShowCashPickupArea = ConvertedSqlData.TranTypeId == (int)PaymentWayEnum.CashPickup && ConvertedSqlData.DeliveryType.ToUpper().Equals("W");
 
                 PendingSections = new List<int>();
                 CanContinueSend = true;
@@ -622,7 +622,7 @@ namespace BeldaRo.ViewModels
                     ))
                 {
                     IsBetterRate = false;
-                    PendingSections.Add(5);
+                    PendingSections.Add((int)Enums.SummarySectionEnum.PayerInfo);
                     CanContinueSend = false;
                     BranchName = string.Empty;
                     Destination = string.Empty;
@@ -645,7 +645,7 @@ namespace BeldaRo.ViewModels
                 if (string.IsNullOrEmpty(SqlData.RecipientSelectedBank ) && !IsCashDelivery)
                 {
                     IsBetterRate = false;
-                    PendingSections.Add(5);
+                    PendingSections.Add((int)Enums.SummarySectionEnum.PayerInfo);
                     CanContinueSend = false;
                     CardBankDepositInfoBgColor = (Color)Application.Current.Resources["Alert40"];
                     if (!string.IsNullOrEmpty(AlertMsgToShowInfoPending))
@@ -662,7 +662,7 @@ namespace BeldaRo.ViewModels
                 // The literal string "null" stored for the sender bank counts as missing.
                 if (string.IsNullOrEmpty(SqlData.SenderSelectedBank) || SqlData.SenderSelectedBank.Equals("null"))
                 {
-                    PendingSections.Add(6);
+                    PendingSections.Add((int)Enums.SummarySectionEnum.PaymentMethodInfo);
                     CanContinueSend = false;
                     CardPaymentInfoBgColor = (Color)Application.Current.Resources["Alert40"];
                     if (!string.IsNullOrEmpty(AlertMsgToShowInfoPending))
@@ -785,7 +785,7 @@ namespace BeldaRo.ViewModels
                     case "CashPickupHomeDeliveryPage":
                         // Read before SqlData is cleared, because the pickup page needs to know
                         // whether the transfer is cash pickup.
-                        var tranTypeIsCash = SqlData?.TranTypeId == 1 && SqlData?.DeliveryType.Equals("W") == true;
+                        var tranTypeIsCash = SqlData?.TranTypeId == (int)PaymentWayEnum.CashPickup && SqlData?.DeliveryType.Equals("W") == true;
 
                         SqlData = null;
                         ShowValidateScreen = false;
@@ -988,7 +988,7 @@ namespace BeldaRo.ViewModels
                 // for all others.
                 if(obj.GoTo.Equals("RecipientBankPage_CashPickupHomeDeliveryPage"))
                 {
-                    GoToPage = SqlData.TranTypeId == 1 ? "CashPickupHomeDeliveryPage" : "RecipientBankPage";
+                    GoToPage = SqlData.TranTypeId == (int)PaymentWayEnum.CashPickup ? "CashPickupHomeDeliveryPage" : "RecipientBankPage";
                 }
             }
 
@@ -1740,7 +1740,7 @@ namespace BeldaRo.ViewModels
                                 // home delivery page.
                                 if (result.ValidatedWireResponse.IntegrityAndConsistency.ErrorCode == "10824"
                                     || result.ValidatedWireResponse.IntegrityAndConsistency.ErrorCode == "10825"
-                                    || SqlData.TranTypeId != 1)
+                                    || SqlData.TranTypeId != (int)PaymentWayEnum.CashPickup)
                                 {
                                     GoToPage = "RecipientBankPage";
                                 }
@@ -1953,7 +1953,7 @@ namespace BeldaRo.ViewModels
                                     IsErrorPage = false;
                                     if (result.IntegrityAndConsistency.ErrorCode == "10824"
                                         || result.IntegrityAndConsistency.ErrorCode == "10825"
-                                        || SqlData.TranTypeId != 1)
+                                        || SqlData.TranTypeId != (int)PaymentWayEnum.CashPickup)
                                     {
                                         GoToPage = "RecipientBankPage";
                                     }

@@ -246,7 +246,7 @@ namespace BeldaRo.ViewModels
                         break;
                     case "CashPickupHomeDeliveryPage":
                         bool flowType = false;
-                        if (SqlData != null && SqlData.TranTypeId == 1 && SqlData != null && SqlData.DeliveryType.Equals("W"))
+                        if (SqlData != null && SqlData.TranTypeId == (int)PaymentWayEnum.CashPickup && SqlData != null && SqlData.DeliveryType.Equals("W"))
                         {
                             flowType = true;   
                         }
@@ -385,7 +385,7 @@ namespace BeldaRo.ViewModels
                                 break;
                             case 2:
                                 IsErrorPage = false;
-                                if (TransferResult.IntegrityAndConsistency.ErrorCode == "10824" || TransferResult.IntegrityAndConsistency.ErrorCode == "10825" || SqlData.TranTypeId != 1)
+                                if (TransferResult.IntegrityAndConsistency.ErrorCode == "10824" || TransferResult.IntegrityAndConsistency.ErrorCode == "10825" || SqlData.TranTypeId != (int)PaymentWayEnum.CashPickup)
                                 {
                                     GoToPage = "RecipientBankPage";
                                     return;

@@ -199,14 +199,14 @@ namespace BeldaRo.Views
                     // A TranTypeId of 1 means cash: a DeliveryType of exactly "W" is pickup and
                     // any other value is home delivery. Any other TranTypeId is bank delivery.
                     // Equals is case-sensitive, so "w" counts as home delivery.
-                    model.DeliveryLabel = model.SqlData.TranTypeId == 1
+                    model.DeliveryLabel = model.SqlData.TranTypeId == (int)PaymentWayEnum.CashPickup
                         ? (model.SqlData.DeliveryType.Equals("W")
                             ? AppResources.TransferSummary_PickupLocationLabel
                             : AppResources.TransferSummary_HomeDeliveryLabel)
                         : AppResources.TransferSummary_BankDeliveryLabel;
                     // This uses the same rule as DeliveryLabel. Keep the two in step so the
                     // caption and the method name agree.
-                    lbDeliveryMethod.Text = model.SqlData.TranTypeId == 1
+                    lbDeliveryMethod.Text = model.SqlData.TranTypeId == (int)PaymentWayEnum.CashPickup
                         ? (model.SqlData.DeliveryType.Equals("W")
                             ? AppResources.CashPickup
                             : AppResources.HomeDelivery)

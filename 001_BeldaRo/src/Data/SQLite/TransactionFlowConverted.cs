@@ -47,7 +47,7 @@ namespace BeldaRo.Data.SQLite
                 }
                 // Cash pickup needs both type 1 and DeliveryType exactly "W". The comparison is
                 // case-sensitive.
-                if (TranTypeId == 1 && DeliveryType == "W")
+                if (TranTypeId == (int)PaymentWayEnum.CashPickup && DeliveryType == "W")
                 {
                     return "Cash PickUp";
                 }
