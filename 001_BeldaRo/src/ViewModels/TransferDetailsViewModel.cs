@@ -12,7 +12,7 @@ using Microsoft.AppCenter.Crashes;
 using Xamanimation;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Pages = Xamarin.CommunityToolkit.Extensions.NavigationExtensions;
+using NavigationExtensions = Xamarin.CommunityToolkit.Extensions.NavigationExtensions;
 
 namespace BeldaRo.ViewModels
 {
@@ -181,7 +181,7 @@ namespace BeldaRo.ViewModels
                 // handler, and the loading dialog is still hidden in finally.
                 try
                 {
-                    Pages.ShowPopup(Navigation, new ReceiptPopup(ReceiptOutput));
+                    NavigationExtensions.ShowPopup(Navigation, new ReceiptPopup(ReceiptOutput));
                 }
                 catch (Exception e)
                 {
@@ -324,7 +324,7 @@ namespace BeldaRo.ViewModels
             Analytics.TrackEvent(TAG + "-HelpCommandExecute");
             try
             {
-                Pages.ShowPopup(Navigation, new HelpPopUp());
+                NavigationExtensions.ShowPopup(Navigation, new HelpPopUp());
             }
             catch (Exception e)
             {
