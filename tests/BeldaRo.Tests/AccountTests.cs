@@ -134,12 +134,22 @@ namespace BeldaRo.Tests
                 var phone = Phone.SignedIn(out var email);
                 Assert.Contains("[Sí, permitir]", phone.Text);
                 phone.Do("answer Sí, permitir");
-                phone.Do("tap Más", "tap Cerrar sesión", "answer Sí");
+                // A new password is the one biometrics signs in with; no password is kept in the plain preferences.
+                phone.Do("tap Más", "tap Cambiar contraseña");
+                phone.Do("type codeEntry " + Phone.Code(email), "tap Siguiente", "type passwordEntry NewPass123", "type confirmPasswordEntry NewPass123", "tap Siguiente");
+                Assert.Equal("", Preferences.Get("tempPassword", "") + Preferences.Get("biometricsPassword", ""));
+                phone.Do("tap Cerrar sesión", "answer Sí");
 
                 phone = Phone.Start(dataFolder: FileSystem.AppDataDirectory);
                 Assert.Contains("Touch the sensor", phone.Text);
                 phone.Do("answer Touch the sensor");
                 Assert.True(SignedInHome(phone), phone.Text);
+
+                // Refused at sign-in, then turned on in More.
+                phone = Phone.SignedIn(out email);
+                phone.Do("answer Denegar", "tap Más", "tap off");
+                Assert.Equal("", Preferences.Get("biometricsPassword", ""));
+                Assert.Equal(Phone.Password, SecureStorage.GetAsync("biometricsPassword").Result);
             }
             finally
             {

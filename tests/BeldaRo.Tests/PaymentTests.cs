@@ -149,6 +149,13 @@ namespace BeldaRo.Tests
         }
 
         [Fact]
+        public void SummaryTotalCountsAStateTaxTheServerLeavesOutAsNone()
+        {
+            var summary = BeldaRo.Data.Wire.SummaryOutput.SummaryOutput.FromJson("{\"oriAmount\":100,\"feeAmount\":3.99,\"stateTax\":null,\"destAmount\":1705}");
+            Assert.Equal(103.99, (double)summary.TotalAmmount, 2);
+        }
+
+        [Fact]
         public void PaymentOptionsAreOfferedInWhateverOrderTheServerGivesThem()
         {
             var phone = AtPayment(1, out _);

@@ -24,12 +24,12 @@ namespace BeldaRo.Biometrics
         public static Command FinishCommand { get; set; }
         private static string AuthType;
 
-        private static void SetBiometricPreferences(bool isClean = false)
+        private static async void SetBiometricPreferences(bool isClean = false)
         {
             if (!isClean)
             {
                 var email = Preferences.Get("tempEmail", "");
-                var password = Preferences.Get("tempPassword", "");
+                var password = await SecureStorage.GetAsync("tempPassword");
                 Preferences.Set("biometricsEmail", email);
                 StoreBiometricsPassword(password);
                 if (DeviceInfo.Platform == DevicePlatform.iOS)
@@ -51,7 +51,7 @@ namespace BeldaRo.Biometrics
             }
         }
 
-        private static async void StoreBiometricsPassword(string password)
+        internal static async void StoreBiometricsPassword(string password)
         {
             try
             {
@@ -71,7 +71,7 @@ namespace BeldaRo.Biometrics
             }
         }
 
-        private static async Task<string> GetBiometricsPassword()
+        internal static async Task<string> GetBiometricsPassword()
         {
             string password = null;
             try

@@ -46,6 +46,8 @@ namespace BeldaRo.Controls
         static void CurrentStepChanged(BindableObject bindable, object oldValue, object newValue)
         {
             HeaderNavigationSignInUpPage page = (HeaderNavigationSignInUpPage)bindable;
+            // A value set from XAML or a binding paints the steps as the setter does.
+            page.CurrentStep = (int)newValue;
         }
 
         static void ShowProgressChanged(BindableObject bindable, object oldValue, object newValue)
@@ -232,8 +234,8 @@ namespace BeldaRo.Controls
             {
                 // Step N fills rectangles 1 to N white and marks rectangle N+1 with the FunGreen
                 // resource. For example, 3 gives steps 1 to 3 white, step 4 green, and steps 5 and
-                // 6 keep whatever fill they already had. This runs only through the CLR setter, so
-                // a value arriving through a binding does not repaint.
+                // 6 keep whatever fill they already had. A value set from XAML or a binding comes
+                // here through CurrentStepChanged.
                 switch (value)
                 {
                     case 1:

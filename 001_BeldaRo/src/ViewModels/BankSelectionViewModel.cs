@@ -149,16 +149,15 @@ namespace BeldaRo.ViewModels
         public async void OnAppearing()
         {
             UserDialogs.Instance.ShowLoading(AppResources.Loading_Label);
-            // Guid.Parse throws on an empty or malformed stored id, and this happens before the
-            // try block, so the exception is not tracked.
-            Guid prepId = Guid.Parse(Preferences.Get("PreparationId", "").ToString());
-            var _sqlData = await App.TransactionFlowDatabase.Get(x => x.PreparationId == prepId);
-
-
-            SqlData = _sqlData;
-
             try
             {
+                // Guid.Parse throws on an empty or malformed stored id; that is tracked below.
+                Guid prepId = Guid.Parse(Preferences.Get("PreparationId", "").ToString());
+                var _sqlData = await App.TransactionFlowDatabase.Get(x => x.PreparationId == prepId);
+
+
+                SqlData = _sqlData;
+
                 var token = Preferences.Get("BearerToken", "");
                 // Requests page 1 with up to 100 records. The language code is 1 only for "en-US"
                 // and 2 otherwise, which differs from the "es-MX" default used in CurrentCulture.

@@ -256,7 +256,7 @@ namespace BeldaRo.ViewModels
                                 DeliveryMethod = "EMAIL",
                                 DeviceId = CrossDeviceInfo.Current.Id,
                                 AgreedTermsAndConditions = true,
-                                Password = Preferences.Get("tempPassword","")
+                                Password = await SecureStorage.GetAsync("tempPassword")
                             }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             // This branch stores the server's SendCodeTo as tempPhone, while the
                             // new-account branch below stores the sender's own phone.
@@ -306,7 +306,7 @@ namespace BeldaRo.ViewModels
                                         DeliveryMethod = "EMAIL",
                                         DeviceId = CrossDeviceInfo.Current.Id,
                                         AgreedTermsAndConditions = true,
-                                        Password = Preferences.Get("tempPassword","")
+                                        Password = await SecureStorage.GetAsync("tempPassword")
                                     }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                     if (initRegistrationOutput != null)
                                     {
@@ -687,7 +687,7 @@ namespace BeldaRo.ViewModels
                                     DeliveryMethod = "EMAIL",
                                     DeviceId = CrossDeviceInfo.Current.Id,
                                     AgreedTermsAndConditions = true,
-                                    Password = Preferences.Get("tempPassword","")
+                                    Password = await SecureStorage.GetAsync("tempPassword")
                                 }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 if (initRegistrationOutput != null)
                                 {
@@ -829,7 +829,7 @@ namespace BeldaRo.ViewModels
                                 DeliveryMethod = "SMS",
                                 DeviceId = CrossDeviceInfo.Current.Id,
                                 AgreedTermsAndConditions = true,
-                                Password = Preferences.Get("tempPassword","")
+                                Password = await SecureStorage.GetAsync("tempPassword")
                             }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                             if (initRegistrationOutput != null)
                             {
@@ -910,7 +910,7 @@ namespace BeldaRo.ViewModels
                                     DeliveryMethod = "SMS",
                                     DeviceId = CrossDeviceInfo.Current.Id,
                                     AgreedTermsAndConditions = true,
-                                    Password = Preferences.Get("tempPassword","")
+                                    Password = await SecureStorage.GetAsync("tempPassword")
                                 }, AppToken, Preferences.Get("Language", "en-MX") == "en-US" ? (int)Enums.LanguagesEnum.English : (int)Enums.LanguagesEnum.Spanish);
                                 if (initRegistrationOutput != null)
                                 {

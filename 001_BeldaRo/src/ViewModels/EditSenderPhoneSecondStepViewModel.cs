@@ -267,11 +267,11 @@ namespace BeldaRo.ViewModels
                 Microsoft.AppCenter.Analytics.Analytics.TrackEvent(TAG + "-NextCommandExecute");
 
                 // CurrentSender must be set before this runs; a null sender throws and lands in
-                // the outer catch, which leaves the loading dialog showing.
+                // the outer catch, which hides the loading dialog.
                 if (!string.IsNullOrEmpty(CurrentSender.Phone) && !PhoneEntryHasError)
                 {
                     // Guid.Parse throws on a missing or malformed PreparationId; the outer catch
-                    // only logs it.
+                    // logs it.
                     var prepId = Guid.Parse((Preferences.Get("PreparationId", "")).ToString());
                     var SqlData = await App.TransactionFlowDatabase.Get(x => x.PreparationId == prepId);
                     if (SqlData != null)
@@ -421,6 +421,7 @@ namespace BeldaRo.ViewModels
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                UserDialogs.Instance.HideLoading();
             }
         }
 

@@ -159,14 +159,14 @@ namespace BeldaRo.ViewModels
                 if (isAvailableBiometrics)
                 {
                     var tempEmail = Preferences.Get("tempEmail", "");
-                    var tempPassword = Preferences.Get("tempPassword", "");
+                    var tempPassword = await SecureStorage.GetAsync("tempPassword");
 
                     if (!Preferences.Get("HasActiveBiometrics", false))
                     {
                         if (AppShell.IsLogged)
                         {
                             Preferences.Set("biometricsEmail", tempEmail);
-                            Preferences.Set("biometricsPassword", tempPassword);
+                            Biometrics.BiometricUtils.StoreBiometricsPassword(tempPassword);
                             Preferences.Set("HasActiveBiometrics", true);
                             Preferences.Set("HasActiveBiometricsIOS", true);
                         }

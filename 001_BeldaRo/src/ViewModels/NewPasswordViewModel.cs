@@ -211,9 +211,9 @@ namespace BeldaRo.ViewModels
                             AppShell.IsLogged = true;
                             Preferences.Set("IsLogged", true);
 
-                            if (!string.IsNullOrWhiteSpace(Preferences.Get("biometricsPassword", "")))
+                            if (!string.IsNullOrWhiteSpace(await Biometrics.BiometricUtils.GetBiometricsPassword()))
                             {
-                                Preferences.Set("biometricsPassword", requestObject.NewPassword);
+                                Biometrics.BiometricUtils.StoreBiometricsPassword(requestObject.NewPassword);
                             }
 
                             if (!FromMore)

@@ -359,14 +359,14 @@ namespace BeldaRo.ViewModels
                             }
 
                             var stream = file.GetStream();
-                            var imageSource = ImageSource.FromStream(() => stream);
+                            var imageSource = ImageSource.FromStream(() => file.GetStream());
 
                             string imageResultId = "";
 
                             try
                             {
-                                // The upload opens a second stream from the file, so the first
-                                // stream stays unread for the preview and for the byte copy stored
+                                // The upload and the preview open their own streams from the
+                                // file, so the first stream stays unread for the byte copy stored
                                 // below.
                                 imageResultId = await RestApiClient.SendersApiService.PostSecureImage(new StreamPart(file.GetStream(), type + ".jpg", "image/jpeg", "file"), ApiKey, Xamarin.Essentials.Preferences.Get("BearerToken", ""), 1);
 
@@ -391,7 +391,6 @@ namespace BeldaRo.ViewModels
                                 IdImage = imageSource;
                                 if (GlobalValues.OptionalInfo != null)
                                 {
-                                    // This stream has already been handed to the preview lambda.
                                     // The byte copy kept here is what Load rebuilds the preview
                                     // from when the screen is shown again.
                                     GlobalValues.OptionalInfo.IdImage = GlobalValues.ConvertStreamToByteArray(stream);
@@ -464,7 +463,7 @@ namespace BeldaRo.ViewModels
                             }
 
                             var stream = file.GetStream();
-                            var imageSource = ImageSource.FromStream(() => stream);
+                            var imageSource = ImageSource.FromStream(() => file.GetStream());
 
                             string imageResultId = "";
 

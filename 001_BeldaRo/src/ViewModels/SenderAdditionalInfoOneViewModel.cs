@@ -1077,9 +1077,9 @@ namespace BeldaRo.ViewModels
                             }
 
                             var stream = photo.GetStream();
-                            // The displayed image and ConvertStreamToByteArray both use this
-                            // stream. The upload opens its own stream from the file.
-                            var imageSource = ImageSource.FromStream(() => stream);
+                            // ConvertStreamToByteArray uses this stream. The displayed image and
+                            // the upload open their own streams from the file.
+                            var imageSource = ImageSource.FromStream(() => photo.GetStream());
 
                             var imageResultId = "";
                             try
@@ -1165,7 +1165,7 @@ namespace BeldaRo.ViewModels
                             }
 
                             var stream = photo.GetStream();
-                            var imageSource = ImageSource.FromStream(() => stream);
+                            var imageSource = ImageSource.FromStream(() => photo.GetStream());
 
                             var imageResultId = "";
                             try
@@ -1323,7 +1323,7 @@ namespace BeldaRo.ViewModels
                             }
 
                             var stream = photo.GetStream();
-                            var imageSource = ImageSource.FromStream(() => stream);
+                            var imageSource = ImageSource.FromStream(() => photo.GetStream());
 
                             var imageResultId = "";
                             try
@@ -1435,7 +1435,7 @@ namespace BeldaRo.ViewModels
                             }
 
                             var stream = photo.GetStream();
-                            var imageSource = ImageSource.FromStream(() => stream);
+                            var imageSource = ImageSource.FromStream(() => photo.GetStream());
 
                             var imageResultId = "";
                             try

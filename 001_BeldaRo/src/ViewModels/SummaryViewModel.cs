@@ -2104,6 +2104,14 @@ namespace BeldaRo.ViewModels
                                     returnCanContinue = false;
                                     await Navigation.PushAsync(new SenderAdditionalInfoFivePage());
                                 }
+                                else
+                                {
+                                    // Social security, birth date or nationality alone: the ID page asks for
+                                    // the birth date and goes on to the social security page.
+                                    returnCanContinue = false;
+                                    AppShell.RequireSendIdInfo = true;
+                                    await Navigation.PushAsync(new SenderAdditionalInfoOnePage());
+                                }
                             }
                             else
                             {

@@ -295,7 +295,7 @@ namespace BeldaRo.ViewModels
                                 Preferences.Set("WebAgentUserId", loginOutput.UserProfile.WebAgentUserId);
                                 AppShell.IsLogged = true;
                                 Preferences.Set("IsLogged", true);
-                                Preferences.Set("tempPassword", PasswordEntry);
+                                await SecureStorage.SetAsync("tempPassword", PasswordEntry);
                                 var preparationId = Preferences.Get("PreparationId", "");
                                 var tempEmail = Preferences.Get("tempEmail", "");
 
@@ -367,7 +367,7 @@ namespace BeldaRo.ViewModels
                             else
                             {
                                 Preferences.Set("tempTransactionId", loginOutput.TransactionId.ToString());
-                                Preferences.Set("tempPassword", PasswordEntry);
+                                await SecureStorage.SetAsync("tempPassword", PasswordEntry);
                                 var tempEmail = Preferences.Get("tempEmail", "");
                                 var _biometricsEmail = Preferences.Get("biometricsEmail", "");
                                 if (Preferences.Get("tempEmail", "") != Preferences.Get("biometricsEmail", ""))

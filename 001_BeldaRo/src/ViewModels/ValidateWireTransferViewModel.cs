@@ -518,7 +518,12 @@ namespace BeldaRo.ViewModels
                                     await Navigation.PushAsync(new SenderAdditionalInfoFivePage());
                                     return;
                                 }
-                                break;
+                                // Social security, birth date or nationality alone: the ID page asks for the
+                                // birth date and goes on to the social security page.
+                                AppShell.ShortCut = false;
+                                AppShell.RequireSendIdInfo = true;
+                                await Navigation.PushAsync(new SenderAdditionalInfoOnePage());
+                                return;
                             }
                             else
                             {

@@ -146,8 +146,6 @@ namespace BeldaRo.ViewModels.Confirmation
                         });
                     }
 
-                    // If no record matches the PIN, the loading indicator stays visible because it
-                    // is only hidden in the catch.
                     var transfer = listado.Where(x => x.PinNumber == PinNumber.ToString()).FirstOrDefault();
                     if (transfer != null)
                     {
@@ -156,6 +154,8 @@ namespace BeldaRo.ViewModels.Confirmation
                         await Navigation.PushAsync(new TransferDetails(transfer));
                     }
                 }
+                // With no record of this PIN no page is opened, so the loading goes here.
+                UserDialogs.Instance.HideLoading();
             }
             catch (Exception ex)
             {

@@ -60,12 +60,11 @@ namespace BeldaRo.Data.Senders
         public string webAgentWireStatusName { get; set; }
         public string wireStatusDesc { get; set; }
         public string agPayerCode { get; set; }
-        public Style style { get; set; }
+        public TransactionDetailOutput.Style style { get; set; }
     }
     /// <summary>
     /// Names repeat Record's, but the types differ, for example int destCurrency and bool
-    /// webAgentWireStatusName. The JSON "style" object must carry these types or deserialization
-    /// fails.
+    /// webAgentWireStatusName. A record's "style" is the delivery style of the transfer details.
     /// </summary>
     public class Style
     {

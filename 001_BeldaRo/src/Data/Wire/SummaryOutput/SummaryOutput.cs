@@ -37,7 +37,7 @@ namespace BeldaRo.Data.Wire.SummaryOutput
     public object AgSenderId { get; set; }
 
     /// <summary>
-    /// TotalAmmount reads this with ToString(), so a null here sends the total to its fallback.
+    /// TotalAmmount reads this with ToString(), and a null here as 0.
     /// </summary>
     [JsonProperty("oriAmount")]
     public object OriAmount { get; set; }
@@ -225,14 +225,13 @@ namespace BeldaRo.Data.Wire.SummaryOutput
     {
         get
         {
-            // OriAmount, FeeAmount and StateTax must all be present and parseable. A null gives
-            // NullReferenceException, and text that is not a number gives FormatException.
+            // A null part counts as 0; text that is not a number gives FormatException.
             // Double.Parse reads with the current culture.
             try
             {
                 // Example: OriAmount 100, FeeAmount 4.99 and StateTax 0.5 give 105.49. The
                 // discount and other charges are not included.
-                return Double.Parse(OriAmount.ToString())+ Double.Parse(FeeAmount.ToString()) + Double.Parse(StateTax.ToString());
+                return Double.Parse((OriAmount ?? 0).ToString())+ Double.Parse((FeeAmount ?? 0).ToString()) + Double.Parse((StateTax ?? 0).ToString());
             }
             catch (Exception e)
             {
