@@ -64,7 +64,8 @@ namespace BeldaRo.Data.Senders
     }
     /// <summary>
     /// Names repeat Record's, but the types differ, for example int destCurrency and bool
-    /// webAgentWireStatusName. A record's "style" is the delivery style of the transfer details.
+    /// webAgentWireStatusName. Record.style is not this class but TransactionDetailOutput.Style,
+    /// the delivery style of the transfer details.
     /// </summary>
     public class Style
     {
